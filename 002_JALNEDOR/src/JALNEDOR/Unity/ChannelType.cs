@@ -1,0 +1,8 @@
+namespace JALNEDOR.Unity
+{
+    public enum ChannelType
+    {
+        Connect,
+        Accept,
+    }
+}

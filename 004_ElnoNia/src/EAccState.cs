@@ -1,0 +1,16 @@
+using IntMath;
+using NW;
+
+namespace ElnoNia
+{
+    /// <summary>
+    /// Acceleration phase of a moving piece.
+    /// </summary>
+    public enum EAccState
+    {
+        Null,
+        SpeedUp,
+        SpeedDown,
+        Stopped,
+    }
+}

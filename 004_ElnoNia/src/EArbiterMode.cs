@@ -1,0 +1,15 @@
+using IntMath;
+using NW;
+
+namespace ElnoNia
+{
+    /// <summary>
+    /// Whether an arbiter takes part in a battle or only views it.
+    /// </summary>
+    public enum EArbiterMode : short
+    {
+        Null,
+        Battle,
+        JustView,
+    }
+}

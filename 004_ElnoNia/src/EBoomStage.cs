@@ -1,0 +1,16 @@
+using IntMath;
+using NW;
+
+namespace ElnoNia
+{
+    /// <summary>
+    /// Stages of an explosion, from request to finish.
+    /// </summary>
+    public enum EBoomStage : int
+    {
+        Null,
+        Req,
+        GetResult,
+        Done,
+    }
+}

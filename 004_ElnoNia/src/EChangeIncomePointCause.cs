@@ -1,0 +1,14 @@
+using IntMath;
+using NW;
+
+namespace ElnoNia
+{
+    /// <summary>
+    /// Which side changed the income points.
+    /// </summary>
+    public enum EChangeIncomePointCause : short
+    {
+        AddByServer,
+        DecByClient,        
+    }
+}

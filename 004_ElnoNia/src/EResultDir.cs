@@ -1,0 +1,11 @@
+namespace ElnoNia
+{
+    /// <summary>
+    /// Which end of the result ranking to choose.
+    /// </summary>
+    public enum EResultDir
+    {
+        Best = 1,
+        Worst = 2,
+    }
+}

@@ -1,0 +1,15 @@
+using IntMath;
+using NW;
+
+namespace ElnoNia
+{
+    /// <summary>
+    /// Why a roulette attempt failed.
+    /// </summary>
+    public enum ERouletteFail : int
+    {
+        Null,
+        RouletteEnded,
+        CountExhaust,
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+using CyroZa;
+
+#region 还没用起来的
+using CyroZa.ErrorHandling;
+using CyroZa.EventAggregating;
+using CyroZa.RegionManagement;
+using CyroZa.Services;
+using CyroZa.ThreadSync;
+#endregion
+
+namespace GarteVik
+{
+	public static class DllInit
+	{
+
+		/// <summary>
+		/// Returns the module name to whoever loads it.
+		/// </summary>
+		static public string Init()
+		{
+			return "GarteVik";
+		}
+
+
+	}
+}

@@ -1,0 +1,9 @@
+namespace ElnoNia
+{
+	/// <summary>
+	/// Empty holder for reward race constants.
+	/// </summary>
+	public class RewardRaceConst
+	{
+	}
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Reflection;
+namespace LitJson
+{
+    /// <summary>
+    /// Where the writer is within the structure, used to check which token may come next.
+    /// </summary>
+    internal enum Condition
+    {
+        InArray,
+        InObject,
+        NotAProperty,
+        Property,
+        Value
+    }
+    internal delegate void ExporterFunc(object obj, JsonWriter writer);
+    public delegate void ExporterFunc<T>(T obj, JsonWriter writer);
+
+    public interface IJsonWrapper : IList, ICollection, IEnumerable, IOrderedDictionary, IDictionary
+    {
+        bool IsArray { get; }
+        bool IsBoolean { get; }
+        bool IsDouble { get; }
+        bool IsInt { get; }
+        bool IsLong { get; }
+        bool IsObject { get; }
+        bool IsString { get; }
+        bool GetBoolean();
+        double GetDouble();
+        int GetInt();
+        JsonType GetJsonType();
+        long GetLong();
+        string GetString();
+        void SetBoolean(bool val);
+        void SetDouble(double val);
+        void SetInt(int val);
+        void SetJsonType(JsonType type);
+        void SetLong(long val);
+        void SetString(string val);
+        string ToJson();
+        void ToJson(JsonWriter writer);
+    }
+    internal delegate object ImporterFunc(object input);
+    public delegate TValue ImporterFunc<TJson, TValue>(TJson input);
+    public enum JsonToken
+    {
+        None,
+        ObjectStart,
+        PropertyName,
+        ObjectEnd,
+        ArrayStart,
+        ArrayEnd,
+        Int,
+        Long,
+        Double,
+        String,
+        Boolean,
+        Null
+    }
+    public enum JsonType
+    {
+        None,
+        Object,
+        Array,
+        String,
+        Int,
+        Long,
+        Double,
+        Boolean
+    }
+    internal enum ParserToken
+    {
+        // Terminals
+        None = System.Char.MaxValue + 1,
+        Number,
+        True,
+        False,
+        Null,
+        CharSeq,
+        // Chars
+        Char,
+        // Nonterminals
+        Text,
+        Object,
+        ObjectPrime,
+        Pair,
+        PairRest,
+        Array,
+        ArrayPrime,
+        Value,
+        ValueRest,
+        String,
+        // End of input
+        End,
+        // The empty rule
+        Epsilon
+    }
+    /// <summary>
+    /// Describes one mapped member and whether it is a field or a property.
+    /// </summary>
+    internal struct PropertyMetadata
+    {
+        public MemberInfo Info;
+        public bool IsField;
+        public System.Type Type;
+    }
+}

@@ -1,0 +1,155 @@
+using IntMath;
+using GarteVik;
+using ElnoNia;
+using CyroZa;
+using System;
+using UnityEngine;
+
+namespace View
+{
+    public class ViewBullet : IObjView
+    {
+        CmpBullet mBullet;
+        CmpTransform mBulletTsf;
+        GOCmpBullet mGocBullet;
+
+        public ViewBullet()
+        { 
+        }
+
+        public bool IsVisible()
+        {
+            return true;
+        }
+
+        public void SetVisible(bool visible)
+        {
+        }
+
+        /// <summary>
+        /// Any failure here is swallowed, leaving mGocBullet possibly null; later calls then throw.
+        /// </summary>
+        public void InitView(LogicObj lo)
+        {
+            try
+            {
+                mBullet = lo.GetCmp<CmpBullet>();
+                mBulletTsf = lo.GetCmp<CmpTransform>();
+
+                CmpGameBoardAirBattle board = mBulletTsf.SceneBase.board;
+                // Created with up-facing rotation; the real direction and position are applied
+                // just below.
+                GameObject go = GameObjectUtil.CreateGO(Launcher.Inst.m3DSpriteTsf,
+                    mBullet.prefabPath, Vector3.up);
+                mGocBullet = go.GetComponent<GOCmpBullet>();
+
+                mGocBullet.InitBullet(board, mBullet, (int)mBulletTsf.InSceneId);
+
+                SetDirection(MathUtil2D.ToVector3(mBulletTsf.Dir));
+                SetPosition(MathUtil2D.ToVector3(mBulletTsf.Pos)); 
+            }
+            catch (System.Exception)
+            { 
+            }
+           
+        }
+
+        public void DeInitView()
+        {
+            GameObject.Destroy(mGocBullet.gameObject);
+        }
+
+        public void Refresh()
+        {
+        }
+
+        public void SetDirection(Vector3 dir)
+        {
+            mGocBullet.SetDirectionImp(dir);
+        }
+
+        public void SetPosition(Vector3 pos)
+        {
+            mGocBullet.SetPositionImp(pos);
+        }
+
+        public Transform GetTransform()
+        {
+            return mGocBullet.transform;
+        }
+
+        public GameObject GetGameObject()
+        {
+            return mGocBullet.gameObject;
+        }
+
+        public void OnLogicEvent(int event_id, params object[] args)
+        {
+            EGameEvent egv = (EGameEvent)event_id;
+            switch (egv)
+            {
+                // The returning-to-cache event calls the PreUse path and the prepare-from-cache
+                // event calls PreReclaim.
+                case EGameEvent.RevertToCache:
+                    {
+                        PreUseImp();
+                    }
+                    break;
+                case EGameEvent.PrepareUsingFromCache:
+                    {
+                        PreReclaimImp();
+                    }
+                    break;
+                case ElnoNia.EGameEvent.BulletMove:
+                    {
+                        Vector3 dir = MathUtil2D.ToVector3(mBullet.dir);
+                        float speed = (float)mBullet.moveSpeed;
+                        mGocBullet.HandleStartMove(dir, speed);
+                    }
+                    break;
+                case ElnoNia.EGameEvent.BulletHalt:
+                    {
+                        mGocBullet.HandleStopMove();
+                    }
+                    break;
+                case ElnoNia.EGameEvent.BulletDie:
+                    {
+                        // args[0] must be a DVector3 with the death position; the view snaps
+                        // there.
+                        DVector3 pos = (DVector3)args[0];
+                        Vector3 vpos = MathUtil2D.ToVector3(pos);
+                        mGocBullet.SetPositionImp(vpos);
+                    }
+                    break;
+                case EGameEvent.LOUpdateDir:
+                    {
+                        // Despite the variable name, args[0] holds the new direction.
+                        DVector3 pos = (DVector3)args[0];
+                        Vector3 vpos = MathUtil2D.ToVector3(pos);
+                        mGocBullet.SetDirectionImp(vpos);
+                    }
+                    break;
+                case EGameEvent.LOBulletHitUnit:
+                    {
+                        // args[1] may be null or not a CmpUnitBase; it is passed on as given.
+                        DVector3 pos = (DVector3)args[0];
+                        CmpUnitBase unit = args[1] as CmpUnitBase;
+                        Vector3 vpos = MathUtil2D.ToVector3(pos);
+
+                        GOCmpBullet.CreateBulletHitEffect(vpos, unit);
+                    }
+                    break;
+            }
+        }
+
+        public void PreUseImp()
+        {
+            mGocBullet.PreUseImp();
+        }
+
+        public void PreReclaimImp()
+        {
+            mGocBullet.PreReclaimImp();
+        }
+    }
+}
