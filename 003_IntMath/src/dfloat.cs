@@ -23,6 +23,8 @@ namespace IntMath{
         /// written in ten-thousandths.
         /// </summary>
         public static readonly dfloat zero = new dfloat(0, false);
+        public static readonly dfloat ZERO = zero;
+        public static readonly dfloat Zero = zero;
 
         public static readonly dfloat almostZero = new dfloat(2, false); // 容差
 
@@ -42,6 +44,7 @@ namespace IntMath{
         public static readonly dfloat f2 = (dfloat)"2f";
         public static readonly dfloat f1_5 = (dfloat)"1.5f";
         public static readonly dfloat f1 = new dfloat(10000, false);
+        public static readonly dfloat f0 = zero;
         public static readonly dfloat f0_9 = new dfloat(9000, false);
         public static readonly dfloat f0_8 = new dfloat(8000, false);
         public static readonly dfloat f0_7 = new dfloat(7000, false);
