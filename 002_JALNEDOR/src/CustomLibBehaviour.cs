@@ -1,6 +1,5 @@
 using JALNEDOR;
 using JALNEDOR.Base;
-using JALNEDOR.StringExtends;
 using CyroZa;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using System.Runtime.Remoting.Messaging;
 using JALNEDOR.Base;
 
 namespace JALNEDOR

@@ -12,6 +12,7 @@ using Newtonsoft.Json.Serialization;
 
 using JALNEDOR.Unity;
 using JALNEDOR.Base;
+using ElnoNia;
 
 namespace JALNEDOR
 {
@@ -80,6 +81,15 @@ namespace JALNEDOR
             if (OpCodeMessageInfo.TryGetValue(opcode, out msg_type))
             {
                 return msg_type;
+            }
+            return null;
+        }
+        public System.Type GetMessageType(string typeName)
+        {
+            foreach (var meta_info in mType2MessageInfo.Values)
+            {
+                if (meta_info.MessageTypeName == typeName)
+                    return meta_info.MessageType;
             }
             return null;
         }
