@@ -37,19 +37,19 @@ namespace IntMath
 
         public static dfloat Sin(dfloat radian)
         {
-            return new dfloat(SinS(radian.RawValue * TO_RAW) / TO_RAW, false);
+            return ToRaw(SinS(radian.RawValue * TO_RAW));
         }
 
         public static dfloat Cos(dfloat radian)
         {
-            return new dfloat(SinS(radian.RawValue * TO_RAW + PI_S / 2) / TO_RAW, false);
+            return ToRaw(SinS(radian.RawValue * TO_RAW + PI_S / 2));
         }
 
         // in radians, [0, π]; the input is clamped to [-1, 1]
         public static dfloat Acos(dfloat v)
         {
             long x = Math.Max(-S, Math.Min(S, v.RawValue * TO_RAW));
-            return new dfloat((PI_S / 2 - AtanS(x, SqrtS(S * S - x * x))) / TO_RAW, false);
+            return ToRaw(PI_S / 2 - AtanS(x, SqrtS(S * S - x * x)));
         }
 
         public static dfloat NormalizeYaw(dfloat yaw)
@@ -62,8 +62,7 @@ namespace IntMath
 
         public static dfloat DirToYawLeftHand(dfloat x, dfloat y, dfloat z)
         {
-            long r = AtanS(-x.RawValue * TO_RAW, y.RawValue * TO_RAW) / TO_RAW;
-            return NormalizeYaw(new dfloat(r, false));
+            return NormalizeYaw(ToRaw(AtanS(-x.RawValue * TO_RAW, y.RawValue * TO_RAW)));
         }
 
         public static dfloat DirToAngleLeftHand(dfloat x, dfloat y, dfloat z)
@@ -80,7 +79,7 @@ namespace IntMath
         public static DVector3 AngleToDirLeftHandV3(dfloat angle, dfloat z)
         {
             long rad = angle.RawValue % (360 * dfloat.tail_bucket) * (PI_S / 180) / dfloat.tail_bucket;
-            return new DVector3(new dfloat(-SinS(rad) / TO_RAW, false), new dfloat(SinS(rad + PI_S / 2) / TO_RAW, false), z);
+            return new DVector3(-ToRaw(SinS(rad)), ToRaw(SinS(rad + PI_S / 2)), z);
         }
 
         public static dfloat GetVerticalDistance(dfloat x1, dfloat y1, dfloat x2, dfloat y2)
@@ -93,6 +92,12 @@ namespace IntMath
         public static dfloat GetVerticalDistanceV3(DVector3 a, DVector3 b)
         {
             return DVector3.Distance(a, b);
+        }
+
+        // from scale S to a dfloat, rounded to the nearest raw step
+        static dfloat ToRaw(long v)
+        {
+            return new dfloat((v + (v < 0 ? -TO_RAW / 2 : TO_RAW / 2)) / TO_RAW, false);
         }
 
         // sin of x at scale S

@@ -165,10 +165,10 @@ namespace CyroZa
             s.Write(bytes, 0, bytes.Length);
             s.Position = 0;
 
-            LoadDirtyDataList(s, dd_list);
+            int ret = LoadDirtyDataList(s, dd_list);
             dv.LoadDirtyData(dd_list);
 
-            return 0;
+            return ret;
 
         }
 

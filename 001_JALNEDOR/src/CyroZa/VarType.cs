@@ -24,6 +24,7 @@ namespace CyroZa
         Str = 7,
         /// <summary>三维坐标</summary>
         DVector3 = 8,
+        Vector3 = DVector3,
 
         /// <summary>
         /// Double takes 10 and 9 is unassigned, so an array indexed by VarType needs 11 slots.

@@ -346,9 +346,8 @@ namespace CyroZa
             else
             {
                 byte[] stringBytes = new byte[(int)strLen];
-                // The byte count is not checked, so a truncated stream leaves zeros that still
-                // decode, and the method can succeed on bad data.
-                Read(stringBytes, 0, (int)strLen);
+                if (Read(stringBytes, 0, (int)strLen) != strLen)
+                    return false;
                 try
                 {
                     Encoding encoding = new UTF8Encoding(true, true);

@@ -150,7 +150,7 @@ namespace JALNEDOR
             {
                 // On a parse failure the bytes are logged as hex next to the text, and null is
                 // returned instead of throwing.
-                string msg = StringHelper.BytesToHex(buffer, offset, len);
+                string msg = Base.StringUtil.BytesToHexString(buffer, offset, len);
                 LogHelper.ErrorFormat("From json failed ! bytes '{0}', json str '{1}'.", msg, str);
                 return null;
             }
@@ -178,7 +178,7 @@ namespace JALNEDOR
             {
                 Base.Context.ErrorFormat("Exp9087554 Read Front 2 Backend failed ! Type '{0}', buff offset {1}, len {2}. Type '{3}'.", result_bean.GetType(), offset,
                     len, result_bean.GetType().ToString());
-                Base.Context.ErrorFormat("Raw data : " + StringHelper.BytesToHex(buffer, offset, len));
+                Base.Context.ErrorFormat("Raw data : " + Base.StringUtil.BytesToHexString(buffer, offset, len));
                 return false;
             }
             return true;

@@ -36,6 +36,12 @@ namespace JALNEDOR
         Gateway_Timeout =  504,
         Protocal_Version_NotSupport =  505,
         Http_Timeout =  507,
+        NotFound = 404,
+        EntityTooLarge = 413,
+        InternalServerError = 500,
+        /// <summary> the server could not be reached </summary>
+        ServerError = 502,
+        CustomError = 600,
 
     }
 }

@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
+using VectorI2 = UnityEngine.Vector2Int;
+using VectorI3 = UnityEngine.Vector3Int;
 
 namespace CyroZa
 {
