@@ -1,0 +1,127 @@
+// Stand-in for the Unity engine (UnityEngine): Application (paths under one data folder, platform,
+// Quit ending the host's loop), Time (fed by the frame loop), Screen, SystemInfo, Handheld.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
+        Android = 11, LinuxPlayer = 13, LinuxEditor = 16,
+    }
+
+    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, Unknown = 42 }
+
+    public static class Application
+    {
+        static string dataDir;
+
+        // The data folder: UNITY_DATA_DIR, or ./UnityData under the working folder. A host may set it.
+        public static string DataDirectory
+        {
+            get
+            {
+                if (dataDir == null)
+                {
+                    string env = Environment.GetEnvironmentVariable("UNITY_DATA_DIR");
+                    dataDir = Path.GetFullPath(string.IsNullOrEmpty(env) ? Path.Combine(Directory.GetCurrentDirectory(), "UnityData") : env);
+                }
+                return dataDir;
+            }
+            set { dataDir = value == null ? null : Path.GetFullPath(value); }
+        }
+
+        static string Sub(string name)
+        {
+            string p = Path.Combine(DataDirectory, name);
+            Directory.CreateDirectory(p);
+            return p.Replace('\\', '/');
+        }
+
+        public static string dataPath => Sub("Data");
+        public static string persistentDataPath => Sub("Persistent");
+        public static string streamingAssetsPath => Sub("StreamingAssets");
+        public static string temporaryCachePath => Sub("Cache");
+
+        // The platform the game believes it runs on; a host may change it.
+        public static RuntimePlatform platform { get; set; } =
+            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer :
+            OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static string version { get; set; } = "1.0";
+        public static string productName { get; set; } = "AirBattle";
+        public static SystemLanguage systemLanguage => SystemLanguage.ChineseSimplified;
+
+        // Set by Quit; the host's frame loop stops when it is true.
+        public static bool isQuitting { get; internal set; }
+        public static void Quit() { isQuitting = true; }
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+    }
+
+    public static class Time
+    {
+        public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float time { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static int frameCount { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static float dpi => 96f;
+        public static bool fullScreen { get; set; }
+    }
+
+    public static class SystemInfo
+    {
+        static string deviceId;
+        // UNITY_DEVICE_ID, or an id kept in the data folder so it stays the same between runs.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                if (deviceId != null) return deviceId;
+                string env = Environment.GetEnvironmentVariable("UNITY_DEVICE_ID");
+                if (!string.IsNullOrEmpty(env)) return deviceId = env;
+                string file = Path.Combine(Application.DataDirectory, "device_id.txt");
+                if (File.Exists(file)) deviceId = File.ReadAllText(file).Trim();
+                if (string.IsNullOrEmpty(deviceId))
+                {
+                    deviceId = Guid.NewGuid().ToString("N");
+                    Directory.CreateDirectory(Application.DataDirectory);
+                    File.WriteAllText(file, deviceId);
+                }
+                return deviceId;
+            }
+        }
+        public static bool supportsImageEffects => false;
+        public static string deviceModel => "StandIn";
+        public static string deviceName => Environment.MachineName;
+        public static string operatingSystem => Environment.OSVersion.ToString();
+        public static int systemMemorySize => 4096;
+    }
+
+    public static class Handheld
+    {
+        public static void Vibrate() { }
+    }
+}
