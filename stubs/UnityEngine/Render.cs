@@ -187,8 +187,10 @@ namespace UnityEngine
 
         public struct MinMaxGradient
         {
-            public Color color;
-            public MinMaxGradient(Color color) { this.color = color; }
+            public Color color, colorMin, colorMax;
+            public MinMaxGradient(Color color) { this.color = color; colorMin = color; colorMax = color; }
+            // A random colour between the two.
+            public MinMaxGradient(Color min, Color max) { color = max; colorMin = min; colorMax = max; }
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 

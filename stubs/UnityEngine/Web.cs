@@ -84,3 +84,14 @@ namespace UnityEngine
         public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
     }
 }
+
+namespace UnityEngine.Networking
+{
+    // Two files of the game name this namespace in a using line and call nothing from it; the one
+    // type here is the URL escaping the namespace offers.
+    public static class UnityWebRequest
+    {
+        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
+        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
+    }
+}
