@@ -1,7 +1,6 @@
 namespace ElnoNia
 {
 	using JALNEDOR;
-	using Data = GameDataConfig;
 
 	using IntMath;
 

@@ -1,5 +1,4 @@
 using IntMath;
-using NW;
 
 namespace ElnoNia
 {

@@ -1,6 +1,5 @@
 namespace ElnoNia
 {
-	using Data = GameDataConfig;
 
 	/// <summary>
 	/// Creates the air battle board object: board component first, then the scene component, which

@@ -1,4 +1,3 @@
-using NW;
 using IntMath;
 using CyroZa;
 

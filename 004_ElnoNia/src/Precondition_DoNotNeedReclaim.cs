@@ -1,4 +1,3 @@
-using NW;
 using System.Collections.Concurrent;
 namespace ElnoNia
 {

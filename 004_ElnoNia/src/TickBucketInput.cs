@@ -6,7 +6,6 @@ namespace ElnoNia
 
     using JALNEDOR;
     using IntMath;
-    using ElnoNia.RandomNum;
     using CyroZa;
 
     /// <summary>

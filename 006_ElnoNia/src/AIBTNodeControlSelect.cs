@@ -12,6 +12,7 @@ namespace ElnoNia
         {
             Priority = 1,
             Random = 2,
+            Sequence = 3,
         }
         //是否是循环树
         private bool mLoop;

@@ -17,5 +17,9 @@ namespace ElnoNia
 		/// 进行中
 		/// </summary>
 		Running = 2,
+		Accomplished = Ended,
+		Success = Ended,
+		Continue = Running,
+		Runing = Running,
 	}
 }

@@ -126,14 +126,14 @@ namespace ElnoNia
 			{
 				doc.LoadXml(file_data);
 
-				mVersion = ConfigUtil.ReadConfig_ReadString(doc, "/Config/Version", ValueAttName, "");
+				mVersion = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/Version", ValueAttName, "");
 				// Channel is lower-cased here, but SetChannel stores its argument unchanged.
-				mChannel = ConfigUtil.ReadConfig_ReadString(doc, "/Config/Channel", ValueAttName, "").ToLower();
-				mChannelAppID = ConfigUtil.ReadConfig_ReadString(doc, "/Config/ChannelAppID", ValueAttName, "");
-				mLanguage = ConfigUtil.ReadConfig_ReadString(doc, "/Config/Language", ValueAttName, "");
-				DevAccount = ConfigUtil.ReadConfig_ReadString(doc, "/Config/DevAccount", ValueAttName, "");
-				DevPW = ConfigUtil.ReadConfig_ReadString(doc, "/Config/DevPW", ValueAttName, "");
-				IgnoreWebCfg = ConfigUtil.ReadConfig_ReadBool(doc, "/Config/IgnoreWebCfg", ValueAttName, false);
+				mChannel = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/Channel", ValueAttName, "").ToLower();
+				mChannelAppID = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/ChannelAppID", ValueAttName, "");
+				mLanguage = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/Language", ValueAttName, "");
+				DevAccount = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/DevAccount", ValueAttName, "");
+				DevPW = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/DevPW", ValueAttName, "");
+				IgnoreWebCfg = DebugConfig.ReadDebugConfig_ReadBool(doc, "/Config/IgnoreWebCfg", ValueAttName, false);
 
 				// Asset URLs, login addresses and Net2G are shared with the web refresh, so both
 				// load paths keep them in step.
@@ -159,7 +159,7 @@ namespace ElnoNia
 
 			mABUrlList.Clear();
 
-			string strABUrl = ConfigUtil.ReadConfig_ReadString(doc, "/Config/ABUrlList", ValueAttName, "");
+			string strABUrl = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/ABUrlList", ValueAttName, "");
 			// Comma-separated; empty entries from ",," or a trailing comma are skipped.
 			string[] strABUrlVec = strABUrl.Split(',');
 			for (int i = 0; i < strABUrlVec.Length; i++)
@@ -174,11 +174,11 @@ namespace ElnoNia
 
 			mLoginAddressList.Clear();
 
-			string att_value = ConfigUtil.ReadConfig_ReadString(doc, "/Config/LoginAddressList", ValueAttName, "");
+			string att_value = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/LoginAddressList", ValueAttName, "");
 			ReadLoginAddressList(att_value, mLoginAddressList);
 
 			// Net2G is read from its "UDP" attribute, not "Value".
-			mNetMode2Gate = ConfigUtil.ReadConfig_ReadString(doc, "/Config/Net2G", UDP, "");
+			mNetMode2Gate = DebugConfig.ReadDebugConfig_ReadString(doc, "/Config/Net2G", UDP, "");
 		}
 		/// <summary>
 		/// Refreshes only the shared server fields; version, channel and language keep their

@@ -2,6 +2,7 @@ using System;
 using JALNEDOR;
 using IntMath;
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

@@ -5,16 +5,6 @@ using IntMath;
 namespace ElnoNia
 {
     #region data
-    /// <summary>
-    /// Bit flags; several may be combined in one FunMask value.
-    /// </summary>
-    public enum EEleFunMask
-    {
-        FunNormal = 0x0001,
-        FunBomb = 0x0002,
-        FunRainbow = 0x0004,
-        FunPos = 0x0008,
-    }
     #endregion
 
     public class EleCfgData : CfgDataBase

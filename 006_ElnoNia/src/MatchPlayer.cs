@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using CFSA.LogicSocket;
-using CFSA.LogicActor;
 
 using ElnoNia;
-using PWConfig;
-using CFUtilPoolLib;
 
-using CFEntity;
 namespace ElnoNia
 {
     /// <summary>

@@ -140,7 +140,13 @@ namespace ElnoNia
 		ByAccPoint = 9,
 		RechargeShop,
 		CampaignShop,
+		COUPON,
+		WITHDRAW,
+		GoldSell_Unique,
+		Withdraw_User_Specified,
 		GMGift = 60,
+		EntityMobileBill = ShoppingCard,
+		ACT_POINT = ByAccPoint,
 		All = -1
 	}
 

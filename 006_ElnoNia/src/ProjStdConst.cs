@@ -25,7 +25,13 @@ namespace ElnoNia
 		Bear = 16u,
 		Rock = 17u,
 		Box = 18u,
-		EleCount = 19u
+		EleCount = 19u,
+		InvalidId = Null,
+		NormalStart = Red,
+		NormalEnd = E10,
+		BombStart = BombX,
+		BombEnd = BombBig,
+		Count = EleCount
 	}
 
 	/// <summary>

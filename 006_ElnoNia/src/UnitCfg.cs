@@ -3,6 +3,7 @@ using System.Xml;
 using CyroZa;
 using JALNEDOR;
 using IntMath;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

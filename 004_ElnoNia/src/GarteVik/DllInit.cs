@@ -3,11 +3,6 @@ using UnityEngine;
 using CyroZa;
 
 #region 还没用起来的
-using CyroZa.ErrorHandling;
-using CyroZa.EventAggregating;
-using CyroZa.RegionManagement;
-using CyroZa.Services;
-using CyroZa.ThreadSync;
 #endregion
 
 namespace GarteVik
