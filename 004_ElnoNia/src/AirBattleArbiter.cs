@@ -338,7 +338,7 @@ namespace ElnoNia
         public uint GenerateEventNum()
         {
             this.mLastEventSN++;
-            return CmpGameBoardAirBattle.MakeRecordEventNum(ERecordEventNumSrc.SrvOnline, 0, this.mLastEventSN);
+            return (uint)CmpGameBoardAirBattle.MakeRecordEventNum(ERecordEventNumSrc.SrvOnline, 0, this.mLastEventSN);
         }
 
         private void SendFinalEventToViewers()

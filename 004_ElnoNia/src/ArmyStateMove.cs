@@ -1,5 +1,6 @@
 using IntMath;
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {
@@ -60,7 +61,7 @@ namespace ElnoNia
         private void StartMoveDoIt()
         {
             ParamForMove p = mArmyFSMCtrl.paramForMove;
-            mCmpUnitMove.StartMoveImp(p.move_cause, p.path, mCmpUnitBase.GetMoveSpeed());
+            mCmpUnitMove.StartMoveImp(p.move_cause, p.path, mCmpUnitBase.GetMoveSpeed(), mCmpUnitBase.unitCfgData.MoveAcc);
             mMoveStarted = true;
         }
     }

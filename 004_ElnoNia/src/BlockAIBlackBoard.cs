@@ -9,7 +9,7 @@ namespace ElnoNia
     /// Shared AI state: the one random source the wait actions draw from, plus the placement target
     /// and current operation list.
     /// </summary>
-    public class BlockAIBlackBoard : Singleton<BlockAIBlackBoard>
+    public class BlockAIBlackBoard : JALNEDOR.Singleton<BlockAIBlackBoard>
     {
         private RandomNumber mRandom = new RandomNumber((int)DateTime.Now.Ticks % 100);
         public RandomNumber random

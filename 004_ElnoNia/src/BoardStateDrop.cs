@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using CyroZa;
 using IntMath;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

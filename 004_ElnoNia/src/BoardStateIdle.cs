@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using CyroZa;
 using IntMath;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {
@@ -59,12 +60,12 @@ namespace ElnoNia
             mGB.ClearPropose();
 
             //launch ready 
-            mGB.Obj.View.OnLogicEvent((int)CL.BOARD_READY_STATE);
+            mGB.Obj.View.OnLogicEvent((int)EGameEvent.BOARD_READY_STATE);
         }
         
         public override void Exit()
         {
-            mGB.Obj.View.OnLogicEvent((int)CL.BOARD_READY_STATE);
+            mGB.Obj.View.OnLogicEvent((int)EGameEvent.BOARD_READY_STATE);
         }
 
         public void SetGotUserInput() { mGotUserInput = true; }
@@ -112,7 +113,7 @@ namespace ElnoNia
 
                         mGB.boardStateMgr.ChangeState(BoardStateCreateBombs.StateId);
 
-                        mGB.Obj.View.OnLogicEvent((int)CL.BOARD_LEVEL_END_TICK, mGB.myResult);
+                        mGB.Obj.View.OnLogicEvent((int)EGameEvent.BOARD_LEVEL_END_TICK, mGB.myResult);
                     }
                 }
                 else

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ElnoNia;
 using CyroZa;
 using IntMath;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {
@@ -119,7 +120,7 @@ namespace ElnoNia
         
         public override void PreStateEnter(string state)
         {
-            mGB.Obj.View.OnLogicEvent((int)CL.STATE_BEFORE_ENTER, new object[] { });
+            mGB.Obj.View.OnLogicEvent((int)EGameEvent.STATE_BEFORE_ENTER, new object[] { });
         }
         
         public override void PostStateEnter(string state)
@@ -127,12 +128,12 @@ namespace ElnoNia
             if (LogicSingleton<DebugConfig>.Inst.BoardLog)
                 LogHelper.InfoFormat("Board post enter : {0}  [+]  [+]  [+]  [+]  [+]  [+]  [+]  [+]", state);
 
-            mGB.Obj.View.OnLogicEvent((int)CL.BOARD_POST_ENTER, new object[]{state});
+            mGB.Obj.View.OnLogicEvent((int)EGameEvent.BoardStateOnEnter, new object[]{state});
         }
         
         public override void PreStateExit(string state)
         {
-            mGB.Obj.View.OnLogicEvent((int)CL.BOARD_PRE_EXIT, new object[]{state});
+            mGB.Obj.View.OnLogicEvent((int)EGameEvent.BoardStatePreExit, new object[]{state});
 
             if (LogicSingleton<DebugConfig>.Inst.BoardLog)
                 LogHelper.InfoFormat("Board pre exit : {0}  [ ]  [ ]  [ ]  [ ]  [ ]  [ ]  [ ]  [ ]", state);

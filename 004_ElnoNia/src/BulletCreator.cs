@@ -9,7 +9,7 @@ namespace ElnoNia {
 			return CreatorName;
 		}
         public override Int32 GetCategory() {
-            return (Int32)ELogicObjCategory.Bullet;
+            return (Int32)EObjCategory.Bullet;
         }
         /// <summary>
         /// Bullets are given only a transform and bullet behaviour.

@@ -337,7 +337,7 @@ namespace ElnoNia
             long my_rmb_sum = roleData.TableFieldGetLong("role", 0, "RechargeSum");
 
             long long_ref_tmp = 0;
-            bool ret = ExchangeShopUtil.HasEnoughRechargeSumToBuy(_exchangeShopCfg, comm_id, my_rmb_sum, ref long_ref_tmp, print);
+            bool ret = ExchangeShopUtil.HasEnoughRechargeSumToBuy(_exchangeShopCfg, comm_id, my_rmb_sum, out long_ref_tmp, print);
             need_cent = long_ref_tmp;
             return ret;
         }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CyroZa;
-using PW;
 
 namespace ElnoNia
 {
@@ -144,14 +143,14 @@ namespace ElnoNia
 			// length the caller's vector has.
 			mMoveDir.Normalize();
 			mMoveSpeed = speed;
-			Obj.View.OnLogicEvent((int)EN_ObjEvent.OBJEVT_StartMove);	// 在 UnityView 中开启 trail 效果.
+			Obj.View.OnLogicEvent((int)EGameEvent.BulletStartMove);	// 在 UnityView 中开启 trail 效果.
 		}
 
 		public void StopMove()
 		{
 			// The view is told before the state is zeroed; direction and speed then read as zero
 			// until the next StartMove.
-			Obj.View.OnLogicEvent((int)EN_ObjEvent.OBJEVT_StopMove);
+			Obj.View.OnLogicEvent((int)EGameEvent.BulletStopMove);
 			mMoveDir = DVector3.zero;
 			mMoveSpeed = dfloat.zero;
 		}
@@ -176,7 +175,7 @@ namespace ElnoNia
 		void SetPositionImp(DVector3 pos)
 		{
 			mTsf.SetPos(pos);
-			Obj.View.OnLogicEvent((int)EN_ObjEvent.OBJEVT_SetPosition, pos);
+			Obj.View.OnLogicEvent((int)EGameEvent.BulletChangeViewPos, pos);
 		}
 
 
@@ -184,7 +183,7 @@ namespace ElnoNia
 		{
 			// Unlike StartMove, this keeps the vector unnormalized and leaves the speed as it is.
 			mMoveDir = dir;
-			Obj.View.OnLogicEvent((int)EN_ObjEvent.OBJEVT_SetDirection, dir);
+			Obj.View.OnLogicEvent((int)EGameEvent.BulletChangeViewDir, dir);
 		}
 
 

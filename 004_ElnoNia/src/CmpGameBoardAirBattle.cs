@@ -1,8 +1,9 @@
-using ClientFramework;
 using IntMath;
 using CyroZa;
 using System;
 using System.Collections.Generic;
+using VectorI2 = UnityEngine.Vector2Int;
+using EPropertyIndex = JALNEDOR.fn.EPropertyIndex;
 
 namespace ElnoNia
 {
@@ -561,11 +562,14 @@ namespace ElnoNia
 
         #region boom stage related
 
+        // twin of the fuller top-level EBoomStage (EBoomStage.cs), which is the one built
+#if TWIN_IN_EBOOMSTAGE_CS
         enum EBoomStage
         {
             Null,            
             GetResult,
         }
+#endif
         EBoomStage mBoomStage = EBoomStage.Null;
 
         /// <summary>
@@ -656,7 +660,7 @@ namespace ElnoNia
         public void ChangeContinueHit(int inc = 1)
         {
             mContinueHit += inc;
-            Obj.View.OnLogicEvent((int)EGameLogicEvent.Event_ChangeContinuerHit, mContinueHit);
+            Obj.View.OnLogicEvent((int)EGameEvent.ContinueHit, mContinueHit);
         }
         public int reactionCount { get { return mReactionCount; } }
         public void ResetReactionCount()
@@ -1363,7 +1367,7 @@ namespace ElnoNia
                 if (mResidulaSec != residual_sec)
                 {
                     mResidulaSec = residual_sec;
-                    if (IsCurBoard()) mCmpGameRoom.Obj.View.OnLogicEvent((int)EGameLogicEvent.Room_ResidualSecChanged, mResidulaSec);
+                    if (IsCurBoard()) mCmpGameRoom.Obj.View.OnLogicEvent((int)EGameEvent.RefreshResidualSec, mResidulaSec);
                 }
 
                 // This order is part of the deterministic simulation: boom kills, then the boom
@@ -1529,7 +1533,7 @@ namespace ElnoNia
         {
             if (cause == EChangeHpCause.BulletHit)
             {
-                Obj.View.OnLogicEvent((int)EGameLogicEvent.Event_UnitGetHit_By_CMLocal, target.hp, target.hpMax, cause);
+                Obj.View.OnLogicEvent((int)EGameEvent.Event_UnitGetHit_By_CMLocal, target.hp, target.hpMax, cause);
             }
 
             var cur = DateTime.Now;
@@ -1658,7 +1662,7 @@ namespace ElnoNia
                 // total gold from the kills that succeeded.
                 if (mBoomEnemyList.Count == 0)
                 {
-                    Obj.View.OnLogicEvent((int)EGameLogicEvent.Boom_Start_Boom, mBoomEnemyDropGold);
+                    Obj.View.OnLogicEvent((int)EGameEvent.StartBoomAnim, mBoomEnemyDropGold);
                 }
             }
         }
@@ -1682,10 +1686,10 @@ namespace ElnoNia
 
             mPropertyGetFromBoom[(int)EPropertyIndex.Gold] = 0;
             mPropertyGetFromBoom[(int)EPropertyIndex.Coupon] = 0;
-            mPropertyGetFromBoom[(int)EPropertyIndex.AccuPoint] = 0;
+            mPropertyGetFromBoom[(int)EPropertyIndex.AccPoint] = 0;
             mPropertyGetFromBoom[(int)EPropertyIndex.Bomb] = 0;
 
-            Obj.View.OnLogicEvent((int)EGameLogicEvent.Boom_WaitResult);
+            Obj.View.OnLogicEvent((int)EGameEvent.Boom_WaitResult);
             
             return (int)ECode.Success;
         }
@@ -1704,13 +1708,13 @@ namespace ElnoNia
 
             mPropertyGetFromBoom[(int)EPropertyIndex.Gold] = in_re.GetGold;
             mPropertyGetFromBoom[(int)EPropertyIndex.Coupon] = in_re.GetCoupon;
-            mPropertyGetFromBoom[(int)EPropertyIndex.AccuPoint] = 0;
+            mPropertyGetFromBoom[(int)EPropertyIndex.AccPoint] = 0;
             mPropertyGetFromBoom[(int)EPropertyIndex.Bomb] = 0;
 
             mGold += in_re.GetGold;
 
 
-            Obj.View.OnLogicEvent((int)EGameLogicEvent.Boom_Boom, (long)in_re.UseBombCount);
+            Obj.View.OnLogicEvent((int)EGameEvent.GetBoomResult, (long)in_re.UseBombCount);
         }
 
         IntMath.dfloat mBoomLineDesY;
@@ -1745,7 +1749,7 @@ namespace ElnoNia
 
         private void BoomDone()
         {           
-            Obj.View.OnLogicEvent((int)EGameLogicEvent.Boom_End_Boom, mPropertyGetFromBoom);
+            Obj.View.OnLogicEvent((int)EGameEvent.EndBoomAnim, mPropertyGetFromBoom);
             mBoomStage = EBoomStage.Null;
         }
 
@@ -1922,7 +1926,7 @@ namespace ElnoNia
             var need = LogicSingleton<GlobalCfg>.Inst.PlayerBulletPrice * betMultiple;
             AddConsume(need, 0);
 
-            Obj.View.OnLogicEvent((int)EGameLogicEvent.BulletFire, unit.Obj);
+            Obj.View.OnLogicEvent((int)EGameEvent.AfterFire, unit.Obj);
       
             return;
         }
@@ -1964,7 +1968,7 @@ namespace ElnoNia
             {
                 ReqSetBetMultiple(lower_multiple);
                 if ( DebugConfig.Inst.BoardLog ) LogHelper.InfoFormat("Change to lower multiple.");
-                Obj.View.OnLogicEvent((int)EGameLogicEvent.NoEnoughGold_ChangeMultiple);
+                Obj.View.OnLogicEvent((int)EGameEvent.NoEnoughGold_ChangeMultiple);
             }
             else
             {
@@ -2641,7 +2645,7 @@ namespace ElnoNia
         {
             cmp.ResetHp(true);
             cmp.Obj.SetActive(true);
-            cmp.Obj.View.OnLogicEvent((int)EGameLogicEvent.PoolPreReuse);
+            cmp.Obj.View.OnLogicEvent((int)EGameEvent.ElePreReuse);
             AddFrontUnitCount(cmp.unitCfgData.UnitL2Type);
 
             mUnitCreateCount++;
@@ -2656,7 +2660,7 @@ namespace ElnoNia
             cmp.Obj.SetActive(false);
             var tsf = cmp.Obj.GetCmp<CmpTransform>(false);
             tsf.SetPos(new IntMath.DVector3(MathConst.FARFARAWAY, (dfloat)0, (dfloat)0), true);
-            cmp.Obj.View.OnLogicEvent((int)EGameLogicEvent.PoolReclaim);
+            cmp.Obj.View.OnLogicEvent((int)EGameEvent.ElePreReclaim);
         }
         
         private void UnitPool_FinalDestroy( ObjPoolEx<CmpUnitBase> pool, CmpUnitBase cmp)
@@ -2710,7 +2714,7 @@ namespace ElnoNia
         private void Bullet_PreReuse(ObjPoolEx<CmpBullet> pool, string str_id, CmpBullet cmp)
         {
             cmp.Obj.SetActive(true);
-            cmp.Obj.View.OnLogicEvent((int)EGameLogicEvent.PoolPreReuse);
+            cmp.Obj.View.OnLogicEvent((int)EGameEvent.ElePreReuse);
             
         }
 
@@ -2719,7 +2723,7 @@ namespace ElnoNia
             cmp.Obj.SetActive(false);
             var tsf = cmp.Obj.GetCmp<CmpTransform>(false);
             tsf.SetPos(new IntMath.DVector3(MathConst.FARFARAWAY, (dfloat)0, (dfloat)0), true);            
-            cmp.Obj.View.OnLogicEvent((int)EGameLogicEvent.PoolReclaim);
+            cmp.Obj.View.OnLogicEvent((int)EGameEvent.ElePreReclaim);
         }
 
         private void Bullet_FinalDestroy(ObjPoolEx<CmpBullet> pool, CmpBullet cmp)

@@ -228,7 +228,7 @@ namespace ElnoNia
 
                         // A failed board init is only logged, and the board is still added to the
                         // list.
-                        if (ret != ErrDef.OK)
+                        if (ret != (int)ErrorCode.ECODE_SUCCESS)
                         {
                             LogHelper.ErrorFormat("Exp392011 Init board failed ! err {0}.", ret);
                         }
@@ -332,7 +332,7 @@ namespace ElnoNia
             // equal.
             mPreGameAnimCDMS = 500L;
             mCallbackPreGameAnimEnded = handlerPreGameAnimEnded;
-            Obj.View.OnLogicEvent((int)EGameEvent.PreGameAnim, 500L);
+            Obj.View.OnLogicEvent((int)EGameEvent.PlayPreGameStartAnim, 500L);
         }
 
 
@@ -372,8 +372,8 @@ namespace ElnoNia
             mWinnerRoleId = winner_roleid;
             mWinnerIndex = FindGameBoardByRoleId(winner_roleid);
 
-            Obj.View.OnLogicEvent((int)EGameEvent.GameOver, result, mWinnerRoleId, mWinnerIndex, re);
-            LogicSingleton<LogicCore>.Inst.Environment.OnLogicEvent((int)EGameEvent.GameOver, result, mWinnerRoleId, mWinnerIndex, re);
+            Obj.View.OnLogicEvent((int)EGameEvent.GetGameResult, result, mWinnerRoleId, mWinnerIndex, re);
+            LogicSingleton<LogicCore>.Inst.Environment.OnLogicEvent((int)EGameEvent.GetGameResult, result, mWinnerRoleId, mWinnerIndex, re);
         }
 
         /// <summary>

@@ -1,12 +1,13 @@
 using JALNEDOR;
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {
 	using System.Collections.Generic;
 	using System.Linq;
-	using ETile = GameDataConfig.TMapTile;
 	using IntMath;
+	using Log = JALNEDOR.Unity.Log;
 
     //场景， 只是一个容器， 可用来存储其它LogicObj。
     public class CmpSceneBase : ObjCmp
@@ -178,7 +179,7 @@ namespace ElnoNia
             // Position is set before the born event, so event handlers see the object at its final
             // place.
             trans.SetPos(pos, true, 1);
-            obj.SendLogicEvent((int)LevelLogicEventID.EVENT_UNIT_BORN);
+            obj.SendLogicEvent((int)EGameEvent.AddToScene);
 			return 0;
 		}
 
@@ -216,7 +217,7 @@ namespace ElnoNia
 
 			ulong objid = obj.Id;
 
-            obj.SendLogicEvent((int)LevelLogicEventID.EVENT_UNIT_DIED);
+            obj.SendLogicEvent((int)EGameEvent.RemoveFromScene);
             // Uses the transform's current bottom-left grid, which must match the top-left grid
             // given when the object entered, or the registry and tile flags keep stale entries.
             ObjLeavePos(obj, trans.BottomLeftGrid);

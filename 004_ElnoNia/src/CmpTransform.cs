@@ -2,6 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using IntMath;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

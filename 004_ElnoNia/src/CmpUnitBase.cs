@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyroZa;
-using util;
 using IntMath;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {
-    public class CmpUnitBase : ObjCmp, IObjInPoolEx
+    public class CmpUnitBase : ObjCmp, IObjInPoolEx, IDisposable
     {
         #region base
 
@@ -326,11 +326,11 @@ namespace ElnoNia
 
             // wait move
             var _1 = selectorNode.AddChild(new AIBTNodeControlSequence(mBT, new Precondition_DoNotNeedReclaim(this.Obj)));
-            _1.AddChild(new Action_FindNewPath(mBT));
-            _1.AddChild(new Action_WatchMove(mBT));
+            _1.AddChild(new Action_FindNewPath(mBT, null, 0));
+            _1.AddChild(new Action_WatchMove(mBT, null, 0));
 
             var _2 = selectorNode.AddChild(new AIBTNodeControlSequence(mBT, new Precondition_NeedReclaim(this.Obj)));
-            _2.AddChild(new Action_ReclaimUnit(mBT));
+            _2.AddChild(new Action_ReclaimUnit(mBT, null, 0));
         }
 
         void InitAI_Building()
@@ -484,7 +484,7 @@ namespace ElnoNia
         {
             mHp = v;
             LogHelper.AddEventLog("Set hp : self {0}, '{1}', hp {2}.", tsf.InSceneId, Obj.CfgId, mHp);
-            Obj.View.OnLogicEvent((int)CmpObjView.EEvent.AdjustHp, mHp, hpMax);
+            Obj.View.OnLogicEvent((int)EGameEvent.UpdateHp, mHp, hpMax);
         }
 
 
@@ -560,7 +560,7 @@ namespace ElnoNia
                         {
                             mArmor--;
 
-                            Obj.View.OnLogicEvent((int)CmpObjView.EEvent.AdjustHp, mHp, hpMax, cause);
+                            Obj.View.OnLogicEvent((int)EGameEvent.UpdateHp, mHp, hpMax, cause);
                             return (int)ECreateUnitRet.Armor;
                         }
                     }
@@ -727,7 +727,7 @@ namespace ElnoNia
             // A bullet hit always notifies the view, even when hp did not change.
             if (last_hp != mHp || (int)cause == (int)EChangeHpCause.BulletHit)
             {
-                Obj.View.OnLogicEvent((int)CmpObjView.EEvent.AdjustHp, mHp, hpMax, cause);
+                Obj.View.OnLogicEvent((int)EGameEvent.UpdateHp, mHp, hpMax, cause);
             }
 
             if (mHp > dfloat.zero)
@@ -794,7 +794,7 @@ namespace ElnoNia
                 }
 
                 board.TryReport_GameOver(this, goldDrop, couponDrop);
-                Obj.View.OnLogicEvent((int)CmpObjView.EEvent.UnitDie, tsf.Pos, goldDrop, couponDrop, unitCfgData.nDieEffectType, this);
+                Obj.View.OnLogicEvent((int)EGameEvent.UnitDie, tsf.Pos, goldDrop, couponDrop, unitCfgData.nDieEffectType, this);
 
 
                 // The unit goes back to the pool last, after reporting and the die event, which
@@ -845,7 +845,7 @@ namespace ElnoNia
                 return;
             
             mCurPrefabIndex = prefab_index;
-            Obj.View.OnLogicEvent((int)CmpObjView.EEvent.UpdateFacade);
+            Obj.View.OnLogicEvent((int)EGameEvent.SetFacadePrefab);
         }
         #endregion
 

@@ -4,6 +4,7 @@ using System.Linq;
 using JALNEDOR;
 using IntMath;
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia {
     public class CmpUnitMove : ObjCmp {
@@ -248,7 +249,7 @@ namespace ElnoNia {
 
             if (mCmpTransform.Dir != move_dir) {
                 mCmpTransform.SetDir(move_dir, false);
-                Obj.View.OnLogicEvent(LogicEventId.ChangeDir, mCmpTransform.Dir);
+                Obj.View.OnLogicEvent((int)EGameEvent.ChangeDir, mCmpTransform.Dir);
             }
             // The position is written before the walk test and rolled back to cur_pos if the
             // straight segment is blocked.
@@ -264,7 +265,7 @@ namespace ElnoNia {
                 }
             }
             if (move_test_ok) {
-                Obj.View.OnLogicEvent(LogicEventId.ChangePosSuccess, mCmpTransform.Pos.x, mCmpTransform.Pos.y);
+                Obj.View.OnLogicEvent((int)EGameEvent.ChangePos, mCmpTransform.Pos.x, mCmpTransform.Pos.y);
             } else {
                 mCmpTransform.SetPos(cur_pos, false, 0);
                 String reason = String.Format("Stop by block. Last pos {0}, cur pos {1}.", cur_pos_lp, nxt_pos_lp);
@@ -345,7 +346,7 @@ namespace ElnoNia {
                 nxt_pos = cur_pos + displacement;
                 m_DisPassed += move_dis;
                 mCmpTransform.SetPos(nxt_pos, false, 0);
-                Obj.View.OnLogicEvent(LogicEventId.ChangePosSuccess, mCmpTransform.Pos.x, mCmpTransform.Pos.y);
+                Obj.View.OnLogicEvent((int)EGameEvent.ChangePos, mCmpTransform.Pos.x, mCmpTransform.Pos.y);
             }
         }
 
@@ -392,8 +393,8 @@ namespace ElnoNia {
                 mCmpUnitBase.AppendUnitLog("Stop walk at grid {0}. reason '{1}'. Self pos {2}. Self '{3}', In scene id {4}. Tick {5}. Cause {6}.",
                                  mCmpTransform.BottomLeftGrid, reason, mCmpTransform.Pos, Obj.CfgId, mCmpTransform.InSceneId, mCmpTransform.CurTickIndex, mMoveCause);
             DVector3 pos = mCmpTransform.Pos;
-            Obj.SendLogicEvent(LogicEventId.StopMove, pos.x, pos.y, ReachDes, mMoveCause);
-            Obj.View.OnLogicEvent(LogicEventId.StopMove, pos.x, pos.y, ReachDes, mMoveCause);
+            Obj.SendLogicEvent((int)EGameEvent.StopMove, pos.x, pos.y, ReachDes, mMoveCause);
+            Obj.View.OnLogicEvent((int)EGameEvent.StopMove, pos.x, pos.y, ReachDes, mMoveCause);
 
             if (m_Path.Count > 0) {
                 m_Path.Clear();
@@ -489,7 +490,7 @@ namespace ElnoNia {
             if (first_dir != DVector3.zero && mMoveCause != EMoveCause.Drag && mCmpUnitBase.unitType == EUnitType.Enemy) // 拖动的时候就不计算了
                 mCmpTransform.SetDir(first_dir, true);
 
-            Obj.View.OnLogicEvent(LogicEventId.StartMove, move_cause, CurMoveSpeed, m_Path);
+            Obj.View.OnLogicEvent((int)EGameEvent.StartMove, move_cause, CurMoveSpeed, m_Path);
         }
 
     }

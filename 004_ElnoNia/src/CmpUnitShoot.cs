@@ -122,7 +122,7 @@ namespace ElnoNia {
                 if (tar_unit != null) {
                     // hit here
                     var target_pos = tar_unit.Obj.GetCmp<CmpTransform>().Pos;
-                    Obj.View.OnLogicEvent(LogicEventId.ViewBulletFly, target_pos, tar_unit);
+                    Obj.View.OnLogicEvent((int)EGameEvent.CreateBullet, target_pos, tar_unit);
                     // Only enemies below the board's level threshold lose hp locally; higher
                     // levels are sent to the server for the hit.
                     dfloat harm = LogicSingleton<GlobalCfg>.Inst.PlayerBulletDamage;

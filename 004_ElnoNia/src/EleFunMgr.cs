@@ -7,7 +7,7 @@ using VectorI3 = UnityEngine.Vector3Int;
 
 namespace ElnoNia
 {
-    public class EleFunMgr : Singleton<EleFunMgr>
+    public class EleFunMgr : JALNEDOR.Singleton<EleFunMgr>
     {
         public EleFunMgr()
         {

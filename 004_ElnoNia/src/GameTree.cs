@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ElnoNia;
 using CyroZa;
 using System;
+using VectorI2 = UnityEngine.Vector2Int;
 
 
 namespace ElnoNia
@@ -231,7 +232,7 @@ namespace ElnoNia
 		{
             mRootMainBoard.Init_GameBoard(main_board_size);
 
-            var cmp = LogicSingleton<LogicCore>.Inst.ObjFactory.CreateObject("GameBoardAirBattle");
+            var cmp = LogicSingleton<LogicCore>.Inst.ObjFactory.CreateObject("GameBoardAirBattle", "", 0);
             mTempGameBoard = cmp.GetCmp<CmpGameBoardAirBattle>();
             mTempBoard = new BlockBoard();
             mTempBoard.Init_GameBoard(main_board_size);

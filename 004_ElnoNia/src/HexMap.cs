@@ -1,6 +1,7 @@
 using IntMath;
 using JALNEDOR;
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 
 /// <summary>

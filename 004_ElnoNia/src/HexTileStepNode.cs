@@ -1,6 +1,7 @@
 using System;
 using IntMath;
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

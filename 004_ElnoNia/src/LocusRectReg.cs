@@ -1,3 +1,4 @@
+using VectorI2 = UnityEngine.Vector2Int;
 namespace ElnoNia
 {
 	using System;
@@ -7,6 +8,7 @@ namespace ElnoNia
 
 	using FPP = IntMath.dfloat;
     using IntMath;
+    using Log = JALNEDOR.Unity.Log;
 
     /// <summary>
     /// One bucket of the spatial grid. It maps object id to category mask, and each id is kept at
@@ -86,7 +88,7 @@ namespace ElnoNia
 		/// <summary>
 		/// A static pool shared by every manager. The max capacity set here applies to all of them.
 		/// </summary>
-		private static ObjPool<LocusRectReg> mPool = new ObjPool<LocusRectReg>(30, 400);
+		private static CyroZa.ObjPool<LocusRectReg> mPool = new CyroZa.ObjPool<LocusRectReg>(30, 400);
 
 		public static void SetPoolMaxCapacity(int max)
         {

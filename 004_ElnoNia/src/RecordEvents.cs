@@ -4,9 +4,7 @@ namespace ElnoNia
     using System.Collections.Generic;
 
     using JALNEDOR;
-    using CF.Algorithm;
     using IntMath;
-    using ElnoNia.RandomNum;
     using CyroZa;
 
     /// <summary>
@@ -71,7 +69,7 @@ namespace ElnoNia
         {
             // The view receives board index, emote index and text index in that order as an object
             // array, so the order must match what the listener unpacks.
-            gs.Obj.View.OnLogicEvent(ELogicEventEnum.SendChat, new object[] { mBoardIndex, BrowIndex, TextIndex });
+            gs.Obj.View.OnLogicEvent((int)EGameEvent.NotifySendChat, new object[] { mBoardIndex, BrowIndex, TextIndex });
         }
     }
 
@@ -357,10 +355,13 @@ namespace ElnoNia
         public abstract void AfterGenerateGameResult();
     }
 
+    // twin of the fuller BlockGameBoardEventSender in BlockGameBoardEventSender.cs, which is the one built
+#if TWIN_IN_BLOCKGAMEBOARDEVENTSENDER_CS
     public abstract class BlockGameBoardEventSender
     {
         public abstract void ReqIncomePoint(long gold, long coupon);
         public abstract void SendRecordEvent(RecordEvent re);
         public abstract void Update(long ElapseMSInput);
     }
+#endif
 }

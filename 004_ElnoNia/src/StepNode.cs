@@ -4,6 +4,7 @@ using System;
 using IntMath;
 
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using UnityEngine;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {
@@ -674,25 +675,25 @@ namespace ElnoNia
         {
             if(mStrTypeDic.Count==0)
             {
-                mStrTypeDic.Add("int", VarType.enNumber);
-                mStrTypeDic.Add("float", VarType.enFloat);
-                mStrTypeDic.Add("", VarType.enString);
-                mStrTypeDic.Add("string", VarType.enString);
+                mStrTypeDic.Add("int", VarType.Int);
+                mStrTypeDic.Add("float", VarType.Float);
+                mStrTypeDic.Add("", VarType.Str);
+                mStrTypeDic.Add("string", VarType.Str);
             }
 
             if (mStrTypeDic.ContainsKey(type_str))
                 return mStrTypeDic[type_str];
             else
-                return VarType.enInvalid;
+                return VarType.Null;
         }
 
         public static XVar LoadProperty(string name, string type, string v_str)
         {
             switch (GetVarType(type))
             {
-                case VarType.enNumber: return new XVar(int.Parse(v_str));
-                case VarType.enFloat: return new XVar((dfloat)v_str);
-                case VarType.enString: return new XVar(v_str);
+                case VarType.Int: return new XVar(int.Parse(v_str));
+                case VarType.Float: return new XVar((dfloat)v_str);
+                case VarType.Str: return new XVar(v_str);
             }
 
             // Unknown types give null rather than throwing.

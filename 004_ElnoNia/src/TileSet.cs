@@ -3,6 +3,7 @@ using System.Xml;
 using System.Collections.Generic;
 using CyroZa;
 using IntMath;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

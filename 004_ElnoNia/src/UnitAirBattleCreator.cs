@@ -7,7 +7,7 @@ namespace ElnoNia {
             return CreatorName;
         }
         override public int GetCategory() {
-            return (int)ELogicObjCategory.Unit;
+            return (int)EObjCategory.UnitArmy;
         }
         /// <summary>
         /// Battle units get base data, transform, movement and shooting components.

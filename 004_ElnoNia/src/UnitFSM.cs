@@ -36,7 +36,7 @@ namespace ElnoNia
         /// </summary>
         public override void PreStateEnter(string state)
         {
-            mStartTimestamp = DateTimeUtl.ConvertDateTimeToUnixTimeStamp(System.DateTime.Now);
+            mStartTimestamp = JALNEDOR.TimeUtil.DateTimeToUnixTime(System.DateTime.Now);
         }
         public override void PostStateEnter(string state)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IntMath;
 using CyroZa;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace ElnoNia
 {

@@ -13,7 +13,7 @@ namespace ElnoNia {
 			return CreatorName;
 		}
 		override public Int32 GetCategory() {
-			return (Int32) ELogicObjCategory.None;
+			return (Int32) EObjCategory.Null;
 		}
 		override public void AttachCmpForObj(LogicObj obj) {
 		}

@@ -131,6 +131,12 @@ namespace ElnoNia
 		GotNotifyGameNotify = 366,
 		GotNotifyPlayerStatistic,
 		GotAckRoulette,
-		GotRankData = 370
+		GotRankData = 370,
+		Event_UnitGetHit_By_CMLocal,
+		Boom_WaitResult,
+		NoEnoughGold_ChangeMultiple,
+		STATE_BEFORE_ENTER,
+		BOARD_READY_STATE,
+		BOARD_LEVEL_END_TICK
 	}
 }

@@ -21,6 +21,11 @@ namespace ElnoNia
         Null = 0, // 空AI
         Changeless = 1, // 不会改变自己的行为
         Free = 2, // 不间断执行行为
+        Move,
+        StayForSec,
+        MoveToBirthPoint,
+        MoveToSpaceAndLeave,
+        None = Null
     }
 
     /// <summary>

@@ -4,14 +4,20 @@ namespace ElnoNia
 	{
 		Null,
 		Self,
-		Opponent
+		Opponent,
+		Bottom = Self,
+		Top = Opponent,
+		Cur = Self
 	}
 
 	public enum EGameBoardMode
 	{
 		Null,
 		Motivate,
-		Viewer
+		Viewer,
+		Unknown = Null,
+		Record = Motivate,
+		Audit = Viewer
 	}
 
 	public enum EChangeStageOption
@@ -51,14 +57,37 @@ namespace ElnoNia
 		ReqHitDownUnit = 26,
 		AckHitDownUnit,
 		BoardGameOver = 51,
-		GameResult = 52
+		GameResult = 52,
+		None = -1,
+		EVENT_TYPE_BUCKET_TAIL = TickBucketTail,
+		tick_bucket_tail = TickBucketTail,
+		INPUT = TickBucketTail,
+		EVENT_TYPE_CHANGE_BET_MULTIPLE = ChangeBetMultiple,
+		EVENT_TYPE_CONSUME_INCOME_REPORT = ReportConsumeIncome,
+		report_consume_income = ReportConsumeIncome,
+		EVENT_TYPE_SRV_RECEIVE_MODEL = ReceiveModel,
+		EVENT_TYPE_SEND_CHAT = SendChat,
+		EVENT_TYPE_WAIT_FOR_OFFLINE_PLAYER = WaitForOfflinePlayer,
+		EVENT_TYPE_SRV_CHANGE_WATER = SrvChangeWater,
+		EVENT_TYPE_CLIENT_REQ_BOOM = ReqBoom,
+		req_buy_item_asyn = ReqBoom,
+		EVENT_TYPE_SRV_ACK_BOOM = BoomResult,
+		EVENT_TYPE_CHANGE_CONTROL_PARAM = ChangeGameControlParam,
+		EVENT_TYPE_CLIENT_REQ_HIT_DOWN = ReqHitDownUnit,
+		ReqHitDownUnitMsg = ReqHitDownUnit,
+		EVENT_TYPE_GAME_OVER = BoardGameOver,
+		GameOver = BoardGameOver,
+		normal_game_over = BoardGameOver,
+		EVENT_TYPE_GAME_RESULT = GameResult
 	}
 
 	public enum ERecordEventNumSrc
 	{
 		Null,
 		Board,
-		Arbiter
+		Arbiter,
+		GameBoard = Board,
+		SrvOnline = Arbiter
 	}
 
 	public enum ERoleFlags
@@ -121,7 +150,8 @@ namespace ElnoNia
 		ByGMCmd = 32,
 		ReturnWater1 = 40,
 		GiveBossIP,
-		BetWithCompany = 50
+		BetWithCompany = 50,
+		Battle = ConsumeIncome
 	}
 
 	/// <summary>

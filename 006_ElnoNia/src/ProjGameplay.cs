@@ -18,14 +18,19 @@ namespace ElnoNia
 		Null = 0,
 		Army = 1,
 		Building = 2,
-		All = 3
+		All = 3,
+		None = Null,
+		Normal = Army,
+		Enemy = Army,
+		Unit = Army
 	}
 
 	public enum EUnitMoveMode : ushort
 	{
 		Null = 0,
 		Ground = 1,
-		Air = 2
+		Air = 2,
+		NoCrack
 	}
 
 	public enum EUnitL2Type : ushort
@@ -36,7 +41,8 @@ namespace ElnoNia
 		Special,
 		Bomber,
 		NumberShip,
-		LuckyUFO
+		LuckyUFO,
+		Robot
 	}
 
 	public enum EUnitUsage
@@ -49,7 +55,11 @@ namespace ElnoNia
 	public enum EUnitCampType
 	{
 		NPC,
-		Player
+		Player,
+		Monster = NPC,
+		Enemy = NPC,
+		Neutral = NPC,
+		Player1 = Player
 	}
 
 	public enum EWinBuff
@@ -63,7 +73,10 @@ namespace ElnoNia
 	{
 		Null,
 		OneWinner,
-		DrawGame
+		DrawGame,
+		None = Null,
+		Win = OneWinner,
+		Draw = DrawGame
 	}
 
 	public enum EGameResultForPlayer
@@ -71,14 +84,22 @@ namespace ElnoNia
 		Null,
 		Win,
 		Lose,
-		Draw
+		Draw,
+		NULL = Null,
+		UnDefine = Null,
+		Unknown = Null,
+		WIN = Win,
+		SelfWin = Win,
+		eGrp_Win = Win,
+		OtherWin = Lose
 	}
 
 	public enum EGoldPoolState
 	{
 		Idle,
 		Suck,
-		DrawOff
+		DrawOff,
+		Free = Idle
 	}
 
 	public enum EInformType : short

@@ -7,7 +7,10 @@ namespace ElnoNia
 	{
 		Null = 0,
 		XXL = 1,
-		CatchCat = 2
+		CatchCat = 2,
+		TestSingle,
+		Invalid = Null,
+		Normal = XXL
 	}
 
 	public enum EGameRoomMode : short
@@ -16,7 +19,9 @@ namespace ElnoNia
 		PVPOnline = 1,
 		AllViewer = 2,
 		PVELocal = 3,
-		SingleOnline = 4
+		SingleOnline = 4,
+		Mission,
+		Invalid = Null
 	}
 
 	/// <summary>
@@ -35,7 +40,13 @@ namespace ElnoNia
 	{
 		Null,
 		Single,
-		RewardRace
+		RewardRace,
+		Mission,
+		WeekActivity,
+		Bonanza,
+		BLK,
+		Unknown = Null,
+		Normal = Single
 	}
 
 	public enum EGameStatus
@@ -44,7 +55,11 @@ namespace ElnoNia
 		Stop,
 		MakeUpInput,
 		Running,
-		Pause
+		Pause,
+		Boom,
+		Unknown = Null,
+		Cover = Stop,
+		Pausing = Pause
 	}
 
 	/// <summary>
@@ -54,7 +69,11 @@ namespace ElnoNia
 	{
 		ReqToShop = 2,
 		NormalRun,
-		ShowPreStop
+		ShowPreStop,
+		Start = NormalRun,
+		GameOver = NormalRun,
+		Shop = ReqToShop,
+		PlayWin = ShowPreStop
 	}
 
 	public enum ESharedSdkPayResultState

@@ -145,7 +145,11 @@ namespace ElnoNia
         private static readonly Dictionary<string, EAIMode> mStr2AIMode = new Dictionary<string, EAIMode>() {
             { "Null", EAIMode.Null},
             { "Changeless", EAIMode.Changeless},
-            { "Free", EAIMode.Free}
+            { "Free", EAIMode.Free},
+            { "Move", EAIMode.Move},
+            { "StayForSec", EAIMode.StayForSec},
+            { "MoveToBirthPoint", EAIMode.MoveToBirthPoint},
+            { "MoveToSpaceAndLeave", EAIMode.MoveToSpaceAndLeave}
         };
 
         private static readonly Dictionary<string, EUnitCampType> mStr2CampType = new Dictionary<string, EUnitCampType>() {
