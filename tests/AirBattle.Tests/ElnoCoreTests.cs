@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CyroZa;
 using ElnoNia;
 using Xunit;
@@ -26,18 +27,12 @@ namespace AirBattle.Tests
             Assert.Equal(2, cfg.loginAddressList.Count);
         }
 
-        static void InitCore(ElnoTestEnv env, ElnoTestFactory factory = null)
-        {
-            ((IDisposable)LogicSingleton<DebugConfig>.Inst).Dispose();
-            LogicSingleton<LogicCore>.Inst.Init(env, factory ?? new ElnoTestFactory(), new ElnoTestObjMgr(), "/Config/");
-        }
-
         [Fact]
         public void DebugConfigReadsSwitchesAndFallsBackToDefaults()
         {
             var env = new ElnoTestEnv();
             env.Texts["DebugConfig"] = "<Config><NoNetwork Value='1'/><OpenNetLog Value='TRUE'/><NetTotSec Value='7'/><FSMLog Value='yes'/></Config>";
-            InitCore(env);
+            ElnoTestEnv.InitCore(env);
             var dc = LogicSingleton<DebugConfig>.Inst;
             Assert.True(dc.NoNetwork);
             Assert.True(dc.OpenNetLog);
@@ -46,7 +41,7 @@ namespace AirBattle.Tests
 
             // missing nodes: network on, 25 s time-out
             env.Texts["DebugConfig"] = "<Config/>";
-            InitCore(env);
+            ElnoTestEnv.InitCore(env);
             dc = LogicSingleton<DebugConfig>.Inst;
             Assert.False(dc.NoNetwork);
             Assert.False(dc.OpenNetLog);
@@ -54,7 +49,7 @@ namespace AirBattle.Tests
 
             // no file at all: the initializers stand, which means no network
             env.Texts.Remove("DebugConfig");
-            InitCore(env);
+            ElnoTestEnv.InitCore(env);
             Assert.True(LogicSingleton<DebugConfig>.Inst.NoNetwork);
         }
 
@@ -81,7 +76,7 @@ namespace AirBattle.Tests
         [Fact]
         public void SelectorAndSequenceReturnWhatTheirChildrenGive()
         {
-            InitCore(new ElnoTestEnv { Texts = { ["DebugConfig"] = "<Config/>" } });
+            ElnoTestEnv.InitCore(new ElnoTestEnv());
             var tree = new AIBehavioursTree(null, new AIBTDatabase(), "test");
             var root = tree.SetRoot(new AIBTNodeControlSelect(tree, null, 0));
             var blocked = new Flag { Value = false };
@@ -110,6 +105,18 @@ namespace AirBattle.Tests
             blocked.Value = true;
             Assert.True(root2.Evaluate());
             Assert.Equal(AIBTResult.Ended, root2.Tick(50));
+        }
+
+        [Fact]
+        public void LogicCoreInitRegistersTheCreatorsItFinds()
+        {
+            var factory = new ElnoTestFactory();
+            ElnoTestEnv.InitCore(new ElnoTestEnv(), factory);
+            Assert.Equal(new[] { "BlockPlayer", "Bullet", "GameBoardAirBattle", "GameRoom", "UnitAirBattle", "XXLEle" },
+                new SortedSet<string>(factory.CreatorNames, StringComparer.Ordinal));
+            var bullet = factory.CreateObject("Bullet", "Bullet_0", 0);
+            Assert.NotNull(bullet.GetCmp<CmpBullet>(false));
+            Assert.NotNull(bullet.GetCmp<CmpTransform>(false));
         }
     }
 }

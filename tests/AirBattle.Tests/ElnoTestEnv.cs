@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CyroZa;
 using ElnoNia;
 using UnityEngine;
 using Xunit;
@@ -13,14 +14,14 @@ namespace AirBattle.Tests
     // Run environment for the logic core: text assets by name, no views, prefs in memory.
     public class ElnoTestEnv : ILogicRunEnvironment
     {
-        public Dictionary<string, string> Texts = new Dictionary<string, string>();
+        public Dictionary<string, string> Texts = new Dictionary<string, string> { ["DebugConfig"] = "<Config/>" };
         public List<int> Events = new List<int>();
         Dictionary<string, object> mPrefs = new Dictionary<string, object>();
 
         public bool IsClientEnv() { return true; }
         public string GetDeviceId() { return "test-device"; }
         public float GetClientViewInitProgress() { return 1f; }
-        public string GetTextData(string name, string path) { string s; Texts.TryGetValue(name, out s); return s; }
+        public string GetTextData(string name, string path) { string s; return Texts.TryGetValue(name, out s) ? s : ""; }
         public void PostStageEnter(string stage_name) { }
         public void OnStageUpdate(float dt_sec) { }
         public void PreStageExit(string stage_name) { }
@@ -30,6 +31,13 @@ namespace AirBattle.Tests
         public string PlayerPrefs_GetString(string key, string def) { object v; return mPrefs.TryGetValue(key, out v) ? (string)v : def; }
         public void PlayerPrefs_SetInt(string key, int v) { mPrefs[key] = v; }
         public void PlayerPrefs_SetString(string key, string v) { mPrefs[key] = v; }
+
+        // LogicCore.Init on this environment, with a fresh DebugConfig read from it.
+        public static void InitCore(ElnoTestEnv env, ElnoTestFactory factory = null)
+        {
+            ((IDisposable)LogicSingleton<DebugConfig>.Inst).Dispose();
+            LogicSingleton<LogicCore>.Inst.Init(env, factory ?? new ElnoTestFactory(), new ElnoTestObjMgr(), "/Config/");
+        }
     }
 
     public class ElnoTestObjMgr : LogicObjMgr

@@ -33,7 +33,7 @@ namespace CyroZa
     /// </summary>
     public class FSMMachine
     {
-        public enum eOwnerType { None, Unit }
+        public enum eOwnerType { Unit }
 
         protected bool mChangeStateLog = false;
         bool mDebugMode;
