@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 
-using JALNEDOR.Extends;
-using JALNEDOR.LoginMsgParse;
 using CyroZa;
 using JALNEDOR;
 using JALNEDOR.Base;
@@ -121,12 +119,12 @@ public class Client : ClientCustomMessageHandlerMgr, System.IDisposable
 
         // Login acks arrive on the login peer; all other replies arrive through the gateway
         // network.
-        mNetwork2Login.MessageHandle.Add<AckLogin2Message>((ushort)OperationCode.AckLogin2, Handle_AckLogin2Message);
-        mGateFront.network.MessageHandle.Add<SSToClientShellMessage>((ushort)OperationCode.SSToClientShell, OnShellMsgGSToClient);
-        mGateFront.network.MessageHandle.Add<GateToClientShellMessage>((ushort)OperationCode.GateToClientShell, OnShellMsgGateToClient);
+        mNetwork2Login.MessageHandle.Add<AckLogin2Message>((ushort)ECSMessage.AckLogin2, Handle_AckLogin2Message);
+        mGateFront.network.MessageHandle.Add<SSToClientShellMessage>((ushort)ECSMessage.SSToClientShell, OnShellMsgGSToClient);
+        mGateFront.network.MessageHandle.Add<GateToClientShellMessage>((ushort)ECSMessage.GateToClientShell, OnShellMsgGateToClient);
 
-        mGateFront.network.MessageHandle.Add<AckEnterGameMessage>((ushort)OperationCode.AckReqEnterGame, Handle_AckEnterGameMessage);
-        mGateFront.network.MessageHandle.Add<AckClientReadyMessage>((ushort)OperationCode.AckReqClientReady, Handle_AckClientReady);
+        mGateFront.network.MessageHandle.Add<AckEnterGameMessage>((ushort)ECSMessage.AckEnterGame, Handle_AckEnterGameMessage);
+        mGateFront.network.MessageHandle.Add<AckClientReadyMessage>((ushort)ECSMessage.AckClientReady, Handle_AckClientReady);
 
         // The float overload is chosen: the first tick comes 5 s after construction, then one
         // every 2 s. It pings only while mEnableAutoPing is set.
@@ -179,7 +177,7 @@ public class Client : ClientCustomMessageHandlerMgr, System.IDisposable
     //******************************************
     void OnCSMessageResult(ISession session, Response resp)
     {
-        if (resp.Status != 200)
+        if (resp.Status != RespStatus.OK)
         {
             Log.Error(resp.Message);
         }

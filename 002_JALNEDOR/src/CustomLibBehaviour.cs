@@ -216,6 +216,8 @@ public static class Core
 
         Running = true;
         mSelfThread = Thread.CurrentThread;
+        // Awaits and network callbacks on this thread come back through the Poller that Run drives.
+        SynchronizationContext.SetSynchronizationContext(new OneThreadSynchronizationContext());
 
         // For example, on 4 cores the pool max is 8 worker and 8 IO threads and the min is 1
         // worker and 4 IO. Max is set first because SetMinThreads returns false if the minimum

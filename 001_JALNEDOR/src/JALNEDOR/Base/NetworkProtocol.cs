@@ -10,5 +10,9 @@ namespace JALNEDOR.Base
         /// </summary>
         TCP,
         UDP,
+        /// <summary>
+        /// Reliable, ordered delivery over UDP: served by the UDP channel service.
+        /// </summary>
+        KCP,
     }
 }

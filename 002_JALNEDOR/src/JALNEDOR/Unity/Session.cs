@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 namespace JALNEDOR.Unity
 {
-    public sealed class Session : JALNEDOR.Base.ISession, IDisposable
+    public sealed class Session : JALNEDOR.ISession, IDisposable
     {
         public long Id { get; set; }
 
@@ -225,9 +225,9 @@ namespace JALNEDOR.Unity
                         error_resp = JsonExtends.ToObject<Response>(bytes, offset, count);
                     }
 
-                    if (error_resp != null && error_resp.Status != 200)
+                    if (error_resp != null && error_resp.Status != RespStatus.OK)
                     {
-                        tcs.SetException(new RpcException(error_resp.Status, error_resp.Message));
+                        tcs.SetException(new RpcException((int)error_resp.Status, error_resp.Message));
                         return;
                     }
 
@@ -281,7 +281,7 @@ namespace JALNEDOR.Unity
             }
 
             // 消息体
-            byte[] content = message.ToBytes();
+            byte[] content = JsonExtends.ToBytes(message);
 
             if (content.Length > 120000)
             {
