@@ -184,8 +184,9 @@ namespace UnityEngine
         internal static bool CanAdd(Type t) =>
             typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters;
 
-        // Fills the null serialized Component/GameObject fields with placeholder children named after them;
-        // null arrays and lists become empty ones.
+        // Fills the null serialized Component/GameObject fields of the game's component with placeholder
+        // children named after them; null arrays, lists, strings and serializable classes get empty
+        // values, as the engine's serializer gives them. The stand-in's own widgets are left as they are.
         internal static void FillSerializedFields(Component c)
         {
             if (fillDepth > 4) return;
@@ -194,6 +195,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in Serialized.Fields(c.GetType()))
                 {
+                    if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
                     object v = f.GetValue(c);
                     Type ft = f.FieldType;
                     if (v is Object o ? o != null : v != null) continue;
@@ -208,6 +210,11 @@ namespace UnityEngine
                         f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                         f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (ft == typeof(string))
+                        f.SetValue(c, "");
+                    else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                             && !ft.IsAbstract && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                        f.SetValue(c, Activator.CreateInstance(ft, true));
                 }
             }
             finally { fillDepth--; }

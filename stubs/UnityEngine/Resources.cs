@@ -81,10 +81,16 @@ namespace UnityEngine
         {
             if (path == null) return null;
             path = path.Replace('\\', '/').Trim('/');
+            // One asset a path, as in Unity; a load of another type of the same path may give another.
+            if (loaded.TryGetValue(path, out Object cached) && cached != null && systemTypeInstance.IsInstanceOfType(cached)) return cached;
             string key = systemTypeInstance.FullName + ":" + path;
-            if (loaded.TryGetValue(key, out Object cached) && cached != null) return cached;
+            if (loaded.TryGetValue(key, out cached) && cached != null) return cached;
             Object asset = LoadUncached(path, systemTypeInstance);
-            if (asset != null) loaded[key] = asset;
+            if (asset != null)
+            {
+                if (!loaded.ContainsKey(path)) loaded[path] = asset;
+                loaded[key] = asset;
+            }
             return asset;
         }
 
