@@ -234,8 +234,6 @@ namespace UnityEngine
             foreach (GameObject go in Scene.Subtree(this, includeInactive))
                 foreach (Component c in go.m_Components)
                     if (c is T t && !c.m_Destroyed) return t;
-            // A placeholder adds the component to itself when nothing below holds one.
-            if (m_IsPlaceholder && Placeholders.CanAdd(typeof(T)) && (includeInactive || activeInHierarchy)) return (T)(object)AddComponent(typeof(T));
             return default(T);
         }
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
