@@ -10,13 +10,7 @@ namespace DG.Tweening
     public static class DOTween
     {
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            new ValueTweener<float>(null, getter, setter, endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b, (a, b) => a - b);
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
-            new ValueTweener<Vector3>(null, getter, setter, endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b, (a, b) => a - b);
-
-        // Kills the tweens of a target; returns how many.
-        public static int Kill(object targetOrId, bool complete = false) => Tweens.KillTarget(targetOrId, complete);
-        public static int KillAll(bool complete = false) => Tweens.KillTarget(null, complete);
+            new ValueTweener<float>(null, getter, setter, endValue, duration, Mathf.LerpUnclamped);
     }
 
     internal static class Tweens
@@ -52,7 +46,7 @@ namespace DG.Tweening
             int n = 0;
             foreach (Tween t in active.ToArray())
             {
-                if (t.killed || (target != null && !ReferenceEquals(t.target, target))) continue;
+                if (t.killed || !ReferenceEquals(t.target, target)) continue;
                 t.Kill(complete);
                 n++;
             }
@@ -62,12 +56,10 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease == Ease.Unset ? Ease.OutQuad : ease; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         // loops -1 means forever.
-        public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loopType = loopType; return t.SetLoops(loops); }
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
@@ -76,6 +68,5 @@ namespace DG.Tweening
     public static class TweenExtensions
     {
         public static void Kill(this Tween t, bool complete = false) { if (t != null) t.Kill(complete); }
-        public static void Complete(this Tween t) { if (t != null) t.Kill(true); }
     }
 }

@@ -10,28 +10,20 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InExpo, OutExpo, InOutExpo }
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum Ease { OutQuad, Linear, InSine, OutSine, OutExpo }
+    public enum LoopType { Restart }
 
     public abstract class Tween
     {
         internal object target;
         internal float duration, delay, elapsed, delayElapsed;
         internal int loops = 1, completedLoops;
-        internal LoopType loopType = LoopType.Restart;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete, onUpdate, onKill;
         internal bool started, killed;
 
-        public bool active => !killed;
-        public bool IsActive() => !killed;
-        public bool IsPlaying() => !killed;
-        public float Duration() => duration;
-
         internal abstract void Startup();
-        internal abstract void Apply(float easedPosition, bool backwards);
-        internal virtual void NextLoop() { }
+        internal abstract void Apply(float easedPosition);
 
         // One frame: false when the tween is over.
         internal bool Step(float dt)
@@ -50,27 +42,25 @@ namespace DG.Tweening
             {
                 if (duration > 0f && elapsed < duration)
                 {
-                    Apply(Easing.Evaluate(ease, elapsed / duration), Backwards);
+                    Apply(Easing.Evaluate(ease, elapsed / duration));
                     Call(onUpdate);
                     return !killed;
                 }
                 completedLoops++;
                 if (loops >= 0 && completedLoops >= loops)
                 {
-                    Apply(Easing.Evaluate(ease, 1f), loopType == LoopType.Yoyo && completedLoops % 2 == 0);
+                    Apply(1f);
                     Call(onUpdate);
                     if (killed) return false;
                     Call(onComplete);
                     Kill(false);
                     return false;
                 }
+                // LoopType.Restart: the next loop starts again from the start value.
                 elapsed = duration > 0f ? elapsed - duration : 0f;
-                NextLoop();
                 if (duration <= 0f) return true; // a zero-length loop: one a frame
             }
         }
-
-        bool Backwards => loopType == LoopType.Yoyo && completedLoops % 2 == 1;
 
         internal void Kill(bool complete)
         {
@@ -78,7 +68,7 @@ namespace DG.Tweening
             if (complete)
             {
                 if (!started) { started = true; Startup(); }
-                Apply(Easing.Evaluate(ease, 1f), false);
+                Apply(1f);
                 killed = true;
                 Call(onComplete);
             }
@@ -102,14 +92,12 @@ namespace DG.Tweening
         readonly DOGetter<T> getter;
         readonly DOSetter<T> setter;
         readonly Func<T, T, float, T> lerp;
-        readonly Func<T, T, T> add, sub;
         T start, end;
 
-        internal ValueTweener(object target, DOGetter<T> getter, DOSetter<T> setter, T end, float duration,
-            Func<T, T, float, T> lerp, Func<T, T, T> add = null, Func<T, T, T> sub = null)
+        internal ValueTweener(object target, DOGetter<T> getter, DOSetter<T> setter, T end, float duration, Func<T, T, float, T> lerp)
         {
             this.target = target; this.getter = getter; this.setter = setter; this.end = end;
-            this.duration = duration; this.lerp = lerp; this.add = add; this.sub = sub;
+            this.duration = duration; this.lerp = lerp;
             Tweens.Add(this);
         }
 
@@ -121,17 +109,7 @@ namespace DG.Tweening
             if (adjustEnd != null) end = adjustEnd(start, end);
         }
 
-        internal override void Apply(float p, bool backwards) => setter(lerp(start, end, backwards ? 1f - p : p));
-
-        internal override void NextLoop()
-        {
-            if (loopType == LoopType.Incremental && add != null && sub != null)
-            {
-                T change = sub(end, start);
-                start = end;
-                end = add(end, change);
-            }
-        }
+        internal override void Apply(float p) => setter(lerp(start, end, p));
     }
 
     // Shakes around the start value, growing weaker; ends where it started.
@@ -139,19 +117,18 @@ namespace DG.Tweening
     {
         readonly Transform t;
         readonly Vector3 strength;
-        readonly float randomness;
         Vector3 start;
         readonly System.Random rng = new System.Random();
 
-        internal ShakeTweener(Transform t, float duration, Vector3 strength, float randomness)
+        internal ShakeTweener(Transform t, float duration, Vector3 strength)
         {
-            target = t; this.t = t; this.duration = duration; this.strength = strength; this.randomness = randomness;
+            target = t; this.t = t; this.duration = duration; this.strength = strength;
             ease = Ease.Linear;
             Tweens.Add(this);
         }
 
         internal override void Startup() => start = t.position;
-        internal override void Apply(float p, bool backwards)
+        internal override void Apply(float p)
         {
             if (p >= 1f) { t.position = start; return; }
             float k = 1f - p;
@@ -171,14 +148,7 @@ namespace DG.Tweening
                 case Ease.Linear: return t;
                 case Ease.InSine: return 1f - Mathf.Cos(t * halfPi);
                 case Ease.OutSine: return Mathf.Sin(t * halfPi);
-                case Ease.InOutSine: return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1f);
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-                case Ease.InExpo: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
                 case Ease.OutExpo: return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
-                case Ease.InOutExpo:
-                    if (t <= 0f || t >= 1f) return t;
-                    return t < 0.5f ? 0.5f * Mathf.Pow(2f, 20f * t - 10f) : 1f - 0.5f * Mathf.Pow(2f, -20f * t + 10f);
                 default: return 1f - (1f - t) * (1f - t); // OutQuad, the default
             }
         }

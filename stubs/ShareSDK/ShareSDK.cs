@@ -9,9 +9,9 @@ using UnityEngine;
 
 namespace cn.sharesdk.unity3d
 {
-    public enum PlatformType { Unknown = 0, SinaWeibo = 1, QQ = 24, WeChat = 22, WeChatMoments = 23 }
+    public enum PlatformType { WeChat = 22 }
 
-    public enum ResponseState { Begin = 0, Success = 1, Fail = 2, Cancel = 3 }
+    public enum ResponseState { Success = 1, Fail = 2, Cancel = 3 }
 
     public class ShareSDK : MonoBehaviour
     {

@@ -11,14 +11,12 @@ namespace UnityEngine
         Android = 11, LinuxPlayer = 13, LinuxEditor = 16,
     }
 
-    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, Unknown = 42 }
-
     public static class Application
     {
         static string dataDir;
 
         // The data folder: UNITY_DATA_DIR, or ./UnityData under the working folder. A host may set it.
-        public static string DataDirectory
+        internal static string DataDirectory
         {
             get
             {
@@ -49,46 +47,32 @@ namespace UnityEngine
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer :
             OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-        public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "AirBattle";
-        public static SystemLanguage systemLanguage => SystemLanguage.ChineseSimplified;
 
         // Set by Quit; the host's frame loop stops when it is true.
-        public static bool isQuitting { get; internal set; }
+        internal static bool isQuitting;
         public static void Quit() { isQuitting = true; }
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
     }
 
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static float dpi => 96f;
-        public static bool fullScreen { get; set; }
+        public static int sleepTimeout { get; set; } = -2;
     }
 
     public static class SystemInfo
@@ -114,10 +98,6 @@ namespace UnityEngine
             }
         }
         public static bool supportsImageEffects => false;
-        public static string deviceModel => "StandIn";
-        public static string deviceName => Environment.MachineName;
-        public static string operatingSystem => Environment.OSVersion.ToString();
-        public static int systemMemorySize => 4096;
     }
 
     public static class Handheld

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): coroutines and the yield instructions
-// (null, WaitForSeconds, WaitForEndOfFrame, nested IEnumerator, Coroutine, AsyncOperation, WWW).
+// Stand-in for the Unity engine (UnityEngine): coroutines and what they yield (null, WaitForSeconds,
+// a nested IEnumerator, a Coroutine, an AsyncOperation, WWW).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,36 +14,13 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
+    // Yielded, it is waited on as a nested enumerator: each frame until keepWaiting is false.
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -92,11 +69,9 @@ namespace UnityEngine
             }
         }
 
-        internal bool IsReady(bool endOfFrame)
+        internal bool IsReady()
         {
             object w = m_Waiting;
-            if (w is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
             if (m_LastFrame == Time.frameCount) return false;
             if (w == null) return true;
             if (w is WaitForSeconds) return Time.time >= m_ResumeAt;
@@ -114,17 +89,16 @@ namespace UnityEngine
         {
             running.Add(co);
             co.Advance();
-            co.m_LastFrame = -1;
-            if (co.m_Waiting == null || co.m_Waiting is WaitForSeconds) co.m_LastFrame = Time.frameCount;
         }
 
-        internal static void RunPhase(bool endOfFrame)
+        // After the Updates, as in Unity.
+        internal static void Run()
         {
             running.RemoveAll(c => c.m_Done);
             foreach (Coroutine co in running.ToArray())
             {
                 if (co.m_Done || co.m_Owner.m_Destroyed || !co.m_Owner.m_GameObject.IsLive) continue;
-                if (co.IsReady(endOfFrame)) co.Advance();
+                if (co.IsReady()) co.Advance();
             }
         }
     }

@@ -28,9 +28,7 @@ namespace UnityEngine
         public static bool Frame(float deltaTime)
         {
             if (quitDone) return false;
-            Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
-            Time.unscaledTime += deltaTime;
             Time.time += Time.deltaTime;
             Time.frameCount++;
             Input.BeginFrame();

@@ -1,45 +1,23 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent and UnityEvent<T> with runtime
-// listeners (AddListener/RemoveListener/RemoveAllListeners/Invoke).
+// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent with runtime listeners
+// (AddListener, RemoveAllListeners, Invoke).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
-    public abstract class UnityEventBase
+    public class UnityEvent
     {
-        [NonSerialized] internal List<Delegate> m_Listeners = new List<Delegate>();
+        [NonSerialized] List<UnityAction> m_Listeners = new List<UnityAction>();
 
-        protected void Add(Delegate d) { if (d != null) (m_Listeners ??= new List<Delegate>()).Add(d); }
-        protected void Remove(Delegate d) { if (m_Listeners == null) return; int i = m_Listeners.LastIndexOf(d); if (i >= 0) m_Listeners.RemoveAt(i); }
+        public void AddListener(UnityAction call) { if (call != null) (m_Listeners ??= new List<UnityAction>()).Add(call); }
         public void RemoveAllListeners() => m_Listeners?.Clear();
-        public int GetPersistentEventCount() => 0;
-        protected Delegate[] Snapshot() => m_Listeners == null ? new Delegate[0] : m_Listeners.ToArray();
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke()
         {
-            foreach (Delegate d in Snapshot()) ((UnityAction)d)();
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 arg0)
-        {
-            foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
+            if (m_Listeners == null) return;
+            foreach (UnityAction a in m_Listeners.ToArray()) a();
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Input and KeyCode. Keys are down for the one frame
-// the host names them for (EngineLoop.PressKey); the mouse and touches are never down.
+// the host names them for (EngineLoop.PressKey).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,15 +25,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool anyKeyDown => down.Count > 0;
-        public static bool anyKey => down.Count > 0;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static int touchCount => 0;
-        public static bool multiTouchEnabled { get; set; }
 
         // Called by the loop: the keys named since the last frame are down for this frame.
         internal static void BeginFrame()

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): how the engine calls the MonoBehaviour messages
 // (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit), by
-// reflection, private methods included; activation down the hierarchy; Destroy at the end of the frame.
+// reflection, private methods included; activation down the hierarchy; Destroy at the end of the
+// frame. OnGUI is not called: nothing is drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -201,10 +202,9 @@ namespace UnityEngine
                 StartIfDue(mb);
                 if (IsRunning(mb)) Send(mb, "Update");
             }
-            Coroutines.RunPhase(false);
+            Coroutines.Run();
             foreach (MonoBehaviour mb in snapshot)
                 if (IsRunning(mb) && mb.m_Started) Send(mb, "LateUpdate");
-            Coroutines.RunPhase(true);
             ProcessPendingDestroys();
         }
 
@@ -221,7 +221,7 @@ namespace UnityEngine
         internal static void ApplicationQuit()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.m_Destroyed && mb.m_Awoken) Send(mb, "OnApplicationQuit");
+                if (!mb.m_Destroyed && mb.m_Awoken && mb.m_GameObject.IsLive) Send(mb, "OnApplicationQuit");
         }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && m_Destroyed);
         public override int GetHashCode() => instanceId;
@@ -41,14 +40,10 @@ namespace UnityEngine
         // Instantiate: copies the hierarchy and the components with their serialized field values.
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
         public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
 
         // Destroy takes effect at the end of the current frame (or after t seconds).
         public static void Destroy(Object obj) => Lifecycle.ScheduleDestroy(obj, 0f);
@@ -74,7 +69,7 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object
+        internal static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
             foreach (GameObject go in Scene.AllActiveObjects())
@@ -99,11 +94,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, false, false) { }
-        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, false, false)
-        {
-            foreach (Type t in components)
-                if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rectTransform, bool asset, bool building)
         {
@@ -121,7 +111,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool CompareTag(string t) => tag == t;
 
         public bool activeSelf => m_IsActive;
         public bool activeInHierarchy
@@ -172,8 +161,7 @@ namespace UnityEngine
             if (componentType == typeof(Transform)) return m_Transform;
             if (componentType == typeof(RectTransform)) return RectTransform.MakeRect(this);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(req.m_Type) == null) AddComponent(req.m_Type);
             Component c = Component.Create(componentType, this);
             m_Components.Add(c);
             if (c is MonoBehaviour mb) Lifecycle.Register(mb);
@@ -213,21 +201,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in m_Components)
-                if (c is T t && !c.m_Destroyed) list.Add(t);
-            return list.ToArray();
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components)
-                if (type.IsInstanceOfType(c) && !c.m_Destroyed) list.Add(c);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
@@ -235,14 +208,6 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components)
                     if (c is T t && !c.m_Destroyed) return t;
             return default(T);
-        }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (GameObject go in Scene.Subtree(this, includeInactive))
-                foreach (Component c in go.m_Components)
-                    if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -253,17 +218,6 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components)
                     if (c is T t && !c.m_Destroyed) list.Add(t);
             return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_GameObject.m_Components)
-                    if (c is T r && !c.m_Destroyed) return r;
-            }
-            return default(T);
         }
 
         // Finds an active object by name, or by "a/b/c" path (a leading "/" means from a root).
@@ -291,13 +245,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
+        // Draws nothing: an empty object named after the shape.
+        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
 
     public class Component : Object
@@ -323,20 +272,12 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.m_Transform;
         public override string name { get => m_GameObject != null ? m_GameObject.name : m_Name; set { if (m_GameObject != null) m_GameObject.name = value; else m_Name = value; } }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-        public bool CompareTag(string t) => m_GameObject.CompareTag(t);
-
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => m_GameObject.GetComponentInChildren(type, false);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -357,15 +298,13 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+        internal bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal bool m_Awoken, m_Started, m_EnabledCalled;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
-
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -407,25 +346,14 @@ namespace UnityEngine
             foreach (Coroutine co in m_Coroutines.ToArray())
                 if (co.m_MethodName == methodName) co.Stop();
         }
-        public void StopAllCoroutines()
+        internal void StopAllCoroutines()
         {
             foreach (Coroutine co in m_Coroutines.ToArray()) co.Stop();
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
     {
         public ScriptableObject() { }
-
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.m_Name = "";
-            Lifecycle.CallScriptableMessages(so);
-            return so;
-        }
     }
 }

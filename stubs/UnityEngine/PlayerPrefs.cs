@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        // key -> (kind, value); kind is 'i', 'f' or 's'.
+        // key -> (kind, value); kind is 'i' or 's'.
         static Dictionary<string, KeyValuePair<char, string>> values;
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
@@ -52,18 +52,12 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Values[key] = new KeyValuePair<char, string>('i', value.ToString(CultureInfo.InvariantCulture));
-        public static void SetFloat(string key, float value) => Values[key] = new KeyValuePair<char, string>('f', value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Values[key] = new KeyValuePair<char, string>('s', value ?? "");
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue)
         {
             return Values.TryGetValue(key, out var v) && v.Key == 'i' && int.TryParse(v.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
-        }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Values.TryGetValue(key, out var v) && v.Key == 'f' && float.TryParse(v.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
         }
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue)
@@ -72,8 +66,6 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
 
         public static void Save()
         {
@@ -84,6 +76,6 @@ namespace UnityEngine
         }
 
         // Reloads from the file on next use (after the host changes the data folder).
-        public static void Reload() { values = null; }
+        internal static void Reload() { values = null; }
     }
 }

@@ -18,8 +18,6 @@ namespace UnityEngine
         readonly byte[] m_Bytes;
         string m_Text;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Text = text ?? ""; m_Bytes = Encoding.UTF8.GetBytes(m_Text); }
         internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; m_Name = name; }
 
         public string text
@@ -35,16 +33,12 @@ namespace UnityEngine
             }
         }
         public byte[] bytes => m_Bytes;
-        public override string ToString() => text;
     }
 
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;
         public bool isDone => m_Done;
-        public float progress => m_Done ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class ResourceRequest : AsyncOperation
@@ -60,7 +54,7 @@ namespace UnityEngine
         static readonly string[] textExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv", ".tsv", ".ini", ".htm", ".html", ".yaml", ".fnt", "" };
 
         // The Resources folder on disk: UNITY_RESOURCES_DIR, or ./Resources. A host may set it.
-        public static string Directory
+        internal static string Directory
         {
             get
             {
@@ -77,7 +71,7 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null) return null;
             path = path.Replace('\\', '/').Trim('/');
@@ -121,8 +115,7 @@ namespace UnityEngine
         }
 
         static bool IsBlankArt(Type t) =>
-            t == typeof(Sprite) || t == typeof(Texture2D) || t == typeof(Texture) || t == typeof(AudioClip) ||
-            t == typeof(Material) || t == typeof(Font) || t == typeof(RuntimeAnimatorController);
+            t == typeof(Sprite) || t == typeof(Texture2D) || t == typeof(AudioClip) || t == typeof(Material);
 
         static string FindFile(string path)
         {
@@ -179,9 +172,9 @@ namespace UnityEngine
             return scriptableTypes[rootName] = null;
         }
 
+        // Every asset in the folder.
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type type)
+        static Object[] LoadAll(string path, Type type)
         {
             var result = new List<Object>();
             string folder = Path.Combine(Directory, path.Trim('/'));
@@ -198,11 +191,9 @@ namespace UnityEngine
         }
 
         // Completes at the next frame.
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
+        public static ResourceRequest LoadAsync(string path)
         {
-            var req = new ResourceRequest { m_Asset = Load(path, type) };
+            var req = new ResourceRequest { m_Asset = Load(path) };
             EngineLoop.Post(() => req.m_Done = true);
             return req;
         }

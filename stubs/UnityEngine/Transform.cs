@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
     public class Transform : Component, IEnumerable
     {
         [SerializeField] internal Vector3 m_LocalPosition;
@@ -60,7 +58,7 @@ namespace UnityEngine
         {
             if (index >= 0 && m_GameObject.m_IsPlaceholder)
                 while (m_Children.Count <= index) Placeholders.MakeChild(this, m_GameObject.name + "_" + m_Children.Count);
-            if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
+            if (index < 0 || index >= m_Children.Count) throw new ArgumentOutOfRangeException(nameof(index), "Transform child out of bounds");
             return m_Children[index];
         }
 
@@ -82,9 +80,6 @@ namespace UnityEngine
             }
             return t;
         }
-        [Obsolete("use Find")]
-        public Transform FindChild(string n) => Find(n);
-
         internal Transform FindExisting(string path)
         {
             Transform t = this;
@@ -104,13 +99,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true;
-            return false;
-        }
-
-        public int GetSiblingIndex() => m_Parent != null ? m_Parent.m_Children.IndexOf(this) : Scene.roots.IndexOf(m_GameObject);
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -118,8 +106,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void DetachChildren()
         {
@@ -132,7 +118,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
         // ---- world values ----
         public Vector3 position
@@ -146,46 +131,24 @@ namespace UnityEngine
             set => m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.LookRotation(forward, value); }
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
+        internal Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
+        public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale;
             Vector3 v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-        public void Translate(Vector3 translation, Space relativeTo) =>
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
-        public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
     }
 
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         internal RectTransform() { }
 
-        [SerializeField] internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
         [SerializeField] internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
@@ -196,10 +159,7 @@ namespace UnityEngine
             set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
         }
         public Vector3 anchoredPosition3D { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
         public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
 
         public Vector2 offsetMin
@@ -225,18 +185,8 @@ namespace UnityEngine
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
-            Vector2 s = m_SizeDelta;
-            s[(int)axis] = size;
-            m_SizeDelta = s;
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0));
+            if (axis == Axis.Horizontal) m_SizeDelta.x = size;
+            else m_SizeDelta.y = size;
         }
 
         // Replaces an object's Transform by a RectTransform keeping its place and values.
@@ -270,13 +220,5 @@ namespace UnityEngine
             localPoint = new Vector2(p.x, p.y);
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) =>
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, null, out Vector2 lp) && rect.rect.Contains(lp);
-    }
-
-    public class UnityException : Exception
-    {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
     }
 }

@@ -47,9 +47,7 @@ namespace UnityEngine
             finally { m_Done = true; }
         }
 
-        public string url => m_Url;
         public bool isDone => m_Done;
-        public float progress => m_Done ? 1f : 0f;
         public override bool keepWaiting => !m_Done;
         public string error => m_Done ? m_Error : null;
         public byte[] bytes => m_Done ? m_Bytes : new byte[0];
@@ -72,26 +70,12 @@ namespace UnityEngine
             {
                 if (m_Texture == null)
                 {
-                    m_Texture = new Texture2D(2, 2);
+                    m_Texture = new Texture2D();
                     if (m_Done) m_Texture.LoadImage(m_Bytes);
                 }
                 return m_Texture;
             }
         }
         public void Dispose() { }
-
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
-    }
-}
-
-namespace UnityEngine.Networking
-{
-    // Two files of the game name this namespace in a using line and call nothing from it; the one
-    // type here is the URL escaping the namespace offers.
-    public static class UnityWebRequest
-    {
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
     }
 }
