@@ -35,7 +35,8 @@ namespace UnityEngine
     {
         static readonly object Skip = new object();
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        // Under the parent the copy keeps the original's local values; with a position it is placed there.
+        internal static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcRoot = original as GameObject ?? (original as Component)?.gameObject;
@@ -56,15 +57,7 @@ namespace UnityEngine
                 if (kv.Key is Component src && !(kv.Key is Transform)) CopyFields(src, kv.Value, src.GetType(), map, 0);
 
             Transform t = root.m_Transform;
-            if (parent != null)
-            {
-                t.SetParentRaw(parent);
-                if (worldStays && !pos.HasValue)
-                {
-                    Transform st = srcRoot.m_Transform;
-                    t.position = st.position; t.rotation = st.rotation;
-                }
-            }
+            if (parent != null) t.SetParentRaw(parent);
             if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
             foreach (var kv in map)
                 if (kv.Value is GameObject g) g.m_Building = false;
@@ -85,8 +78,7 @@ namespace UnityEngine
             var go = new GameObject(src.m_Name, src.m_Transform is RectTransform, false, true);
             go.m_IsActive = src.m_IsActive;
             go.m_IsPlaceholder = src.m_IsPlaceholder;
-            go.tag = src.tag;
-            go.layer = src.layer;
+            go.m_Tag = src.m_Tag;
             go.hideFlags = src.hideFlags;
             map[src] = go;
             Transform st = src.m_Transform, dt = go.m_Transform;
@@ -114,12 +106,12 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Serialized.Fields(type))
             {
-                object v = CopyValue(f.GetValue(src), f.FieldType, map, depth);
+                object v = CopyValue(f.GetValue(src), map, depth);
                 if (!ReferenceEquals(v, Skip)) f.SetValue(dst, v);
             }
         }
 
-        static object CopyValue(object v, Type type, Dictionary<Object, Object> map, int depth)
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object copy) ? copy : o;
@@ -132,18 +124,17 @@ namespace UnityEngine
                 Array na = Array.CreateInstance(et, arr.Length);
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    object e = CopyValue(arr.GetValue(i), et, map, depth + 1);
+                    object e = CopyValue(arr.GetValue(i), map, depth + 1);
                     if (!ReferenceEquals(e, Skip)) na.SetValue(e, i);
                 }
                 return na;
             }
             if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
             {
-                Type et = vt.GetGenericArguments()[0];
                 var nl = (IList)Activator.CreateInstance(vt);
                 foreach (object item in (IList)v)
                 {
-                    object e = CopyValue(item, et, map, depth + 1);
+                    object e = CopyValue(item, map, depth + 1);
                     nl.Add(ReferenceEquals(e, Skip) ? null : e);
                 }
                 return nl;
@@ -172,11 +163,10 @@ namespace UnityEngine
 
         internal static Transform MakeChild(Transform parent, string name)
         {
-            var go = new GameObject(name, parent is RectTransform, parent.m_GameObject.m_IsAsset, true);
+            var go = new GameObject(name, parent is RectTransform, false, true);
             go.m_IsPlaceholder = true;
             go.m_Transform.SetParentRaw(parent);
             go.m_Building = false;
-            go.m_IsAsset = false;
             if (go.IsLive) Lifecycle.Activate(go);
             return go.m_Transform;
         }

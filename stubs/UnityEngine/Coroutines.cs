@@ -6,9 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
@@ -23,11 +21,9 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Waiting;
         internal float m_ResumeAt;
@@ -37,7 +33,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator root)
         {
             m_Owner = owner;
-            m_Root = root;
             m_Stack.Push(root);
         }
 

@@ -41,19 +41,20 @@ namespace UnityEngine
     {
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
-        static readonly List<KeyValuePair<float, Object>> pendingDestroy = new List<KeyValuePair<float, Object>>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
 
         internal static void Register(MonoBehaviour mb) => behaviours.Add(mb);
 
-        internal static MethodInfo FindMethod(Type type, string name, int argCount)
+        // The message method: the most derived one without parameters, private ones included.
+        static MethodInfo FindMethod(Type type, string name)
         {
-            var key = (type, name + "/" + argCount);
+            var key = (type, name);
             if (methodCache.TryGetValue(key, out MethodInfo found)) return found;
             MethodInfo m = null;
             for (Type t = type; t != null && m == null && t != typeof(object); t = t.BaseType)
             {
                 foreach (MethodInfo cand in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (cand.Name == name && cand.GetParameters().Length == argCount && !cand.ContainsGenericParameters) { m = cand; break; }
+                    if (cand.Name == name && cand.GetParameters().Length == 0 && !cand.ContainsGenericParameters) { m = cand; break; }
             }
             methodCache[key] = m;
             return m;
@@ -62,7 +63,7 @@ namespace UnityEngine
         // Calls a message; an exception is logged and the loop goes on, as in Unity.
         internal static object Send(Object target, string message)
         {
-            MethodInfo m = FindMethod(target.GetType(), message, 0);
+            MethodInfo m = FindMethod(target.GetType(), message);
             if (m == null) return null;
             try { return m.Invoke(target, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
@@ -131,20 +132,15 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            if (ReferenceEquals(obj, null) || obj.m_Destroyed) return;
-            pendingDestroy.Add(new KeyValuePair<float, Object>(delay > 0 ? Time.time + delay : float.MinValue, obj));
+            if (!ReferenceEquals(obj, null) && !obj.m_Destroyed) pendingDestroy.Add(obj);
         }
 
-        internal static void ProcessPendingDestroys()
+        static void ProcessPendingDestroys()
         {
-            if (pendingDestroy.Count == 0) return;
-            var due = new List<Object>();
-            for (int i = 0; i < pendingDestroy.Count; i++)
-            {
-                if (pendingDestroy[i].Key <= Time.time) { due.Add(pendingDestroy[i].Value); pendingDestroy.RemoveAt(i); i--; }
-            }
+            Object[] due = pendingDestroy.ToArray();
+            pendingDestroy.Clear();
             foreach (Object o in due) DestroyNow(o);
         }
 

@@ -7,10 +7,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Sphere = 0 }
 
     public class Object
     {
@@ -18,7 +17,6 @@ namespace UnityEngine
         readonly int instanceId = System.Threading.Interlocked.Increment(ref nextId);
         internal string m_Name = "";
         internal bool m_Destroyed;
-        internal bool m_DontDestroyOnLoad;
 
         public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
         public HideFlags hideFlags { get; set; }
@@ -38,30 +36,23 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         // Instantiate: copies the hierarchy and the components with their serialized field values.
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, position, rotation);
+        public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, null);
+        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, position, rotation);
 
-        // Destroy takes effect at the end of the current frame (or after t seconds).
-        public static void Destroy(Object obj) => Lifecycle.ScheduleDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Lifecycle.ScheduleDestroy(obj, t);
+        // Destroy takes effect at the end of the current frame.
+        public static void Destroy(Object obj) => Lifecycle.ScheduleDestroy(obj);
         public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Lifecycle.DestroyNow(obj);
         [Obsolete("use Object.Destroy")]
         public static void DestroyObject(Object obj) => Destroy(obj);
-        [Obsolete("use Object.Destroy")]
-        public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            if (IsNull(target)) return;
-            target.m_DontDestroyOnLoad = true;
-        }
+        // There is one scene and it is never unloaded, so every object stays anyway.
+        public static void DontDestroyOnLoad(Object target) { }
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in Scene.AllActiveObjects())
@@ -109,8 +100,7 @@ namespace UnityEngine
 
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
+        internal string m_Tag = "Untagged";
 
         public bool activeSelf => m_IsActive;
         public bool activeInHierarchy
@@ -182,7 +172,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in m_Components)
                 if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
@@ -320,31 +310,9 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Lifecycle.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var e = m.Invoke(this, value == null ? null : new[] { value }) as IEnumerator;
-            if (e == null) return null;
-            var co = StartCoroutine(e);
-            if (co != null) co.m_MethodName = methodName;
-            return co;
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.m_Owner == this) routine.Stop();
-        }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in m_Coroutines.ToArray())
-                if (co.m_Root == routine) co.Stop();
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in m_Coroutines.ToArray())
-                if (co.m_MethodName == methodName) co.Stop();
         }
         internal void StopAllCoroutines()
         {

@@ -18,8 +18,8 @@ namespace UnityEngine
             get
             {
                 foreach (Camera c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.gameObject.tag == "MainCamera") return c;
-                var go = new GameObject("Main Camera") { tag = "MainCamera" };
+                    if (c.enabled && c.gameObject.m_Tag == "MainCamera") return c;
+                var go = new GameObject("Main Camera") { m_Tag = "MainCamera" };
                 go.transform.position = new Vector3(0, 0, -10);
                 return go.AddComponent<Camera>();
             }

@@ -35,7 +35,7 @@ namespace UnityEngine
         public byte[] bytes => m_Bytes;
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal bool m_Done;
         public bool isDone => m_Done;
@@ -104,7 +104,6 @@ namespace UnityEngine
             }
             // Prefabs and art are not written: a blank stand-in.
             if (type == typeof(Object) || type == typeof(GameObject)) return Placeholders.MakeAsset(name);
-            if (typeof(Component).IsAssignableFrom(type) && Placeholders.CanAdd(type)) return Placeholders.MakeAsset(name).AddComponent(type);
             if (IsBlankArt(type))
             {
                 var art = (Object)Activator.CreateInstance(type, true);
