@@ -1,4 +1,4 @@
-// Replacement for DOTween (DG.Tweening): the DOTween class (To, Kill), the settings and control
+// Replacement for DOTween (DG.Tweening): DOTween.To, the settings and control
 // extensions (SetEase, SetLoops, SetDelay, OnComplete, OnUpdate, OnKill, Kill) and the runner that
 // advances every tween once a frame with Time.deltaTime.
 using System;
