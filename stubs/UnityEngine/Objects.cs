@@ -7,10 +7,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Sphere = 0 }
 
     public class Object
     {
@@ -18,11 +17,9 @@ namespace UnityEngine
         readonly int instanceId = System.Threading.Interlocked.Increment(ref nextId);
         internal string m_Name = "";
         internal bool m_Destroyed;
-        internal bool m_DontDestroyOnLoad;
 
         public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && m_Destroyed);
         public override int GetHashCode() => instanceId;
@@ -39,34 +36,23 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         // Instantiate: copies the hierarchy and the components with their serialized field values.
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, position, rotation);
+        public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, null);
+        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, position, rotation);
 
-        // Destroy takes effect at the end of the current frame (or after t seconds).
-        public static void Destroy(Object obj) => Lifecycle.ScheduleDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Lifecycle.ScheduleDestroy(obj, t);
+        // Destroy takes effect at the end of the current frame.
+        public static void Destroy(Object obj) => Lifecycle.ScheduleDestroy(obj);
         public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Lifecycle.DestroyNow(obj);
         [Obsolete("use Object.Destroy")]
         public static void DestroyObject(Object obj) => Destroy(obj);
-        [Obsolete("use Object.Destroy")]
-        public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            if (IsNull(target)) return;
-            target.m_DontDestroyOnLoad = true;
-        }
+        // There is one scene and it is never unloaded, so every object stays anyway.
+        public static void DontDestroyOnLoad(Object target) { }
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in Scene.AllActiveObjects())
@@ -74,7 +60,7 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object
+        internal static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
             foreach (GameObject go in Scene.AllActiveObjects())
@@ -99,11 +85,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, false, false) { }
-        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, false, false)
-        {
-            foreach (Type t in components)
-                if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rectTransform, bool asset, bool building)
         {
@@ -119,9 +100,7 @@ namespace UnityEngine
 
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-        public bool CompareTag(string t) => tag == t;
+        internal string m_Tag = "Untagged";
 
         public bool activeSelf => m_IsActive;
         public bool activeInHierarchy
@@ -172,8 +151,7 @@ namespace UnityEngine
             if (componentType == typeof(Transform)) return m_Transform;
             if (componentType == typeof(RectTransform)) return RectTransform.MakeRect(this);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(req.m_Type) == null) AddComponent(req.m_Type);
             Component c = Component.Create(componentType, this);
             m_Components.Add(c);
             if (c is MonoBehaviour mb) Lifecycle.Register(mb);
@@ -194,7 +172,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in m_Components)
                 if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
@@ -213,38 +191,13 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in m_Components)
-                if (c is T t && !c.m_Destroyed) list.Add(t);
-            return list.ToArray();
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components)
-                if (type.IsInstanceOfType(c) && !c.m_Destroyed) list.Add(c);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             foreach (GameObject go in Scene.Subtree(this, includeInactive))
                 foreach (Component c in go.m_Components)
                     if (c is T t && !c.m_Destroyed) return t;
-            // A placeholder adds the component to itself when nothing below holds one.
-            if (m_IsPlaceholder && Placeholders.CanAdd(typeof(T)) && (includeInactive || activeInHierarchy)) return (T)(object)AddComponent(typeof(T));
             return default(T);
-        }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (GameObject go in Scene.Subtree(this, includeInactive))
-                foreach (Component c in go.m_Components)
-                    if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -255,17 +208,6 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components)
                     if (c is T t && !c.m_Destroyed) list.Add(t);
             return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_GameObject.m_Components)
-                    if (c is T r && !c.m_Destroyed) return r;
-            }
-            return default(T);
         }
 
         // Finds an active object by name, or by "a/b/c" path (a leading "/" means from a root).
@@ -293,13 +235,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
+        // Draws nothing: an empty object named after the shape.
+        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
 
     public class Component : Object
@@ -325,20 +262,12 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.m_Transform;
         public override string name { get => m_GameObject != null ? m_GameObject.name : m_Name; set { if (m_GameObject != null) m_GameObject.name = value; else m_Name = value; } }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-        public bool CompareTag(string t) => m_GameObject.CompareTag(t);
-
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => m_GameObject.GetComponentInChildren(type, false);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -359,15 +288,13 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+        internal bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal bool m_Awoken, m_Started, m_EnabledCalled;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
-
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -383,51 +310,18 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Lifecycle.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var e = m.Invoke(this, value == null ? null : new[] { value }) as IEnumerator;
-            if (e == null) return null;
-            var co = StartCoroutine(e);
-            if (co != null) co.m_MethodName = methodName;
-            return co;
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.m_Owner == this) routine.Stop();
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in m_Coroutines.ToArray())
-                if (co.m_Root == routine) co.Stop();
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in m_Coroutines.ToArray())
-                if (co.m_MethodName == methodName) co.Stop();
-        }
-        public void StopAllCoroutines()
+        internal void StopAllCoroutines()
         {
             foreach (Coroutine co in m_Coroutines.ToArray()) co.Stop();
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
     {
         public ScriptableObject() { }
-
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.m_Name = "";
-            Lifecycle.CallScriptableMessages(so);
-            return so;
-        }
     }
 }

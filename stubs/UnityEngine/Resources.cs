@@ -18,8 +18,6 @@ namespace UnityEngine
         readonly byte[] m_Bytes;
         string m_Text;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Text = text ?? ""; m_Bytes = Encoding.UTF8.GetBytes(m_Text); }
         internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; m_Name = name; }
 
         public string text
@@ -35,16 +33,12 @@ namespace UnityEngine
             }
         }
         public byte[] bytes => m_Bytes;
-        public override string ToString() => text;
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal bool m_Done;
         public bool isDone => m_Done;
-        public float progress => m_Done ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class ResourceRequest : AsyncOperation
@@ -60,7 +54,7 @@ namespace UnityEngine
         static readonly string[] textExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv", ".tsv", ".ini", ".htm", ".html", ".yaml", ".fnt", "" };
 
         // The Resources folder on disk: UNITY_RESOURCES_DIR, or ./Resources. A host may set it.
-        public static string Directory
+        internal static string Directory
         {
             get
             {
@@ -77,14 +71,20 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null) return null;
             path = path.Replace('\\', '/').Trim('/');
+            // One asset a path, as in Unity; a load of another type of the same path may give another.
+            if (loaded.TryGetValue(path, out Object cached) && cached != null && systemTypeInstance.IsInstanceOfType(cached)) return cached;
             string key = systemTypeInstance.FullName + ":" + path;
-            if (loaded.TryGetValue(key, out Object cached) && cached != null) return cached;
+            if (loaded.TryGetValue(key, out cached) && cached != null) return cached;
             Object asset = LoadUncached(path, systemTypeInstance);
-            if (asset != null) loaded[key] = asset;
+            if (asset != null)
+            {
+                if (!loaded.ContainsKey(path)) loaded[path] = asset;
+                loaded[key] = asset;
+            }
             return asset;
         }
 
@@ -104,7 +104,6 @@ namespace UnityEngine
             }
             // Prefabs and art are not written: a blank stand-in.
             if (type == typeof(Object) || type == typeof(GameObject)) return Placeholders.MakeAsset(name);
-            if (typeof(Component).IsAssignableFrom(type) && Placeholders.CanAdd(type)) return Placeholders.MakeAsset(name).AddComponent(type);
             if (IsBlankArt(type))
             {
                 var art = (Object)Activator.CreateInstance(type, true);
@@ -115,8 +114,7 @@ namespace UnityEngine
         }
 
         static bool IsBlankArt(Type t) =>
-            t == typeof(Sprite) || t == typeof(Texture2D) || t == typeof(Texture) || t == typeof(AudioClip) ||
-            t == typeof(Material) || t == typeof(Font) || t == typeof(RuntimeAnimatorController);
+            t == typeof(Sprite) || t == typeof(Texture2D) || t == typeof(AudioClip) || t == typeof(Material);
 
         static string FindFile(string path)
         {
@@ -173,9 +171,9 @@ namespace UnityEngine
             return scriptableTypes[rootName] = null;
         }
 
+        // Every asset in the folder.
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type type)
+        static Object[] LoadAll(string path, Type type)
         {
             var result = new List<Object>();
             string folder = Path.Combine(Directory, path.Trim('/'));
@@ -192,11 +190,9 @@ namespace UnityEngine
         }
 
         // Completes at the next frame.
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
+        public static ResourceRequest LoadAsync(string path)
         {
-            var req = new ResourceRequest { m_Asset = Load(path, type) };
+            var req = new ResourceRequest { m_Asset = Load(path) };
             EngineLoop.Post(() => req.m_Done = true);
             return req;
         }
