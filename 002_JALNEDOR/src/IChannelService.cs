@@ -17,6 +17,7 @@ public enum EClientStatus
     ClientReady = 6,
     InGame = 7,
     Disconnected = 8,
+    ReqReturnGameScene = 9,
 }
 
 public interface IModule

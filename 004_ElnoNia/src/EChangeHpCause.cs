@@ -10,5 +10,6 @@ namespace ElnoNia
         Cure,
         Collision,
         Bomb,
+        OutOfScreen,
     }
 }

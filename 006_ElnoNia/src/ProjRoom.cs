@@ -33,7 +33,8 @@ namespace ElnoNia
 		WaitForClientReady = 1,
 		InBattle = 2,
 		BattleEnd = 3,
-		Closed = 4
+		Closed = 4,
+		E_DestroyForLerge = 5
 	}
 
 	public enum EGameRule

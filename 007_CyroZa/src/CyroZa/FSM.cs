@@ -41,12 +41,16 @@ namespace CyroZa
         FSMState mCurState;
         string mDefaultStateID;
         string mPendingStateID;
+        // with an interval, UpdateMachine ticks the current state once for each interval elapsed
+        float mTickIntervalSec;
+        float mTickAccSec;
 
         public string lastStateID { get; private set; }
 
         public FSMMachine(float tick_interval_sec = 0, int owner_type = 0, bool debug = false)
         {
             mDebugMode = debug;
+            mTickIntervalSec = tick_interval_sec;
             lastStateID = "";
         }
 
@@ -139,6 +143,13 @@ namespace CyroZa
         {
             ApplyPending();
             if (mCurState != null) mCurState.Update(dt);
+            if (mTickIntervalSec <= 0) return;
+            mTickAccSec += dt;
+            while (mTickAccSec >= mTickIntervalSec)
+            {
+                mTickAccSec -= mTickIntervalSec;
+                TickMachine((long)(mTickIntervalSec * 1000));
+            }
         }
 
         public void TickMachine(long elapse_ms)
