@@ -66,14 +66,14 @@ namespace PWClientLogic
             {
                 LogHelper.InfoFormat("Affair client login : Error {0}. text key '{1}'.", this.mLastErr, mLastErrTextKey);
                 LogicSingleton<ClientLogicCore>.Inst.Environment.OnLogicEvent(EClientLogicEvent.LoginFailed, mLastErrTextKey);
-                return CFMultiStepAffairStatus.Failed;
+                return CFMultiStepAffairStatus.Ended;
             }
 
-            // Done is also reported as Failed, so the affair manager ends it either way.
+            // Done is also reported as Ended, so the affair manager ends it either way.
             if (EStep.Done == this.step)
             {
                 LogHelper.InfoFormat("Affair client login : It's done.  !");
-                return CFMultiStepAffairStatus.Failed;
+                return CFMultiStepAffairStatus.Ended;
             }
 
             EStep last_step = step;
@@ -141,7 +141,7 @@ namespace PWClientLogic
             // This records the step from before the switch. A step set inside the switch therefore
             // still differs on the next update and fires its one-time action.
             mLastStep = last_step;
-            return CFMultiStepAffairStatus.Working;
+            return CFMultiStepAffairStatus.Running;
         }
 
         override public CFMultiStepAffairStatus OnTimeout()
@@ -156,7 +156,7 @@ namespace PWClientLogic
                 LogicSingleton<ClientLogicCore>.Inst.Environment.OnLogicEvent(EClientLogicEvent.LoginFailed, "LoginFailed");
             }
 
-            return CFMultiStepAffairStatus.Failed;
+            return CFMultiStepAffairStatus.Ended;
         }
 
         override public int HandleMessageFromNode(object session, object msg_obj)

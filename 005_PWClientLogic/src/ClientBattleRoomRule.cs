@@ -27,10 +27,10 @@ namespace PWClientLogic
             sBattleSettings.VarSetInt("LevelId", level);
             sBattleSettings.VarSetInt("RoomMode", (int)room_mode);
             sBattleSettings.VarSetInt("RoomBonusType", 0);
-            // One player under the SelfBattle rule. The duration and goal score are set so large
+            // One player under the Single rule. The duration and goal score are set so large
             // that in practice they never end a match.
             sBattleSettings.VarSetInt("RoomMaxPlayerCount", 1);
-            sBattleSettings.VarSetInt("GameRule", (int)EBattleXXLGameRule.SelfBattle);            
+            sBattleSettings.VarSetInt("GameRule", (int)EGameRule.Single);            
             sBattleSettings.VarSetLong("RoomMaxDurationMS", 999999000L);
             sBattleSettings.VarSetLong("RoomGoalScore", 999999000L);
             return sBattleSettings;

@@ -342,7 +342,7 @@ namespace PWClientLogic
 						// ---------------------------------------- reg ele function
 						if (!t2.IsAbstract && t2.IsSubclassOf(typeof(EleFun)))
 						{
-							Singleton<EleFunMgr>.Instance.RegEleFun(assem_name, t2);
+							JALNEDOR.Singleton<EleFunMgr>.Instance.RegEleFun(assem_name, t2);
 						}
 
 					} catch (Exception e) {
@@ -820,7 +820,7 @@ namespace PWClientLogic
 		/// </summary>
 		public void InitPlayerData(byte[] avatar_data) {
 			// -------------------- 
-			mPlayerObj = mFactory.CreateObject("BlockPlayer");
+			mPlayerObj = mFactory.CreateObject("BlockPlayer", "", 0);
 			if (null == mPlayerObj) {
 				LogHelper.ErrorFormat("Create player obj failed !");
 			}
@@ -876,7 +876,7 @@ namespace PWClientLogic
 			mEnvironment.OnLogicEvent(LogicRunEvent.AckQuickMatch, ack.Err); 
 		}
 
-		private void OnAckReturnGameSceneMessage(ElnoNia.Client client, AckReturnGameSceneMessage msg)
+		private void OnAckReturnGameSceneMessage(Client client, AckReturnGameSceneMessage msg)
 		{
 			JALNEDOR.CFMultiStepAffair affair = affairMgr.Get(msg.ClientAfid);
 			if (null != affair) {
@@ -937,7 +937,7 @@ namespace PWClientLogic
 
 			// * switch to battle stage. 
 			mClientGameRoom.SetRoomId(msg.RoomId);
-			mClientGameRoom.SetStatus(EGameRoomStatus.E_Preparing);
+			mClientGameRoom.SetStatus(EGameRoomStatus.WaitForClientReady);
 			mStageMgr.ChangeState("Battle");
 
 			mEnvironment.OnLogicEvent(LogicRunEvent.AckDialStart, msg.Err);
@@ -955,7 +955,7 @@ namespace PWClientLogic
 
 		public void OnNotifyStartGameSceneMessageDummy() {
 			mClientGameRoom.gameRoom.BeginGame(-1);
-			mClientGameRoom.SetStatus(EGameRoomStatus.E_GameGoing);
+			mClientGameRoom.SetStatus(EGameRoomStatus.InBattle);
 			mEnvironment.OnLogicEvent(LogicRunEvent.AckGameGo, 0);
 		}
 
@@ -980,7 +980,7 @@ namespace PWClientLogic
 
 			if (LogicSingleton<DebugConfig>.Inst.BoardLog) LogHelper.InfoFormat("On ack start game scene, srv tail tick {0} -----------------------------------------", msg.SrcTailTick);
 			mClientGameRoom.gameRoom.BeginGame(msg.SrcTailTick);
-			mClientGameRoom.SetStatus(EGameRoomStatus.E_GameGoing);
+			mClientGameRoom.SetStatus(EGameRoomStatus.InBattle);
 			mEnvironment.OnLogicEvent(LogicRunEvent.AckGameGo, msg.Err);
 		} // OnAckStartGameSceneMessage() 
 
@@ -1000,7 +1000,7 @@ namespace PWClientLogic
             mClientGameRoom.gameRoom.ReceiveTickBucketInputFromArbiter(tbi);
 		}
 
-		public void SendGMCmd(string cmd, Group des = Group.Gate_0) {
+		public void SendGMCmd(string cmd, Group des = Group.Gateway) {
 			LogHelper.InfoFormat("Send gm cmd : '{0}' to {1}.", cmd, des);
 
 			string[] seg_list = cmd.Split(' ');
@@ -1113,9 +1113,9 @@ namespace PWClientLogic
 			if (LogicSingleton<DebugConfig>.Inst.VitalLog) LogHelper.Info("Portrait list : " + mFixedPortraitList.ToString());
 
 			// ---------------------------------------- overwrite some cfg value 
-			if (mClientGlobal.VarFind("UnitCutDownHpChance")) CyroZa.LogicSingleton<GlobalCfg>.Inst.UnitCutDownHpChance = mClientGlobal.VarGetFloat("UnitCutDownHpChance");
-			if (mClientGlobal.VarFind("UnitOneShootDownChance")) CyroZa.LogicSingleton<GlobalCfg>.Inst.UnitOneShootDownChance = mClientGlobal.VarGetFloat("UnitOneShootDownChance");
-			if (mClientGlobal.VarFind("UnitTurnUpHpRatio")) CyroZa.LogicSingleton<GlobalCfg>.Inst.UnitTurnUpHpRatio = mClientGlobal.VarGetFloat("UnitTurnUpHpRatio");
+			if (mClientGlobal.VarFind("UnitCutDownHpChance")) CyroZa.LogicSingleton<GlobalCfg>.Inst.UnitCutDownHpChance = mClientGlobal.VarGetFloat("UnitCutDownHpChance", dfloat.zero);
+			if (mClientGlobal.VarFind("UnitOneShootDownChance")) CyroZa.LogicSingleton<GlobalCfg>.Inst.UnitOneShootDownChance = mClientGlobal.VarGetFloat("UnitOneShootDownChance", dfloat.zero);
+			if (mClientGlobal.VarFind("UnitTurnUpHpRatio")) CyroZa.LogicSingleton<GlobalCfg>.Inst.UnitTurnUpHpRatio = mClientGlobal.VarGetFloat("UnitTurnUpHpRatio", dfloat.zero);
 			if (LogicSingleton<DebugConfig>.Inst.VitalLog) LogHelper.InfoFormat("After overwrite some var in global cfg : '{0}', '{1}', '{2}', '{3}'.",
 					CyroZa.LogicSingleton<GlobalCfg>.Inst.UnitCutDownHpChance,
 					"",
@@ -1541,7 +1541,7 @@ namespace PWClientLogic
 				mRewardRaceRoomState.LoadFromBinary(ack.RRRoomStatus);
 			}
 
-			Environment.OnLogicEvent(LogicRunEvent.NotifyRewardRaceRoomeState, ack);
+			Environment.OnLogicEvent(LogicRunEvent.AckCreateRewardRace, ack);
 		} // OnAckCreateRewardRaceMessage() 
 
 		/// <summary>
@@ -1577,7 +1577,7 @@ namespace PWClientLogic
 				return ;
 			}
 			req.RoomNum = rrroom_num;
-			req.Op = ERewardRaceRegOp.QuitReg;
+			req.Op = ERewardRaceRegOp.Quit;
 			client.SendCustomMsgToGate(req);
 		} // ReqQuitRewardRace() 
 
@@ -1589,7 +1589,7 @@ namespace PWClientLogic
 				return ;
 			}
 			req.RoomNum = rrroom_num;
-			req.Op = ERewardRaceRegOp.Start;
+			req.Op = ERewardRaceRegOp.StartBattle;
 			client.SendCustomMsgToGate(req);
 		} // ReqStartRewardRace() 
 
@@ -1648,7 +1648,7 @@ namespace PWClientLogic
 			if (0 != ack.GoldIP || 0 != ack.CouponIP) {
 				if (LogicSingleton<DebugConfig>.Inst.IncomePointLog) LogHelper.InfoFormat("On ack get income point : pp '{0}', w {1}, goal {2}. Get : g-ip {3}, c-ip {4}.   //   //   //   //   //   //   //   //   //   //   //   //   //   //", ack.PPS, ack.PPW, ack.PPG, ack.GoldIP, ack.CouponIP);
 				CmpGameBoardAirBattle da = GetLocalGameBoard();
-				if (null != da) da.ChangeIncomePoint(EChangeIncomePointCause.Shoot, ack.GoldIP, ack.CouponIP);
+				if (null != da) da.ChangeIncomePoint(EChangeIncomePointCause.AddByServer, ack.GoldIP, ack.CouponIP);
 			}
 		} // OnAckGetIncomePointMessage() 
 
@@ -1676,9 +1676,9 @@ namespace PWClientLogic
 				return;
 			}
 
-			// A BoomGift ack resets the board's pending boom request list that
+			// A Bomber ack resets the board's pending boom request list that
 			// OnNotifyHitDownUnitMessage set up.
-			if (EUnitL2Type.BoomGift == cfg.UnitL2Type) {
+			if (EUnitL2Type.Bomber == cfg.UnitL2Type) {
 				CmpGameBoardAirBattle ab = GetLocalGameBoard();
 				if (null != ab) ab.ResetReqBoomEnemyList();
 			}
@@ -1723,9 +1723,9 @@ namespace PWClientLogic
 					LogHelper.Info(string.Format("Kill unit by srv failed ! ub {0}, cfg '{1}', lvl {2}, last_hp {3}. fail code {4}.", 
 							cmp.Obj.Id, cmp.unitCfgData.dataId, cmp.unitCfgData.Level, final_hp, nav_err));
 				}
-				// A downed BoomGift unit sets up the request list of enemies to blow up; the
+				// A downed Bomber unit sets up the request list of enemies to blow up; the
 				// matching ack in OnAckHitDownUnitMessage resets that list.
-				if (EUnitL2Type.BoomGift == cfg.UnitL2Type) {
+				if (EUnitL2Type.Bomber == cfg.UnitL2Type) {
 					ab.SetupReqBoomEnemyList();
 				}
 			}

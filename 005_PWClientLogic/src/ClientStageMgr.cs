@@ -158,7 +158,7 @@ namespace PWClientLogic
             return 0;
         }
 
-        public override void ChangeState(string state, bool delay)
+        public override void ChangeState(string state, bool delay = true)
         {
             if (LogicSingleton<DebugConfig>.Inst.VitalLog)
                 LogHelper.Inst.Log.InfoFormat("Client stage mgr : Change to '{0}', delay {1}.  C  C  C  C  C  C  C  C  C  C  C  C", state, delay);

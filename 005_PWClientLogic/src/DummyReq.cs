@@ -3,7 +3,6 @@ using System;
 using JALNEDOR;
 using ElnoNia;
 
-using GameCommand;
 
 
 namespace PWClientLogic

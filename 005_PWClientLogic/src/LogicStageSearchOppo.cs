@@ -31,7 +31,7 @@ namespace PWClientLogic {
         /// </summary>
         public override void Exit()
         {
-            ClientGateNode client = LogicSingleton<ClientLogicCore>.Inst.client;
+            Client client = LogicSingleton<ClientLogicCore>.Inst.client;
 
             ReqQuickMatchMessage req_msg = new ReqQuickMatchMessage();
             req_msg.WorkNum = mWorkNum;
@@ -53,7 +53,7 @@ namespace PWClientLogic {
         }
         void SendQuickMatchHeartbeat()
         {
-            ClientGateNode client = LogicSingleton<ClientLogicCore>.Inst.client;
+            Client client = LogicSingleton<ClientLogicCore>.Inst.client;
             ReqQuickMatchMessage req_msg = new ReqQuickMatchMessage();
             req_msg.WorkNum = mWorkNum;
             req_msg.ReqStart = true;

@@ -2,9 +2,7 @@ using System;
 
 using JALNEDOR;
 
-using GameCommand;
 
-using LibMath;
 
 using PWClientLogic;
 
@@ -63,7 +61,7 @@ namespace ElnoNia
         public override void Update(long ElapseMSInput)
         {
             // Top-ups are requested only while the match is playing.
-            if (this.mCmpBoard.gameStatus != EGameStatus.EGS_Playing)
+            if (this.mCmpBoard.gameStatus != EGameStatus.Running)
             {
                 return;
             }
