@@ -6,8 +6,8 @@ using GarteVik;
 namespace PWClientLogic
 {
     /// <summary>
-    /// Picks the board event sender. Local boards use the local arbiter only in no-network mode and
-    /// otherwise send remotely. Dummy and unknown modes get the dummy sender.
+    /// Picks the board event sender. The local player's (Motivate) board uses the local arbiter only
+    /// in no-network mode and otherwise sends remotely. Viewer and unknown modes get the dummy sender.
     /// </summary>
     public class BlockGameBoardEventSenderCreator : CyroZa.LogicSingleton<BlockGameBoardEventSenderCreator>, IBlockGameBoardEventSenderCreator
     {
@@ -15,12 +15,12 @@ namespace PWClientLogic
         {
             switch (board_mode)
             {
-                case EGameBoardMode.Local:
+                case EGameBoardMode.Motivate:
                     if (LogicSingleton<DebugConfig>.Inst.NoNetwork)
                         return new BlockGameBoardEventSenderLocal(LogicSingleton<ClientLogicCore>.Inst.localArbiter, LogicSingleton<ClientLogicCore>.Inst.clientGameRoom.gameRoom, cmp_board);
                     return new BlockGameBoardEventSenderRemote(cmp_board);
 
-                case EGameBoardMode.Dummy:
+                case EGameBoardMode.Viewer:
                     return new BlockGameBoardEventSenderDummy();
             }
 

@@ -16,12 +16,12 @@ namespace PWClientLogic
         // room level single player
         public static DataVessel MakeBattleSettingsForSinglePlayer(int level)
         {
-            // Room mode follows NoNetwork: Local with no network, Remote otherwise.
-            EGameRoomMode room_mode = EGameRoomMode.Remote;
+            // Room mode follows NoNetwork: PVELocal with no network, SingleOnline otherwise.
+            EGameRoomMode room_mode = EGameRoomMode.SingleOnline;
             if (LogicSingleton<DebugConfig>.Inst.NoNetwork)
-                room_mode = EGameRoomMode.Local;
+                room_mode = EGameRoomMode.PVELocal;
             else
-                room_mode = EGameRoomMode.Remote;
+                room_mode = EGameRoomMode.SingleOnline;
 
             sBattleSettings.Clear(false);
             sBattleSettings.VarSetInt("LevelId", level);

@@ -69,7 +69,7 @@ namespace PWClientLogic
 
         public void InitGameSceneImp(EGameRoomMode scene_mode, int cur_bd_index, ListEx<EGameBoardMode> mode_list, IBlockGameBoardEventSenderCreator sender_creator, DataVessel room_param, ListEx<DataVessel> player_data_list)
         {
-            this.mGameRoom.InitGameScene(LogicSingleton<ClientLogicCore>.Inst.tileMapMgr, EGameType.AirBattleXXL, scene_mode, cur_bd_index, mode_list, sender_creator, room_param, player_data_list, LogicSingleton<ClientLogicCore>.Inst.roomRule, LogicSingleton<ClientLogicCore>.Inst.roomUnitCfg, LogicSingleton<ClientLogicCore>.Inst.clientGlobal);
+            this.mGameRoom.InitGameScene(LogicSingleton<ClientLogicCore>.Inst.tileMapMgr, EGameType.XXL, scene_mode, cur_bd_index, mode_list, sender_creator, room_param, player_data_list, LogicSingleton<ClientLogicCore>.Inst.roomRule, LogicSingleton<ClientLogicCore>.Inst.roomUnitCfg, LogicSingleton<ClientLogicCore>.Inst.clientGlobal);
             CmpBlockPlayerData player_data = LogicSingleton<ClientLogicCore>.Inst.cmpPlayerData;
             // The local player's role properties are reset every time a scene is set up.
             CmpBlockPlayerData.ResetProperty(player_data.roleData);

@@ -946,7 +946,7 @@ namespace PWClientLogic
 		public void OnNotifyInitGameSceneMessageDummy() {
 			LogicStageBattle stageBattle = (LogicStageBattle)CyroZa.LogicSingleton<ClientLogicCore>.Inst.StageMgr.GetState("Battle");
 			if (null != stageBattle) {
-				stageBattle.SetRoomParam_Local(EGameRoomMode.RM_Sample);
+				stageBattle.SetRoomParam_Local(EGameRoomMode.PVELocal);
 			}
 
 			CyroZa.LogicSingleton<ClientLogicCore>.Inst.StageMgr.ChangeState("Battle");

@@ -92,32 +92,32 @@ namespace PWClientLogic {
 			IBlockGameBoardEventSenderCreator event_delivery = null;
 			switch (mSceneMode)
 			{
-				case EGameRoomMode.ComputerLocal:
-				case EGameRoomMode.Room:
+				case EGameRoomMode.PVELocal:
+				case EGameRoomMode.SingleOnline:
 				{
 					event_delivery = LogicSingleton<BlockGameBoardEventSenderCreator>.Inst;
-					// Exactly one board is Role, the one at the current index; a negative index
-					// makes every board NPC.
+					// Exactly one board is Motivate, the one at the current index; a negative index
+					// makes every board Viewer.
 					for (int i = 0; i < mPlayerSlotCount; ++i)
 					{
 						if (mCurBoardIndex >= 0 && i == mCurBoardIndex)
 						{// role
-							mBoardModeList.Add(EGameBoardMode.Role);
+							mBoardModeList.Add(EGameBoardMode.Motivate);
 						}
 						else
 						{//npc
-							mBoardModeList.Add(EGameBoardMode.NPC);
+							mBoardModeList.Add(EGameBoardMode.Viewer);
 						}
 					}
 					break;
 				}
-				case EGameRoomMode.Dummy:
+				case EGameRoomMode.AllViewer:
 				{
-					// Dummy battles use the dummy sender creator and never mark a board as Role.
+					// AllViewer battles use the dummy sender creator and never mark a board as Motivate.
 					event_delivery = LogicSingleton<BlockGameBoardEventSenderCreatorDummy>.Inst;
 					for (int i = 0; i < mPlayerSlotCount; ++i)
 					{
-						mBoardModeList.Add(EGameBoardMode.NPC);
+						mBoardModeList.Add(EGameBoardMode.Viewer);
 					}
 					break;
 				}
@@ -193,9 +193,9 @@ namespace PWClientLogic {
 		{
 			switch (mSceneMode)
 			{
-				case EGameRoomMode.ComputerLocal:
-				case EGameRoomMode.Room:
-				case EGameRoomMode.Dummy:
+				case EGameRoomMode.PVELocal:
+				case EGameRoomMode.SingleOnline:
+				case EGameRoomMode.AllViewer:
 				{
 					LogicSingleton<ClientLogicCore>.Inst.ReqStartGameScene();
 					break;

@@ -38,8 +38,9 @@ namespace ElnoNia
             {
                 return;
             }
-            // Only non-Data events are logged, and only for boards that opt into printing.
-            if (re.GetEventType() != ERecordEventType.Data)
+            // Only events other than the tick-bucket tail are logged, and only for boards that opt
+            // into printing.
+            if (re.GetEventType() != ERecordEventType.TickBucketTail)
             {
                 if (CmpGameBoardAirBattle.NeedPrintEvent(this.mCmpBoard.boardIndex))
                 {
