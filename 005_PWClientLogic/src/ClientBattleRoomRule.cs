@@ -16,21 +16,21 @@ namespace PWClientLogic
         // room level single player
         public static DataVessel MakeBattleSettingsForSinglePlayer(int level)
         {
-            // Room mode follows NoNetwork: Local with no network, Remote otherwise.
-            EGameRoomMode room_mode = EGameRoomMode.Remote;
+            // Room mode follows NoNetwork: PVELocal with no network, SingleOnline otherwise.
+            EGameRoomMode room_mode = EGameRoomMode.SingleOnline;
             if (LogicSingleton<DebugConfig>.Inst.NoNetwork)
-                room_mode = EGameRoomMode.Local;
+                room_mode = EGameRoomMode.PVELocal;
             else
-                room_mode = EGameRoomMode.Remote;
+                room_mode = EGameRoomMode.SingleOnline;
 
             sBattleSettings.Clear(false);
             sBattleSettings.VarSetInt("LevelId", level);
             sBattleSettings.VarSetInt("RoomMode", (int)room_mode);
             sBattleSettings.VarSetInt("RoomBonusType", 0);
-            // One player under the SelfBattle rule. The duration and goal score are set so large
+            // One player under the Single rule. The duration and goal score are set so large
             // that in practice they never end a match.
             sBattleSettings.VarSetInt("RoomMaxPlayerCount", 1);
-            sBattleSettings.VarSetInt("GameRule", (int)EBattleXXLGameRule.SelfBattle);            
+            sBattleSettings.VarSetInt("GameRule", (int)EGameRule.Single);            
             sBattleSettings.VarSetLong("RoomMaxDurationMS", 999999000L);
             sBattleSettings.VarSetLong("RoomGoalScore", 999999000L);
             return sBattleSettings;
