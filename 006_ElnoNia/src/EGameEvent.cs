@@ -137,6 +137,8 @@ namespace ElnoNia
 		NoEnoughGold_ChangeMultiple,
 		STATE_BEFORE_ENTER,
 		BOARD_READY_STATE,
-		BOARD_LEVEL_END_TICK
+		BOARD_LEVEL_END_TICK,
+		BuildPanelInfo,
+		NtfVersion
 	}
 }

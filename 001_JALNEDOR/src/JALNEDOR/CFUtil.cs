@@ -9,8 +9,8 @@ namespace JALNEDOR
     public abstract class Singleton<T> : IDisposable where T : Singleton<T>, new()
     {
         protected static T sInstance;
-        protected abstract void OnCreate();
-        protected abstract void OnDispose();
+        protected virtual void OnCreate() { }
+        protected virtual void OnDispose() { }
         static object locker = new System.Object();
         public static T Inst { get { return Instance; } }
         public static T Instance {
