@@ -1,7 +1,6 @@
 using UnityEngine;
 using ElnoNia;
 using CyroZa;
-using CyroZaCore;
 using DG.Tweening;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using xc;
 using UnityEngine.UI;
 using View;
 

@@ -8,7 +8,6 @@ using View;
 using DG.Tweening;
 using CyroZa;
 using IntMath;
-using Describe;
 
 using ClientLogicCore = PWClientLogic.ClientLogicCore;
 using LogicStageLobby = PWClientLogic.LogicStageLobby;

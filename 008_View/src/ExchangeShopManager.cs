@@ -2,11 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using CyroZa;
 using View;
-using View.Proto;
 using System;
 using UnityEngine.UI;
-using View.Struct_Message_Complete;
-using Proto;
 using IntMath;
 public class ExchangeShopManager
 {

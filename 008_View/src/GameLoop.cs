@@ -1,4 +1,3 @@
-using EventLib;
 using ElnoNia;
 using CyroZa;
 using UnityEngine;

@@ -6,10 +6,8 @@ using PWClientLogic;
 using CyroZa;
 #if !NO_UNITY
 #endif
-using TaskChainHelper;
 using System;
 using ElnoNia;
-using Message;
 
 public class LoginPanel : UIBase
 {

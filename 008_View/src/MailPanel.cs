@@ -1,13 +1,11 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using UIToolKit;
 using UnityEngine.UI;
 using View;
 using CyroZa;
 using ElnoNia;
 using PWClientLogic;
-using GameClientCN;
 using UnityEngine.Events;
 
 

@@ -5,10 +5,8 @@ using UnityEngine;
 using CyroZa;
 using UnityEngine.UI;
 using View;
-using View.Proto;
 using IntMath;
 using DG.Tweening;
-using Proto;
 using PWClientLogic;
 /// <summary>
 /// 公告

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using IntMath;
 using CyroZa;
-using CyroZaCore;
 using ElnoNia;
 using PWClientLogic;
 using View;

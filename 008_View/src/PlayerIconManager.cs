@@ -1,10 +1,7 @@
 using UnityEngine;
 using CyroZa;
 using View;
-using View.Proto;
 using UnityEngine.UI;
-using View.Struct_Message_Complete;
-using Proto;
 using IntMath;
 public class PlayerIconManager 
 {  

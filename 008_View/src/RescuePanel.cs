@@ -1,7 +1,6 @@
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using Proto;
 using PWClientLogic;
 using ElnoNia;
 using IntMath;

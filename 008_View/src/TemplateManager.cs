@@ -1,4 +1,3 @@
-using xc;
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;

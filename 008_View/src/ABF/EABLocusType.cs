@@ -2,7 +2,6 @@ using PWClientLogic;
 using CyroZa;
 using UnityEngine;
 using UnityEngine.Networking;
-using static BaseAssetBundleMgr;
 
 namespace ABF
 {

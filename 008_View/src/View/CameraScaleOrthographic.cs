@@ -1,6 +1,5 @@
 using UnityEngine;
 using JALNEDOR;
-using Logic;
 
 namespace View
 {

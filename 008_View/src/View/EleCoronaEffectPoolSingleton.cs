@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using CFrameWork;
-using CFUtilPoolLib;
 
 namespace View
 {

@@ -7,8 +7,6 @@ using UnityEngine;
 using ElnoNia;
 using IntMath;
 using UnityEngine.Events;
-using TableCfg;
-using GarteVik.Plugin.UnitBuff;
 using GarteVik;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using PWUnityPackage;
 using CyroZa;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using JALNEDOR;
-using CF.FSM;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using CF.FSM;
 using LitJson;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using CyroZa;
 using ElnoNia;
-using Mogo.GameData;
-using TableCfg;
 using IntMath;
 
 namespace View
