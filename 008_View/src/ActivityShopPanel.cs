@@ -5,6 +5,7 @@ using PWClientLogic;
 using ElnoNia;
 using System.Collections.Generic;
 using View;
+using JALNEDOR;
 
 /// <summary>
 /// Lists the activity shop's goods, refreshes their icons and purchase cooldown once a second, and

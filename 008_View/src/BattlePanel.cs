@@ -13,6 +13,7 @@ using ClientLogicCore = PWClientLogic.ClientLogicCore;
 using LogicStageLobby = PWClientLogic.LogicStageLobby;
 
 using ElnoNia;
+using JALNEDOR;
 using Random = UnityEngine.Random;
 
 //战斗面板

@@ -4,6 +4,7 @@ using UnityEngine;
 using IntMath;
 using View;
 using System;
+using JALNEDOR;
 
 /// <summary>
 /// Pooled explosion effect that returns itself to the pool once its animation has played through.

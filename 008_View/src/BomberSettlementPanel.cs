@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using IntMath;
 using View;
 using System;
+using JALNEDOR;
 
 /// <summary>
 /// Pooled reward popup that shows a gold amount and returns to the pool when its animation ends.

@@ -7,6 +7,7 @@ using View;
 
 using System.Collections.Generic;
 using System.Linq;
+using JALNEDOR;
 
 /// <summary>
 /// Lets the player pick one preset portrait and submits its URL on confirm.

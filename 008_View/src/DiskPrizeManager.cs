@@ -5,6 +5,7 @@ using View;
 using System.Xml;
 using UnityEngine.UI;
 using IntMath;
+using JALNEDOR;
 public class DiskPrizeManager
 {
     public  List<DiskPrizeData> mDiskPrizeData = new List<DiskPrizeData>();

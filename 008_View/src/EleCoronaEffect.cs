@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using IntMath;
 using View;
 using System;
+using JALNEDOR;
 
 /// <summary>
 /// Pooled gold explosion that shows the amount at a board position and returns to the pool when the

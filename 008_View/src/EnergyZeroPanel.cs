@@ -6,6 +6,7 @@ using View;
 using CyroZa;
 using ElnoNia;
 using PWClientLogic;
+using JALNEDOR;
 
 //体力为0的界面
 public class EnergyZeroPanel : UIBase

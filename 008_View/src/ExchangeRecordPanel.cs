@@ -7,6 +7,7 @@ using ElnoNia;
 using System.Collections.Generic;
 using System.Linq;
 using View;
+using JALNEDOR;
 
 /// <summary>
 /// Shows exchange orders, meaning rows whose OrderFormType is 1, with their state and a detail

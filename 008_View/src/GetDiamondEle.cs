@@ -4,6 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using View;
+using JALNEDOR;
 
 /// <summary>
 /// Pooled coupon pop-up; plays a sound and shows the amount, then goes back to its pool when its

@@ -278,12 +278,12 @@ public class IntegralExchangePanel : View.UIBase
                 if (coupon < IntText_Price)
                 {
                     string strInt = View.MultiTextMgr.FormatStringByKey("IntegralTipsPanel3_no_02");
-                    View.TipsManagerPanel.ShowWarningTipText(strInt);
+                    TipsManagerPanel.ShowWarningTipText(strInt);
                 }
                 else if (gold < IntText_Price2)
                 {
                     string strInt = View.MultiTextMgr.FormatStringByKey("IntegralTipsPanel3_no_01");
-                    View.TipsManagerPanel.ShowWarningTipText(strInt);
+                    TipsManagerPanel.ShowWarningTipText(strInt);
                 }
 
             }

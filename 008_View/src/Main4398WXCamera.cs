@@ -1,4 +1,5 @@
 using UnityEngine;
+using JALNEDOR;
 
 public class Main4398WXCamera : MonoBehaviour
 {

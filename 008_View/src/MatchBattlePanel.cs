@@ -6,6 +6,7 @@ using View;
 using System;
 using PWClientLogic;
 using ElnoNia;
+using JALNEDOR;
 
 public class MatchBattlePanel : View.UIBase
 {

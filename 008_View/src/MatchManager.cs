@@ -7,6 +7,7 @@ using PWClientLogic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JALNEDOR;
 
 /// <summary>
 /// Singleton that fills the match room, live leaderboard and settlement screens from the server's

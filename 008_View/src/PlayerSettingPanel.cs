@@ -4,6 +4,7 @@ using CyroZa;
 using UnityEngine;
 using UnityEngine.UI;
 using View;
+using JALNEDOR;
 
 /// <summary>
 /// Settings panel: audio and camera-shake toggles persisted in player prefs, player ID, nickname

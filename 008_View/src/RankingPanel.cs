@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using View;
+using JALNEDOR;
 
 /// <summary>
 /// Leaderboard panel: tabs per currency, each showing up to the top 20 players sorted by value.

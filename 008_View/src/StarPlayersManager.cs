@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using View;
+using JALNEDOR;
 
 /// <summary>
 /// 名帖管理器

@@ -6,6 +6,7 @@ using PWClientLogic;
 using CyroZa;
 using View;
 using ElnoNia;
+using JALNEDOR;
 
 /// <summary>
 /// 道具商店

@@ -5,6 +5,7 @@ using System.Text;
 using View;
 using DG.Tweening;
 using ElnoNia;
+using JALNEDOR;
 /// <summary>
 /// 工具类
 /// </summary>
@@ -241,10 +242,10 @@ public class UtilTools
             return false;
 
         // Reuses an open GuidePanel and creates one only if none exists.
-        GuidePanel guidePanel = View.SingletonView<UIMgr>.Instance.Get<GuidePanel>() as GuidePanel;
+        GuidePanel guidePanel = SingletonView<UIMgr>.Instance.Get<GuidePanel>() as GuidePanel;
         if (null == guidePanel)
         {
-            guidePanel = View.SingletonView<UIMgr>.Instance.CreateUI<GuidePanel>(true) as GuidePanel;
+            guidePanel = SingletonView<UIMgr>.Instance.CreateUI<GuidePanel>(true) as GuidePanel;
         }
 
         if (null == guidePanel)

@@ -5,6 +5,7 @@ using System;
 using ElnoNia;
 using PWClientLogic;
 using CyroZa;
+using JALNEDOR;
 namespace RedPoint
 {
     /// <summary>

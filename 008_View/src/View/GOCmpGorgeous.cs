@@ -1,6 +1,7 @@
 using ElnoNia;
 using CyroZa;
 using UnityEngine;
+using JALNEDOR;
 
 namespace View
 {

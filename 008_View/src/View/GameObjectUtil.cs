@@ -5,6 +5,7 @@ using UnityEngine;
 using ElnoNia;
 using IntMath;
 using PWClientLogic;
+using JALNEDOR;
 
 namespace View
 {

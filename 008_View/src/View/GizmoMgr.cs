@@ -5,6 +5,7 @@ using System;
 using IntMath;
 using ElnoNia;
 using CyroZa;
+using JALNEDOR;
 namespace View
 {
     /// <summary>

@@ -4,6 +4,7 @@ using PWClientLogic;
 using ElnoNia;
 using CyroZa;
 using UnityEngine;
+using JALNEDOR;
 
 namespace View
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CyroZa;
 using ElnoNia;
 using UnityEngine;
+using JALNEDOR;
 namespace View
 {
     /// <summary>

@@ -7,6 +7,7 @@ using System.Linq;
 
 using UnityEngine;
 using CyroZa;
+using JALNEDOR;
 
 namespace View
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using CyroZa;
+using JALNEDOR;
 
 namespace View
 {

@@ -4,6 +4,7 @@ using UnityEngine;
 
 using ElnoNia;
 using CyroZa;
+using JALNEDOR;
 
 namespace View
 {

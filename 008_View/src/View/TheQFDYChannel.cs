@@ -5,7 +5,6 @@ using PWClientLogic;
 using System;
 using LitJson;
 using JALNEDOR;
-using JALNEDOR.Unity;
 
 namespace View
 {

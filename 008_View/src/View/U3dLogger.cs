@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using UnityEngine;
+using JALNEDOR;
 namespace View
 {
     /// <summary>

@@ -7,6 +7,7 @@ using CyroZa;
 using PWClientLogic;
 using GarteVik;
 using ElnoNia;
+using JALNEDOR;
 
 namespace View
 {

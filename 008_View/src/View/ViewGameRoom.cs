@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using CyroZa;
 using PWClientLogic;
 using ElnoNia;
+using JALNEDOR;
 
 namespace View
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using JALNEDOR;
-using JALNEDOR.Unity;
 using CyroZa;
 using PWClientLogic;
 using ElnoNia;

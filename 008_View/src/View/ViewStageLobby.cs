@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using JALNEDOR;
 using JALNEDOR.Base;
-using JALNEDOR.Unity;
 using CyroZa;
 using PWClientLogic;
 using ElnoNia;

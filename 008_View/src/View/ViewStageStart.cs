@@ -4,6 +4,7 @@ using CyroZa;
 using UnityEngine;
 using System;
 using View;
+using JALNEDOR;
 
 namespace View
 {

@@ -3,6 +3,7 @@ using CyroZa;
 using UnityEngine;
 using ElnoNia;
 using PWClientLogic;
+using JALNEDOR;
 
 
 namespace View

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ElnoNia;
 using PWClientLogic;
+using JALNEDOR;
 
 namespace View
 {

@@ -2,6 +2,7 @@ using CyroZa;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using JALNEDOR;
 
 namespace View
 {
