@@ -459,3 +459,28 @@ public class GameDefine
         return s;
     }
 }
+
+/// <summary>
+/// The levels GetColor and GetInt16Color take (its comment: 0 blue, 1 purple, 2 orange, 3 red, 4 gold).
+/// </summary>
+public enum QualityType
+{
+    Blue,
+    Purple,
+    Orange,
+    Red,
+    Gold
+}
+
+/// <summary>
+/// The item quality scale GetItemNameColor takes, lowest first.
+/// </summary>
+public enum ItemQualityType
+{
+    White,
+    Green,
+    Blue,
+    Purple,
+    Orange,
+    Red
+}

@@ -5,16 +5,12 @@ using DG.Tweening;
 using Framework;
 using GarteVik;
 using PWClientLogic;
-using PWResultCode;
 using ElnoNia;
 using CyroZa;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Utility;
 using View;
-using LogLevel = Framework.LogLevel;
-using ResultCode = PWResultCode.ResultCode;
 
 public sealed partial class MainPanel : UIBase
 {

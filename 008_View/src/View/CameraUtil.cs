@@ -18,5 +18,18 @@ namespace View
             return new Vector3(ret_3d.x / remove_scale.x, ret_3d.y / remove_scale.y, ret_3d.z / remove_scale.z);
         }
 
+        // 鼠标射线的命中点: the orthographic camera's ray through the mouse meets the board at the mouse's
+        // world point (scale removed as above); false when there is no main camera.
+        public static bool GetHitPointOfMouseRay(Vector3 mouse_pos, out Vector3 hit_point, Vector3 remove_scale)
+        {
+            hit_point = Vector3.zero;
+            if (null == Camera.main)
+            {
+                return false;
+            }
+            hit_point = CameraScreenToWorldPoint(mouse_pos, remove_scale);
+            return true;
+        }
+
     }
 }

@@ -399,11 +399,11 @@ namespace View
                 XVar r = null;
                 // The default's type decides how the key is read from disk, so reading one key as
                 // an int and later as a string returns whatever the first read cached.
-                if (def.Type == VarType.Int32)
+                if (def.Type == VarType.Int)
                 {
                     r = new XVar(PlayerPrefs.GetInt(name, def.GetInt()));
                 }
-                else if (def.Type == VarType.String)
+                else if (def.Type == VarType.Str)
                 {
                     r = new XVar(PlayerPrefs.GetString(name, def.GetStr()));
                 }
@@ -442,7 +442,7 @@ namespace View
                 v = mCache[k];
                 // A null value cached by PlayersPrefsCache_Get for an unsupported type makes this
                 // line throw, and that stops the save before PlayerPrefs.Save runs.
-                if (v.Type == VarType.Int32)
+                if (v.Type == VarType.Int)
                 {
                     // PlayerPrefs.GetInt returns 0 for a missing key, so a cached 0 that was never
                     // on disk counts as unchanged and is not written. It still reads back as 0.
@@ -457,7 +457,7 @@ namespace View
                             LogHelper.InfoFormat("PP int changed : '{0}', '{1}' >> '{2}'.", k, prev, curr);
                     }
                 }
-                else if (v.Type == VarType.String)
+                else if (v.Type == VarType.Str)
                 {
                     // A missing key reads back as an empty string, so a cached empty string is
                     // likewise not written.

@@ -247,7 +247,7 @@ namespace View
 
             // Relies on the enum order: every L2 type before Boss is treated as a normal unit with
             // a TopSpot/LvText label.
-            if ((int)hit_ub.unitCfgData.UnitL2Type < (int)EUnitCfgL2Type.Boss)
+            if ((int)hit_ub.unitCfgData.UnitL2Type < (int)EUnitL2Type.Boss)
             {
                 GameObject goc_level_root_go = hit_go.transform.Find("TopSpot").gameObject;
                 TextMesh ttm = goc_level_root_go.transform.Find("LvText").GetComponent<TextMesh>();

@@ -1,4 +1,3 @@
-using CFrameWork;
 using CyroZa;
 using ElnoNia;
 using System;
@@ -171,9 +170,9 @@ namespace View
                             if (null != down_task && string.IsNullOrEmpty(down_task.error))
                             {
                                 texture = down_task.texture as Texture2D;
-                                if (FileIOManager.CheckFileIsExist(path))
+                                if (File.Exists(path))
                                 {
-                                    FileIOManager.DeleteFile(path);
+                                    FileHelper.DeleteFile(path);
                                 }
                                 File.WriteAllBytes(path, down_task.bytes);
                                 if (LogicSingleton<DebugConfig>.Inst.DownImageLog)

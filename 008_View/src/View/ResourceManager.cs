@@ -109,9 +109,9 @@ namespace View
 
         //-------------------------------------------------------------
         // 加载资源对象 */ 
-        public UnityEngine.Object Load(string name, string path)
+        public UnityEngine.Object Load(string name, string rootPath)
         {
-            string fullName = MergePathAndName(name, path);
+            string fullName = MergePathAndName(name, rootPath);
             return Load(fullName);
         }
         public UnityEngine.Object Load(string fullName)

@@ -6,6 +6,14 @@ namespace View
 
     public class UIAnimation
     {
+        /// <summary>
+        /// The panel table's animation values (UiPanelTpl.OpenPanelAnimType/ClosePanelAnimType are shorts); EAT_NULL is no animation.
+        /// </summary>
+        public static class EAnimationType
+        {
+            public const short EAT_NULL = (short)UIPanelAnim.None;
+        }
+
         #region 界面动画
         /// <summary>
         /// 动画播放
