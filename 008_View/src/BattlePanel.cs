@@ -533,7 +533,7 @@ public class BattlePanel : UIBase
             int FitCount=0;
             // The recommendation does not depend on i, so it is the same on every pass of the
             // loop; the loop only searches for its index.
-            long count = CmpGameBoardAirBattle.GetRecommendedBetMultiple(ClientLogicCore.Inst.GetGold(), betMultipleList, ref FitCount);
+            long count = CmpGameBoardAirBattle.GetRecommendedBetMultiple(ClientLogicCore.Inst.GetGold(), betMultipleList, out FitCount);
             if (betMultipleList[i] == count)
             {
                 indexMultiple = i;

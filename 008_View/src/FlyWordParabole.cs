@@ -125,7 +125,7 @@ public class FlyWordParabole : MonoBehaviour, IDisposable, IObjInPoolEx
     public void StartRun(long gold , IntMath.DVector3 dp)
     {
         UIMgr mgr = SingletonView<UIMgr>.Instance;
-        BattlePanel panel = mgr.Get<BattlePanel>();
+        BattlePanel panel = mgr.Get<BattlePanel>() as BattlePanel;
         // With no battle panel open nothing is played or positioned, but the object stays checked
         // out until its animation ends.
         if (null == panel)

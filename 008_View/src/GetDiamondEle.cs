@@ -91,7 +91,7 @@ public class GetDiamondEle : MonoBehaviour, IDisposable, IObjInPoolEx
     public void StartRun(long coupon)
     {
         UIMgr mgr = SingletonView<UIMgr>.Instance;
-        BattlePanel panel = mgr.Get<BattlePanel>();
+        BattlePanel panel = mgr.Get<BattlePanel>() as BattlePanel;
         if ( null == panel)
         {
             return;

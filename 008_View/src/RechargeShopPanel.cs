@@ -8,6 +8,7 @@ using ElnoNia;
 using UnityEngine.Events;
 using PWClientLogic;
 using System.Linq;
+using CyroZa;
 
 public class RechargeShopPanel : UIBase
 {
@@ -221,7 +222,7 @@ public class RechargeShopPanel : UIBase
             // This channel shows a payment prompt with the pack ID instead of requesting an order
             // directly.
             case "wechat":
-                SingletonView<UIMgr>.Instance.CreateUI<PaymentTips>(id.ToString());
+                SingletonView<UIMgr>.Instance.CreateUI<PaymentTips>(true, id.ToString());
                 break;
         }
     }

@@ -130,7 +130,7 @@ public class SignInPanel : UIBase
             int ContinuousSignInCount = clientData.customData.VarGetInt("ContinuousSignInCount", 0);
             int _currRewardID = 0;
             int _consequentIndex = 0;
-            CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.GetSignInDailyProgress(ref _currRewardID, ref _consequentIndex);
+            CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.GetSignInDailyProgress(out _currRewardID, out _consequentIndex);
             //领取完毕
             if (i <= _currRewardID-1)
             {
@@ -176,7 +176,7 @@ public class SignInPanel : UIBase
         int ContinuousSignInCount = clientData.customData.VarGetInt("ContinuousSignInCount", 0);
         int _currRewardID = 0;
         int _consequentIndex = 0;
-        CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.GetSignInDailyProgress(ref _currRewardID, ref _consequentIndex);
+        CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.GetSignInDailyProgress(out _currRewardID, out _consequentIndex);
         // A request is sent only for the slot at _currRewardID, and only when _consequentIndex is
         // nonzero. Other slots do nothing when clicked.
         if (Index == _currRewardID && _consequentIndex != 0)

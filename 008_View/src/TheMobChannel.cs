@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using CF.AssetBundle;
 
 using CyroZa;
 using ElnoNia;

@@ -211,9 +211,9 @@ public class TipsManagerPanel : View.UIBase
      * btnCancelDele：只用2个按钮时的按钮点击回调
      * strBtnOkValueKey：只用1个按钮时的确定按钮的显示文本
      */
-    public static void BoxTipText(string titleKey, string contentKey, ButtonNumType buttonNumType, bool bUseCloseBtn, 
-        PointerClickListener.VoidDelegate btnOkDele,
-        PointerClickListener.VoidDelegate btnCancelDele,
+    public static void BoxTipText(string titleKey, string contentKey, ButtonNumType buttonNumType, bool bUseCloseBtn = false, 
+        PointerClickListener.VoidDelegate btnOkDele = null,
+        PointerClickListener.VoidDelegate btnCancelDele = null,
         string strBtnOkValueKey = "")
     {
         //创建tipsmanagerPanel

@@ -447,7 +447,7 @@ public class UIExchangeShopPanel : UIBase
         }
 
         var reList = new List<string>();
-        if (EForbidExchangeReason.None != LogicSingleton<ClientLogicCore>.Inst.AllowBuyCheckMix(strShopIdex, ref tip, reList, print))
+        if (EForbidExchangeReason.Null != LogicSingleton<ClientLogicCore>.Inst.AllowBuyCheckMix(strShopIdex, out tip, reList, print))
         {
             if (show_dlg)
             {
@@ -576,8 +576,8 @@ public class UIExchangeShopPanel : UIBase
                 Data comData = shopitem.GetComponent<Data>();
                 // Items without a Data component, or whose id has no shop entry, are hidden on
                 // every tab except the first.
-                ExchangeShopData exData = comData == null ? null : ExchangeShopManager.Instance.GetExchangeShopInfo(comData.IData);
-                if (exData != null && nPageIndex == exData.TabType)
+                ExchangeShopData? exData = comData == null ? (ExchangeShopData?)null : ExchangeShopManager.Instance.GetExchangeShopInfo(comData.IData);
+                if (exData != null && nPageIndex == exData.Value.TabType)
                 {
                     UtilTools.SetActiveSafe(shopitem, true);
                 }
@@ -647,7 +647,7 @@ public class UIExchangeShopPanel : UIBase
     private void OnClick_TipsPanel_2_Ok(GameObject go)
     {
         // For types 1 and 2 the request carries only the item id, with no contact details.
-        LogicSingleton<ClientLogicCore>.Instance.ReqExchange(nShopIndex.ToString());
+        LogicSingleton<ClientLogicCore>.Instance.ReqExchange(nShopIndex.ToString(), "", "", "", "", "");
     }
 
 
@@ -672,7 +672,7 @@ public class UIExchangeShopPanel : UIBase
         // mismatch keeps the dialog open with a warning.
         if (Tel1 != null && Tel2 != null && Tel1 == Tel2)
         {
-            LogicSingleton<ClientLogicCore>.Instance.ReqExchange(exData.ID.ToString(), PlayerName, Tel1);
+            LogicSingleton<ClientLogicCore>.Instance.ReqExchange(exData.ID.ToString(), PlayerName, Tel1, "", "", "");
             // The close animation runs after the request is sent, but the inputs are kept. Only
             // the Back handler clears them.
             Animator animator = EXCTipsPanel_4.GetComponent<Animator>();
@@ -715,7 +715,7 @@ public class UIExchangeShopPanel : UIBase
             return;
         }
 
-        LogicSingleton<ClientLogicCore>.Instance.ReqExchange(exData.ID.ToString(), PlayerName, Tel1, PostCode, Location);
+        LogicSingleton<ClientLogicCore>.Instance.ReqExchange(exData.ID.ToString(), PlayerName, Tel1, PostCode, Location, "");
         Animator animator = EXCTipsPanel_5.GetComponent<Animator>();
         animator.SetBool("scale_open", false);
         animator.SetBool("scale_close", true);

@@ -1084,10 +1084,10 @@ namespace View
 
             LogHelper.InfoFormat("Get ack rrr op : op {0}, err {1}.  ===================", amsg.Op, amsg.Err);
 
-            if (amsg.Op == ERewardRaceRegOp.ERewardRaceRegOp_Start)
+            if (amsg.Op == ERewardRaceRegOp.StartBattle)
             {
             }
-            else if (amsg.Op == ERewardRaceRegOp.ERewardRaceRegOp_Cancel)
+            else if (amsg.Op == ERewardRaceRegOp.Quit)
             {
                 //取消报名
                 var uibase = SingletonView<UIMgr>.Instance.Get<MatchPanel>();
@@ -1116,7 +1116,7 @@ namespace View
                 LogHelper.InfoFormat("Get notify rr state : state {0}, RRRoom data:\n{1}", amsg.State, LogicSingleton<ClientLogicCore>.Inst.rewardRaceRoomState.ToString());
             }
 
-            if (amsg.State != EGameRoomStatus.EGameRoomStatus_Close)
+            if (amsg.State != EGameRoomStatus.Closed)
             {
                 var room_dv = LogicSingleton<ClientLogicCore>.Inst.rewardRaceRoomState;
                 // The panel data is refreshed only when both the logic room state and the
@@ -1191,7 +1191,7 @@ namespace View
                     battle_panel.BattlePreInit(real_str, (int)notifytype);
                 }
 
-                if(notifytype == EGameNotifyType.EGameNotifyType_LuckyDraw)
+                if(notifytype == EGameNotifyType.RouletteNews)
                 {
                     LogHelper.InfoFormat("Get ack rrr op : notify.TextKey-*---- {0}, notify.VarListInText.ToArray()----- {1}.  ===================", amsg.TextKey, amsg.VarListInText.ToArray());
                     LogHelper.InfoFormat("大转盘------------------- {0}", real_str);

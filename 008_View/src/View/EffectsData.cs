@@ -87,6 +87,7 @@ namespace View
         SpeedUp, // 加速
         MaxSpeed,// 匀速
         SpeedDown,// 减速
+        Init,     // before the first ReqSpeedUp
     }
 
     /// <summary>

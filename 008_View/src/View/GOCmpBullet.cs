@@ -57,7 +57,7 @@ namespace View
         {
             // It moves only while the game is running, and only when the logic layer is not
             // already moving bullets.
-            if (mBoard.gameStatus != EGameStatus.EGS_GameStart)
+            if (mBoard.gameStatus != EGameStatus.Running)
             {
                 return;
             }
@@ -169,11 +169,11 @@ namespace View
                                 // above it have the hit requested from the server.
                                 if (hit_ub.unitCfgData.Level < mBoard.GetMiniUnitLevelToReqHitDown())
                                 {
-                                    hit_ub.ChangeHp(-mCmpBullet.mDamage, EChangeHpCause.Hit);
+                                    hit_ub.ChangeHp(-mCmpBullet.mDamage, EChangeHpCause.BulletHit);
                                 }
                                 else
                                 {
-                                    mBoard.ReqHitDownUnitBySrv(hit_ub, EChangeHpCause.Hit);
+                                    mBoard.ReqHitDownUnitBySrv(hit_ub, EChangeHpCause.BulletHit);
                                 }
                                 HandleStopMove();
 

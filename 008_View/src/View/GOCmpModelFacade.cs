@@ -23,7 +23,7 @@ namespace View
 
         #region 私有态
 
-        private EGameBoardDir mDir = EGameBoardDir.C;
+        private EGameBoardDir mDir = EGameBoardDir.Cur;
         private Vector2 mFinalUnitSize = Vector2.one;
 
         private List<GameObject> mUnitGOList = new List<GameObject>();

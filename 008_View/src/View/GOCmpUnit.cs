@@ -351,7 +351,7 @@ namespace View
                         if (sec_from_last_hit > CollisionHurtCDSec)
                         {
                             mLastHitTime = DateTime.UtcNow;
-                            mUB.ChangeHp(-LogicSingleton<GlobalCfg>.Inst.CollisionDamage, EChangeHpCause.PeoAttack, true, 0);
+                            mUB.ChangeHp(-LogicSingleton<GlobalCfg>.Inst.CollisionDamage, EChangeHpCause.Collision, true, 0);
                         }
 
                         if(mUB.campInfo.mCampType == EUnitCampType.Player)

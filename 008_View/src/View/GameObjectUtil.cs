@@ -227,7 +227,7 @@ namespace View
         /// <summary>
         /// Builds "root-...-parent-name" going up at most max_level parents.
         /// </summary>
-        public static string GetPath(GameObject go, int max_level)
+        public static string GetPath(GameObject go, int max_level = int.MaxValue)
         {
             string name = go.name;
             Transform tsf = go.transform;

@@ -141,7 +141,7 @@ namespace View
                         var sr = go.GetComponentInChildren<SpriteRenderer>();
                         if (null != sr)
                         {
-                            if (ElnoNia.EWangEdge.LINK == wang)
+                            if (ElnoNia.EWangEdge.Path == wang)
                                 sr.color = Color.green;
                             else
                                 sr.color = Color.red;

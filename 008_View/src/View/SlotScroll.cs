@@ -1,4 +1,5 @@
 using UnityEngine;
+using CyroZa;
 
 namespace View {
     /// <summary>

@@ -76,7 +76,7 @@ namespace View
             // update.
             if (nPercent >= 100)
             {
-                SingletonView<UIMgr>.Instance.CloseUI<UILoading>(isImmediateClose: false);
+                SingletonView<UIMgr>.Instance.CloseUI<UILoading>(bUseAnim: true);
             }
         }
     }

@@ -103,7 +103,7 @@ namespace View
 
         public void OnBtnClose(GameObject go)
         {
-            SingletonView<UIMgr>.Instance.CloseUI<UILog>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<UILog>(bUseAnim: true);
         }
     }
 }

@@ -525,7 +525,7 @@ namespace View
             // through the stage manager.
             if (mStageId == "Battle")
             {
-                if ((mChangeStageOption & EChangeStageOption.ECO_toPVEBattle) != 0)
+                if ((mChangeStageOption & EChangeStageOption.TO_XXL_PVE) != 0)
                 {        
                     LogicStageBattle.StartPVE();
                     return;
@@ -556,7 +556,7 @@ namespace View
             // a node aligned with that root for the offset to match.
             Vector3 wpos = RectTransformUtil.GetCanvasPos(target_tsf) + offset;
 
-            if( dir == EBubbleTipDir.EBTD_DOWN )
+            if( dir == EBubbleTipDir.Down )
             {
                 UtilTools.SetActiveSafe(mBubbleTipUp.gameObject, true);
                 mBubbleTipUp.parent = mUIGlobalFunction;

@@ -62,7 +62,7 @@ namespace View
                 mOnBtnOk = null;
             }
             // Closes even when no callback was set.
-            SingletonView<UIMgr>.Instance.CloseUI<UIModalDlg>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<UIModalDlg>(bUseAnim: true);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace View
 
         public static void CloseUIModalDlg()
         {
-            SingletonView<UIMgr>.Instance.CloseUI<UIModalDlg>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<UIModalDlg>(bUseAnim: true);
         }
     }
 }

@@ -273,7 +273,7 @@ namespace View
                 }
                 if (Input.GetKeyDown(KeyCode.X))
                 {
-                    LogicSingleton<ClientLogicCore>.Inst.ReqExchange("5");
+                    LogicSingleton<ClientLogicCore>.Inst.ReqExchange("5", "", "", "", "", "");
                 }
                 if (Input.GetKeyDown(KeyCode.Y))
                 {
@@ -381,7 +381,7 @@ namespace View
                 if (Input.GetKeyDown(KeyCode.G))
                 {
                     // Each press claims at most one GM gift order, the first row whose state is
-                    // below Got. It logs when there is none.
+                    // below Delivered. It logs when there is none.
                     bool is_found = false;
                     DataVessel _OrderFormData = LogicSingleton<ClientLogicCore>.Inst.cmpPlayerData.orderFormData;
                     int count = _OrderFormData.TableGetRowCount("order_form");
@@ -389,7 +389,7 @@ namespace View
                     {
                         EOrderFormType order_type = (EOrderFormType)_OrderFormData.TableFieldGetInt("order_form", i, "OrderFormType");
                         EOrderFormState order_state = (EOrderFormState)_OrderFormData.TableFieldGetInt("order_form", i, "State");
-                        if (order_type == EOrderFormType.GMGift && (int)order_state < (int)EOrderFormState.Got)
+                        if (order_type == EOrderFormType.GMGift && (int)order_state < (int)EOrderFormState.Delivered)
                         {
                             ulong id = _OrderFormData.TableFieldGetULong("order_form", i, "Id");
                             LogicSingleton<ClientLogicCore>.Inst.ReqGetItemInMail(id);

@@ -71,14 +71,14 @@ namespace View
                 mTextVS = TextVS.GetComponent<MultiTextMgr>();
 
                 RectTransform lightRoot = null;
-                // Upside is the opponent and Downside is the local player. Any other value is
+                // Top is the opponent and Bottom is the local player. Any other value is
                 // treated as a draw.
-                if (winner_dir == EGameBoardDir.Upside)
+                if (winner_dir == EGameBoardDir.Top)
                 {
                     mOpponentWinner.SetTextByKey("Winner");
                     lightRoot = opponent_root as RectTransform;
                 }
-                else if (winner_dir == EGameBoardDir.Downside)
+                else if (winner_dir == EGameBoardDir.Bottom)
                 {
                     mMyWinner.SetTextByKey("Winner");
                     lightRoot = my_root as RectTransform;

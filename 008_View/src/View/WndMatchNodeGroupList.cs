@@ -44,7 +44,7 @@ namespace View
         void OnClick_BtnClose(GameObject go)
         {
             ClearList();
-            SingletonView<UIMgr>.Instance.CloseUI<WndMatchNodeGroupList>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<WndMatchNodeGroupList>(bUseAnim: true);
         }
 
         /// <summary>

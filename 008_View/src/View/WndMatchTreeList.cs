@@ -42,7 +42,7 @@ namespace View
 
         void OnClick_BtnClose(GameObject go)
         {
-            SingletonView<UIMgr>.Instance.CloseUI<WndMatchTreeList>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<WndMatchTreeList>(bUseAnim: true);
         }
 
         /// <summary>
