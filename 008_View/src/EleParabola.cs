@@ -6,6 +6,7 @@ using IntMath;
 using View;
 using System;
 using System.Collections.Generic;
+using VectorI2 = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Pooled piece that flies along a precomputed curve toward targetV3 while its scale grows and

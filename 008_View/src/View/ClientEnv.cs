@@ -147,84 +147,91 @@ namespace View
 
                 switch (evt)
                 {
-                case EGameEvent.EGameEvent_TryLoginCancel:
+                case EGameEvent.TryLoginCancel:
                     // 取消点击 Login 按钮的效果。（启用Login按钮）
                     OnLogicEvent_TryLoginCancel();
                     break;
 
-                case EGameEvent.EGameEvent_LocalAuthFail:
+                case EGameEvent.LocalAuthFail:
                     OnLogicEvent_LocalAuthFail();
                     break;
 
-                case EGameEvent.EGameEvent_LoginTimeout:
+                case EGameEvent.LoginFail:
+                case EGameEvent.LoginTimeout:
                     // 显示超时提示。
                     OnLogicEvent_LoginTimeout(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_ReqStartLoadResource:
+                case EGameEvent.ReqStartLoadArtRes:
                     // 开始加载本场景关键资源.  通知
                     OnLogicEvent_ReqStartLoadArtRes();
                     break;
 
-                case EGameEvent.EGameEvent_ReqInitViewAfterEnterGame:
+                case EGameEvent.ReqInitViewAfterEnterGame:
                     // 开始进入游戏，全面，初始化客户端界面。 通知
                     OnLogicEvent_ReqInitViewAfterEnterGame();
                     break;
 
-                case EGameEvent.EGameEvent_GetClientTextFromSrv:
+                case EGameEvent.GetClientTextFromSrv:
                     // 查看服务器下发，客户端显示文本
                     OnLogicEvent_GetClientTextFromSrv();
                     break;
 
                 // Handled on purpose with no action.
-                case EGameEvent.EGameEvent_BuildPanelInfo:
+                case EGameEvent.BuildPanelInfo:
                     //建立面板时
                     break;
 
-                case EGameEvent.EGameEvent_LanguageTextLoaded:
+                case EGameEvent.ShowUI:
+                    // StartStepMgr asks for the login page by its script name.
+                    if (typeof(UILogin).Name == param_list[0] as string)
+                        SingletonView<UIMgr>.Instance.ShowUI<UILogin>();
+                    break;
+
+                case EGameEvent.LanguageTextLoaded:
                     // 语言文本加载完毕。
                     OnLogicEvent_LanguageTextLoaded();
                     break;
 
-                case EGameEvent.EGameEvent_NtfVersion:
+                case EGameEvent.NtfVersion:
                     UILogin uilogin = SingletonView<UIMgr>.Instance.Get<UILogin>() as UILogin;
                     if (null != uilogin)
                         uilogin.RefreshVersionOnUI();
                     break;
 
-                case EGameEvent.EGameEvent_MatchDataChanged:
+                case EGameEvent.MatchDataChanged:
                     OnLogicEvent_MatchDataChanged();
                     break;
 
-                case EGameEvent.EGameEvent_RefreshPlayerProperty:
+                case EGameEvent.RefreshPlayerProperty:
                     OnLogicEvent_RefreshPlayerProperty();
                     break;
 
-                case EGameEvent.EGameEvent_AckCreateBattle:
+                case EGameEvent.OnAckCreateBattle:
                     OnLogicEvent_AckCreateBattle(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_ShowSignInDailyResult:
+                case EGameEvent.ShowSignInDailyResult:
                     OnLogicEvent_ShowSignInDailyResult(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_ShowExchangeResult:
+                case EGameEvent.ShowExchangeResult:
                     OnLogicEvent_ShowExchangeResult(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotStarPlayerList:
+                case EGameEvent.GotStarPlayerList:
                     OnLogicEvent_GotStarPlayerList(param_list);                                        
                     break;
                     
-                case EGameEvent.EGameEvent_GotRankData:
+                case EGameEvent.GotRankData:
                     OnLogicEvent_GotRankData(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotAckCreatePayOrder:
+                case EGameEvent.GotAckCreatePayOrder:
                     OnLogicEvent_GotAckCreatePayOrder(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotNotifyResultOfPay:
+                case EGameEvent.GotNotifyResultOfPay:
                     OnLogicEvent_GotNotifyResultOfPay(param_list);                                        
                     break;
 
@@ -232,7 +239,7 @@ namespace View
                 // The parameters are title key, text key and button-text key, in that order. The
                 // button text is read but not used. Closing the box runs resetStageStart, which
                 // sends the player back to the start stage.
-                case EGameEvent.EGameEvent_AckLoginSendCharacterInfoFail:
+                case EGameEvent.ShowErrTextDlg:
                     string title = param_list[0] as string;
                     string textName = param_list[1] as string;
                     string OkButtonText = param_list[2] as string;
@@ -241,59 +248,59 @@ namespace View
                     TipsManagerPanel.BoxTipText(titleDec, labelText, TipsManagerPanel.ButtonNumType.UseOneButton, false, resetStageStart, null, string.Empty);
                     break;
 
-                case EGameEvent.EGameEvent_GotRescueGold:
+                case EGameEvent.GotRescueGold:
                     OnLogicEvent_GotRescueGold(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotAckRoulette:
+                case EGameEvent.GotAckRoulette:
                     OnLogicEvent_GotAckRoulette(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotAckSetPortrait:
+                case EGameEvent.GotAckSetPortrait:
                     OnLogicEvent_GotAckSetPortrait(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotAckSetSignature:
+                case EGameEvent.GotAckSetSignature:
                     OnLogicEvent_GotAckSetSignature(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotAckSetNick:
+                case EGameEvent.GotAckSetNick:
                     OnLogicEvent_GotAckSetNick(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetAckCreateRewardRace:
+                case EGameEvent.GetAckCreateRewardRace:
                     OnLogicEvent_GetAckCreateRewardRace(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetAckJoinRewardRace:
+                case EGameEvent.GetAckJoinRewardRace:
                     OnLogicEvent_GetAckJoinRewardRace(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetAckRewardRaceRegOp:
+                case EGameEvent.GetAckRewardRaceRegOp:
                     OnLogicEvent_GetAckRewardRaceRegOp(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetNotifyRewardRaceRoomeState:
+                case EGameEvent.GetNotifyRewardRaceRoomeState:
                     OnLogicEvent_GetNotifyRewardRaceRoomeState(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotNotifyGameNotify:
+                case EGameEvent.GotNotifyGameNotify:
                     OnLogicEvent_GotNotifyGameNotify(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotNotifyAnnounce:
+                case EGameEvent.GotNotifyAnnounce:
                     OnLogicEvent_GotNotifyAnnounce(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotAckGetItemInMail:
+                case EGameEvent.GotAckGetItemInMail:
                     OnLogicEvent_GotAckGetItemInMail(param_list);
                     break;
 
                 //服务器预留提醒（停服维护公告）
-                case EGameEvent.EGameEvent_GotNotifyPreShutdownMessage:
+                case EGameEvent.GotNotifyPreShutdownMessage:
                     OnLogicEvent_GotNotifyPreShutdownMessage(param_list);
                     break;
-                case EGameEvent.EGameEvent_GotNotifyPlayerStatistic:
+                case EGameEvent.GotNotifyPlayerStatistic:
                     OnLogicEvent_GotNotifyPlayerStatistic(param_list);
                     break;
                 } // switch

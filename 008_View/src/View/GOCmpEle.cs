@@ -4,6 +4,7 @@ namespace View
     using JALNEDOR;
     using ElnoNia;
     using CyroZa;
+    using VectorI2 = UnityEngine.Vector2Int;
 
     /// <summary>
     /// Pooled tile view. It holds per-type sprites indexed by EEleCfgId, the grid cell, and the

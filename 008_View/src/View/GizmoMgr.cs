@@ -6,6 +6,7 @@ using IntMath;
 using ElnoNia;
 using CyroZa;
 using JALNEDOR;
+using VectorI2 = UnityEngine.Vector2Int;
 namespace View
 {
     /// <summary>

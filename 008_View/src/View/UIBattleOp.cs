@@ -9,6 +9,7 @@ using GarteVik;
 using PWClientLogic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace View
 {

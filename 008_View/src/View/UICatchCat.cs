@@ -5,6 +5,7 @@ using CyroZa;
 using ElnoNia;
 using GarteVik;
 using PWClientLogic;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace View
 {

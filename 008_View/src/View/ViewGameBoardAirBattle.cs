@@ -6,6 +6,7 @@ using CyroZa;
 using PWClientLogic;
 using ElnoNia;
 using JALNEDOR;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace View
 {
