@@ -88,26 +88,24 @@ namespace View
             EGameEvent egv = (EGameEvent)event_id;
             switch (egv)
             {
-                // The returning-to-cache event calls the PreUse path and the prepare-from-cache
-                // event calls PreReclaim.
-                case EGameEvent.RevertToCache:
+                case EGameEvent.PrepareUsingFromCache:
                     {
                         PreUseImp();
                     }
                     break;
-                case EGameEvent.PrepareUsingFromCache:
+                case EGameEvent.RevertToCache:
                     {
                         PreReclaimImp();
                     }
                     break;
-                case ElnoNia.EGameEvent.BulletMove:
+                case ElnoNia.EGameEvent.BulletStartMove:
                     {
                         Vector3 dir = MathUtil2D.ToVector3(mBullet.dir);
                         float speed = (float)mBullet.moveSpeed;
                         mGocBullet.HandleStartMove(dir, speed);
                     }
                     break;
-                case ElnoNia.EGameEvent.BulletHalt:
+                case ElnoNia.EGameEvent.BulletStopMove:
                     {
                         mGocBullet.HandleStopMove();
                     }
@@ -121,7 +119,7 @@ namespace View
                         mGocBullet.SetPositionImp(vpos);
                     }
                     break;
-                case EGameEvent.LOUpdateDir:
+                case EGameEvent.BulletChangeViewDir:
                     {
                         // Despite the variable name, args[0] holds the new direction.
                         DVector3 pos = (DVector3)args[0];
@@ -129,7 +127,7 @@ namespace View
                         mGocBullet.SetDirectionImp(vpos);
                     }
                     break;
-                case EGameEvent.LOBulletHitUnit:
+                case EGameEvent.BulletHit:
                     {
                         // args[1] may be null or not a CmpUnitBase; it is passed on as given.
                         DVector3 pos = (DVector3)args[0];

@@ -89,7 +89,7 @@ namespace View
             {
             case EGameEvent.BoardEntryStart:
                 break;
-            case EGameEvent.BoardOnEnter:
+            case EGameEvent.BoardStateOnEnter:
                 {
                     // The state id is read with "as string", so a non-string argument reaches the
                     // handlers as null and falls through every case.
@@ -97,31 +97,31 @@ namespace View
                     Handle_BoardStateOnEnter(state_id);
                 }
                 break;
-            case EGameEvent.BoardPreExit:
+            case EGameEvent.BoardStatePreExit:
                 {
                     var state_id = args[0] as string;
                     Handle_BoardStatePreExit(state_id);
                 }
                 break;
-            case EGameEvent.BombAfterFire:
+            case EGameEvent.AfterFire:
                 {
                     var lo = args[0] as LogicObj;
                     Handle_AfterFire(lo);
                 }
                 break;
-            case EGameEvent.BoardStartBoomAnim:
+            case EGameEvent.StartBoomAnim:
                 Handle_StartBoomAnim(args);
                 break;
-            case EGameEvent.BoardGetBoomResult:
+            case EGameEvent.GetBoomResult:
                 Handle_GetBoomResult(args);
                 break;
-            case EGameEvent.BoardEndBoomAnim:
+            case EGameEvent.EndBoomAnim:
                 Handle_EndBoomAnim(args);
                 break;
             case EGameEvent.BetMultipleChanged:
                 OnLogicEvent_BetMultipleChanged();
                 break;
-            case EGameEvent.NotifyDropBoom:
+            case EGameEvent.NotifyBoomDrop:
                 {
                     // Unboxing cast: the event argument must be a boxed long, and an int throws
                     // InvalidCastException.

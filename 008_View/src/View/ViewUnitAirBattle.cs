@@ -147,22 +147,22 @@ namespace View
             case EGameEvent.UnitPreReclaim:
                 PreReclaimImp();
                 break;
-            case EGameEvent.UnitStartMove:
+            case EGameEvent.StartMove:
                 RefreshLogicDir();
                 RefreshLogicSpeedEtc();
         		SetDirection(mUnitTsf.Dir.ToVector3());
                 gocUnit.HandleStartMove();
                 break;
-            case EGameEvent.UnitStopMove:
+            case EGameEvent.StopMove:
                 RefreshLogicDir();
                 RefreshLogicSpeedEtc();
                 gocUnit.mLogicSpeed = 0;
                 gocUnit.HandleStopMove();
                 break;
-            case EGameEvent.UnitChangeDir:
+            case EGameEvent.ChangeDir:
                 RefreshLogicDir();
                 break;
-            case EGameEvent.UnitChangePos:
+            case EGameEvent.ChangePos:
                 RefreshLogicSpeedEtc();
                 // Counts update intervals; the first event only sets a timestamp, so with n events
                 // the sum covers n-1 gaps.
@@ -177,12 +177,12 @@ namespace View
                 if (null != mGizmoTsf)
                 { mGizmoTsf.localPosition = mUnitTsf.Pos.ToVector3(); }
                 break;
-            case EGameEvent.UnitUpdateHp:
+            case EGameEvent.UpdateHp:
                 Handle_UpdateHp(args);
                 break;
-            case EGameEvent.UnitDead:
+            case EGameEvent.UnitDie:
                 {                    
-                    // UnitDead arguments: position, exp (boxed long), coupon (boxed long), an int
+                    // UnitDie arguments: position, exp (boxed long), coupon (boxed long), an int
                     // effect kind, and for kind 2 the killed unit's CmpUnitBase.
                     long exp = (long)args[1];
                     long addcoupon = (long)args[2];
