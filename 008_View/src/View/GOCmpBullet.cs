@@ -211,8 +211,8 @@ namespace View
             if (0 == mValidRect.size.x)
             {
                 Vector2 size = Vector2.zero;
-                size.x = LogicSingleton<GlobalCfg>.Inst.MapValidSizeX;
-                size.y = LogicSingleton<GlobalCfg>.Inst.MapValidSizeY;
+                size.x = (float)LogicSingleton<GlobalCfg>.Inst.MapValidSizeX;
+                size.y = (float)LogicSingleton<GlobalCfg>.Inst.MapValidSizeY;
                 mValidRect = new Rect(-0.5f * size, size);
             }
         }
