@@ -186,12 +186,12 @@ public class BattlePanel : UIBase
         //核弹
         InitWarhead();
         CmpGameBoardAirBattle air_board = ClientLogicCore.Inst.clientGameRoom.gameRoom.GetLocalGameBoard();
-        if (air_board.gameRule != EGameRule.Practice)
+        if (air_board.gameRule != EGameRule.Mission)
         {
             LoadPlayerBulletMultiple();
         }
         // Buttons are bound from child 1 up, which matches the skipped child 0. These are the
-        // buttons just built by LoadPlayerBulletMultiple; in Practice mode the list is not
+        // buttons just built by LoadPlayerBulletMultiple; in Mission mode the list is not
         // rebuilt.
         for (int i = 1; i < Magn_Grid_01.transform.childCount; i++)
         {
@@ -202,7 +202,7 @@ public class BattlePanel : UIBase
         {
             mGoldPileCtrl.Reset();
         }
-        if (air_board.gameRule != EGameRule.Practice)
+        if (air_board.gameRule != EGameRule.Mission)
         {
             UtilTools.SetGuide(2);
         }

@@ -88,12 +88,12 @@ namespace View
             EGameEvent egv = (EGameEvent)event_id;
             switch (egv)
             {
-                case EGameEvent.PrepareUsingFromCache:
+                case EGameEvent.ElePreReuse:
                     {
                         PreUseImp();
                     }
                     break;
-                case EGameEvent.RevertToCache:
+                case EGameEvent.ElePreReclaim:
                     {
                         PreReclaimImp();
                     }
@@ -110,9 +110,9 @@ namespace View
                         mGocBullet.HandleStopMove();
                     }
                     break;
-                case ElnoNia.EGameEvent.BulletDie:
+                case ElnoNia.EGameEvent.BulletChangeViewPos:
                     {
-                        // args[0] must be a DVector3 with the death position; the view snaps
+                        // args[0] must be a DVector3 with the new position; the view snaps
                         // there.
                         DVector3 pos = (DVector3)args[0];
                         Vector3 vpos = MathUtil2D.ToVector3(pos);

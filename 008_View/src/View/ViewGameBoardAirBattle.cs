@@ -87,7 +87,7 @@ namespace View
         {
             switch ((EGameEvent)event_id)
             {
-            case EGameEvent.BoardEntryStart:
+            case EGameEvent.STATE_BEFORE_ENTER:
                 break;
             case EGameEvent.BoardStateOnEnter:
                 {

@@ -96,9 +96,9 @@ namespace View
             CmpGameBoardAirBattle cmpGameBoardAir = cmpRoom.GetLocalGameBoard() as CmpGameBoardAirBattle;
             var game_rule = cmpGameBoardAir.gameRule;
 
-            // Bonus-race games show the match settlement panel with the room state, while every
+            // Reward-race games show the match settlement panel with the room state, while every
             // other rule passes the accumulated points to the battle panel.
-            if (game_rule == EGameRule.BonusRace)
+            if (game_rule == EGameRule.RewardRace)
             {
                 var ui = SingletonView<UIMgr>.Instance.Get<MatchBattlePanel>();
                 if (ui != null)

@@ -71,9 +71,9 @@ namespace View
             }
 
             CmpGameBoardAirBattle _GB = LogicSingleton<ClientLogicCore>.Inst.clientGameRoom.gameRoom.GetLocalGameBoard();
-            // CRV games use MatchBattlePanel. The warhead cooldown task and the shop and sign-in
+            // Reward-race games use MatchBattlePanel. The warhead cooldown task and the shop and sign-in
             // setup run only for the other rules.
-            if (_GB.gameRule == EGameRule.CRV)
+            if (_GB.gameRule == EGameRule.RewardRace)
             {
                 SingletonView<UIMgr>.Instance.CloseUI<BattlePanel>(true);
 

@@ -141,10 +141,10 @@ namespace View
         {
             switch ((EGameEvent)event_id)
             {
-            case EGameEvent.UnitPreUse:
+            case EGameEvent.ElePreReuse:
                 PreUseImp();
                 break;
-            case EGameEvent.UnitPreReclaim:
+            case EGameEvent.ElePreReclaim:
                 PreReclaimImp();
                 break;
             case EGameEvent.StartMove:
@@ -202,7 +202,7 @@ namespace View
                     SetUnitDieEffectPlay(args);
                     break;
                 }
-            case EGameEvent.UnitChangeFacade:
+            case EGameEvent.SetFacadePrefab:
                 ChangeFacade(mUnitBase.prefabIndex);
                 break;
             }
