@@ -81,7 +81,7 @@ public class TheMobChannel : MonoBehaviour
         {
             string appId = LogicSingleton<AppConfig>.Inst.channelAppID;
             Debug.Log("获取用户信息回调" + appId);
-            var res_json = MiniJSON.jsonEncode(data);
+            var res_json = JsonMapper.ToJson(data);
             Debug.Log("获取用户信息回调" + res_json);
             // The Hashtable is re-encoded to JSON so LitJson can index it. The same string goes to
             // TryLogin, and it is expected to carry an "openid" key.

@@ -64,7 +64,7 @@ namespace View
         public const string HexTile_PrefabPath = "Prefab/XXLGame/HexTile";
         public const string HexGizmo_PrefabPath = "Prefab/XXLGame/HexGizmo";
         public const string PointGizmo_PrefabPath = "Prefab/XXLGame/PointGizmo";
-        public const ElnoNia.EEleCfgId ObstacleEle = ElnoNia.EEleCfgId.Obstacle;
+        public const ElnoNia.EEleCfgId ObstacleEle = ElnoNia.EEleCfgId.Rock;
         public const string UnitCat_PrefabPath = "Prefab/Cat";
         /// <summary>
         /// Two UI roots: one is used inside asset bundles, the other for plain resource loading.

@@ -13,6 +13,8 @@ namespace View
 	/// </summary>
 	public class NotifyTextDownMgr : Singleton<NotifyTextDownMgr>
 	{
+		protected override void OnCreate() { }
+		protected override void OnDispose() { }
 		Coroutine mDownTask;
 
 		string strNotifyUrl = string.Empty;

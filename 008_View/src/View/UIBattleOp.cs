@@ -148,7 +148,7 @@ namespace View
                 }
                 if (Input.GetKeyDown(KeyCode.R))
                 {
-                    LogicSingleton<ClientLogicCore>.Inst.SendGMCmd("ResetCustomData", Group._8);
+                    LogicSingleton<ClientLogicCore>.Inst.SendGMCmd("ResetCustomData", Group.Center);
                 }
             }
 

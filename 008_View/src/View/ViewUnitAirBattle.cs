@@ -235,10 +235,10 @@ namespace View
                 case 2:
                     if (args[4] is CmpUnitBase cub)
                     {
-                        if (cub.unitCfgData.UnitL2Type == EUnitL2Type.BulletProofInvincible)
+                        if (cub.unitCfgData.UnitL2Type == EUnitL2Type.Bomber)
                         {
                             var eCoin = SingletonView<BomberEffectPoolSingleton>.Instance.GetDiamondElePoolGroup.Create("Prefab/Effect/effect_FighterOfWarhead");
-                            // The bullet-proof invincible unit always shows a fixed 10 on its
+                            // The bomber (the warhead fighter) always shows a fixed 10 on its
                             // effect, whatever exp was passed.
                             exp = 10;
                             eCoin.StartRun(exp, pos);
