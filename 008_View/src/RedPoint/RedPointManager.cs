@@ -32,8 +32,6 @@ namespace RedPoint
     /// </summary>
     public class RedPointManager : Singleton<RedPointManager>
     {
-        protected override void OnCreate() { }
-        protected override void OnDispose() { }
         private readonly string RP_DATA_PATH = "ClientConfigs/RPData/RPDataList";
         private Dictionary<string, RedPointNode> rpNodeMap = new Dictionary<string, RedPointNode>();
         private Dictionary<string, string[]> rpNodeRelationMap = new Dictionary<string, string[]>();

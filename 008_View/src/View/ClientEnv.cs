@@ -13,8 +13,6 @@ namespace View
 {
     public class ClientEnv : Singleton<ClientEnv>, ILogicRunEnvironment
     {
-        protected override void OnCreate() { }
-        protected override void OnDispose() { }
         private float mLoadArtResProgress = 0.0f;
         public float loadArtResProgress { get { return mLoadArtResProgress; } }
 

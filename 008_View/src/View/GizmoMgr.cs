@@ -15,8 +15,6 @@ namespace View
     /// </summary>
     public class GizmoMgr : Singleton<GizmoMgr>
     {
-        protected override void OnCreate() { }
-        protected override void OnDispose() { }
         private Dictionary<EGizmoType, List<GameObject>> mDic = new Dictionary<EGizmoType, List<GameObject>>();
 
         /// <summary>

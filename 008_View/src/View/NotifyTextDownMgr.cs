@@ -13,8 +13,6 @@ namespace View
 	/// </summary>
 	public class NotifyTextDownMgr : Singleton<NotifyTextDownMgr>
 	{
-		protected override void OnCreate() { }
-		protected override void OnDispose() { }
 		Coroutine mDownTask;
 
 		string strNotifyUrl = string.Empty;

@@ -12,7 +12,6 @@ namespace View
     /// </summary>
     public class ObjViewFactory : Singleton<ObjViewFactory>, IObjViewFactory
     {
-        protected override void OnDispose() { }
 
         private Dictionary<string, Type> mDicCreator = new Dictionary<string, Type>();
 

@@ -4,9 +4,6 @@ namespace View
 {
     public partial class ResourceManager
     {
-        protected override void OnCreate() { }
-        protected override void OnDispose() { }
-
         //-------------------------------------------------------------
         // 加载资源对象 */ : from the cache, else from a downloaded asset bundle, else from Resources;
         // what is found is kept under its full name. Null when nothing holds it.

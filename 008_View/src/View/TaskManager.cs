@@ -12,7 +12,6 @@ namespace View
     /// </summary>
     public class TaskManager : Singleton<TaskManager>
     {
-        protected override void OnDispose() { }
         // 需要管理的任务。 
         public class Task
         {
