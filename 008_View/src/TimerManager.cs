@@ -59,7 +59,7 @@ public static class TimerManager
             {
                 continue;
             }
-            t.left -= Time.unscaledDeltaTime;
+            t.left -= Time.deltaTime;
             if (t.left > 0)
             {
                 continue;

@@ -33,7 +33,7 @@ namespace View
                 {
                     return null;
                 }
-                bundle = AssetBundle.LoadFromFile(file);
+                bundle = AssetBundle.LoadFromFileAsync(file).assetBundle;
                 if (null == bundle)
                 {
                     return null;
