@@ -1,0 +1,71 @@
+using System;
+using CyroZa;
+using ElnoNia;
+using JALNEDOR;
+using PWClientLogic;
+using UnityEngine;
+using View;
+using Xunit;
+
+namespace AirBattle.Tests
+{
+    [Collection("ElnoLogic")]
+    public class ViewTests
+    {
+        public ViewTests() { ViewTestEnv.Setup(); }
+
+        [Fact]
+        public void CreateUIOpensAListedPanelOnceAndNoUnlistedOne()
+        {
+            var ui = SingletonView<UIMgr>.Instance;
+            var panel = ui.CreateUI<CountingPanel>() as CountingPanel;
+            Assert.NotNull(panel);
+            Assert.Same(panel, ui.Get<CountingPanel>());
+            Assert.Equal(1, panel.InitCount);
+            Assert.Equal(1, panel.ShowCount);
+            Assert.True(panel.gameObject.activeSelf);
+
+            // an open panel is handed back as it is
+            Assert.Same(panel, ui.CreateUI<CountingPanel>());
+            Assert.Equal(1, panel.ShowCount);
+
+            Assert.Null(ui.CreateUI<UnlistedPanel>());
+            ui.CloseUI<CountingPanel>(false, true);
+        }
+
+        [Fact]
+        public void PlayerPrefsCacheReachesDiskOnlyWhenSavedAndReadsBack()
+        {
+            var env = Singleton<ClientEnv>.Instance;
+            env.PlayerPrefs_SetInt("ViewTestMusicClose", 1);
+            env.PlayerPrefs_SetString("ViewTestNick", "pilot");
+            Assert.False(PlayerPrefs.HasKey("ViewTestMusicClose"));
+
+            env.PlayersPrefsCache_Save();
+            Assert.Equal(1, PlayerPrefs.GetInt("ViewTestMusicClose"));
+            Assert.Equal("pilot", PlayerPrefs.GetString("ViewTestNick"));
+
+            // a new cache reads what was saved, not the defaults
+            env.Dispose();
+            env = Singleton<ClientEnv>.Instance;
+            Assert.Equal(1, env.PlayerPrefs_GetInt("ViewTestMusicClose", 0));
+            Assert.Equal("pilot", env.PlayerPrefs_GetString("ViewTestNick", ""));
+        }
+
+        [Fact]
+        public void LoginPageEventOfTheStartStepsReachesClientEnv()
+        {
+            var env = Singleton<ClientEnv>.Instance;
+            LogicSingleton<ClientLogicCore>.Inst.Init(env.Logger, env);
+            Assert.Null(SingletonView<UIMgr>.Instance.Get<UILogin>());
+
+            // the start steps raise 52 "UILogin" through ClientLogicCore's environment
+            var steps = new StartStepMgr();
+            steps.state = StartStepMgr.EState.D_LoginUI;
+            steps.Update(0);
+
+            Assert.NotNull(SingletonView<UIMgr>.Instance.Get<UILogin>());
+            Assert.Equal(StartStepMgr.EState.E_Done, steps.state);
+        }
+    }
+}
