@@ -6,8 +6,9 @@ using View;
 namespace AirBattle.Tests
 {
     // The start scene the View tests run in, made once a process: the engine stand-in's data and
-    // Resources folders in a temp folder (with a UiPanel table of the panels the tests open), the
-    // UICanvas and the Launcher, and the template tables loaded.
+    // Resources folders in a temp folder (a UiPanel table of the panels the tests open and a
+    // DebugConfig with the defaults, as the other client tests give), the UICanvas and the
+    // Launcher, and the template tables loaded.
     public static class ViewTestEnv
     {
         static bool sReady;
@@ -18,8 +19,10 @@ namespace AirBattle.Tests
             sReady = true;
             string root = Path.Combine(Path.GetTempPath(), "AirBattleViewTests" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "Resources", "ClientConfigs"));
+            Directory.CreateDirectory(Path.Combine(root, "Resources", "Config"));
             File.WriteAllText(Path.Combine(root, "Resources", "ClientConfigs", "UiPanel.xml"),
                 "<UiPanelData><data>" + Row("CountingPanel") + Row("UILogin") + "</data></UiPanelData>");
+            File.WriteAllText(Path.Combine(root, "Resources", "Config", "DebugConfig.xml"), "<Config/>");
             Environment.SetEnvironmentVariable("UNITY_DATA_DIR", Path.Combine(root, "Data"));
             Environment.SetEnvironmentVariable("UNITY_RESOURCES_DIR", Path.Combine(root, "Resources"));
 

@@ -56,16 +56,24 @@ namespace AirBattle.Tests
         public void LoginPageEventOfTheStartStepsReachesClientEnv()
         {
             var env = Singleton<ClientEnv>.Instance;
-            LogicSingleton<ClientLogicCore>.Inst.Init(env.Logger, env);
-            Assert.Null(SingletonView<UIMgr>.Instance.Get<UILogin>());
+            var logic = LogicSingleton<ClientLogicCore>.Inst;
+            logic.Init(env.Logger, env);
+            try
+            {
+                Assert.Null(SingletonView<UIMgr>.Instance.Get<UILogin>());
 
-            // the start steps raise 52 "UILogin" through ClientLogicCore's environment
-            var steps = new StartStepMgr();
-            steps.state = StartStepMgr.EState.D_LoginUI;
-            steps.Update(0);
+                // the start steps raise 52 "UILogin" through ClientLogicCore's environment
+                var steps = new StartStepMgr();
+                steps.state = StartStepMgr.EState.D_LoginUI;
+                steps.Update(0);
 
-            Assert.NotNull(SingletonView<UIMgr>.Instance.Get<UILogin>());
-            Assert.Equal(StartStepMgr.EState.E_Done, steps.state);
+                Assert.NotNull(SingletonView<UIMgr>.Instance.Get<UILogin>());
+                Assert.Equal(StartStepMgr.EState.E_Done, steps.state);
+            }
+            finally
+            {
+                logic.Exit("test");
+            }
         }
     }
 }
