@@ -8,12 +8,12 @@ using View;
 using DG.Tweening;
 using CyroZa;
 using IntMath;
-using Describe;
 
 using ClientLogicCore = PWClientLogic.ClientLogicCore;
 using LogicStageLobby = PWClientLogic.LogicStageLobby;
 
 using ElnoNia;
+using JALNEDOR;
 using Random = UnityEngine.Random;
 
 //战斗面板
@@ -186,12 +186,12 @@ public class BattlePanel : UIBase
         //核弹
         InitWarhead();
         CmpGameBoardAirBattle air_board = ClientLogicCore.Inst.clientGameRoom.gameRoom.GetLocalGameBoard();
-        if (air_board.gameRule != EGameRule.Practice)
+        if (air_board.gameRule != EGameRule.Mission)
         {
             LoadPlayerBulletMultiple();
         }
         // Buttons are bound from child 1 up, which matches the skipped child 0. These are the
-        // buttons just built by LoadPlayerBulletMultiple; in Practice mode the list is not
+        // buttons just built by LoadPlayerBulletMultiple; in Mission mode the list is not
         // rebuilt.
         for (int i = 1; i < Magn_Grid_01.transform.childCount; i++)
         {
@@ -202,7 +202,7 @@ public class BattlePanel : UIBase
         {
             mGoldPileCtrl.Reset();
         }
-        if (air_board.gameRule != EGameRule.Practice)
+        if (air_board.gameRule != EGameRule.Mission)
         {
             UtilTools.SetGuide(2);
         }
@@ -533,7 +533,7 @@ public class BattlePanel : UIBase
             int FitCount=0;
             // The recommendation does not depend on i, so it is the same on every pass of the
             // loop; the loop only searches for its index.
-            long count = CmpGameBoardAirBattle.GetRecommendedBetMultiple(ClientLogicCore.Inst.GetGold(), betMultipleList, ref FitCount);
+            long count = CmpGameBoardAirBattle.GetRecommendedBetMultiple(ClientLogicCore.Inst.GetGold(), betMultipleList, out FitCount);
             if (betMultipleList[i] == count)
             {
                 indexMultiple = i;

@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using CyroZa;
 using View;
-using View.Proto;
 using System.Xml;
 using UnityEngine.UI;
-using View.Struct_Message_Complete;
-using Proto;
 using IntMath;
+using JALNEDOR;
 public class DiskPrizeManager
 {
     public  List<DiskPrizeData> mDiskPrizeData = new List<DiskPrizeData>();

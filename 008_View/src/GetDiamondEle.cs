@@ -4,6 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using View;
+using JALNEDOR;
 
 /// <summary>
 /// Pooled coupon pop-up; plays a sound and shows the amount, then goes back to its pool when its
@@ -90,7 +91,7 @@ public class GetDiamondEle : MonoBehaviour, IDisposable, IObjInPoolEx
     public void StartRun(long coupon)
     {
         UIMgr mgr = SingletonView<UIMgr>.Instance;
-        BattlePanel panel = mgr.Get<BattlePanel>();
+        BattlePanel panel = mgr.Get<BattlePanel>() as BattlePanel;
         if ( null == panel)
         {
             return;

@@ -1,21 +1,14 @@
-using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using PW;
 using DG.Tweening;
 using View;
-using HedgehogTeam.EasyTouch;
 using ElnoNia;
-using IGG.MsgPacket;
-using PWPacketHandlers;
-using Framework.ClientModule;
-using GNGame.Proto.Version;
-using PWSound;
 using UnityEngine.Events;
 using PWClientLogic;
 using System.Linq;
+using CyroZa;
 
 public class RechargeShopPanel : UIBase
 {
@@ -229,7 +222,7 @@ public class RechargeShopPanel : UIBase
             // This channel shows a payment prompt with the pack ID instead of requesting an order
             // directly.
             case "wechat":
-                SingletonView<UIMgr>.Instance.CreateUI<PaymentTips>(id.ToString());
+                SingletonView<UIMgr>.Instance.CreateUI<PaymentTips>(true, id.ToString());
                 break;
         }
     }

@@ -147,84 +147,91 @@ namespace View
 
                 switch (evt)
                 {
-                case EGameEvent.EGameEvent_TryLoginCancel:
+                case EGameEvent.TryLoginCancel:
                     // 取消点击 Login 按钮的效果。（启用Login按钮）
                     OnLogicEvent_TryLoginCancel();
                     break;
 
-                case EGameEvent.EGameEvent_LocalAuthFail:
+                case EGameEvent.LocalAuthFail:
                     OnLogicEvent_LocalAuthFail();
                     break;
 
-                case EGameEvent.EGameEvent_LoginTimeout:
+                case EGameEvent.LoginFail:
+                case EGameEvent.LoginTimeout:
                     // 显示超时提示。
                     OnLogicEvent_LoginTimeout(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_ReqStartLoadResource:
+                case EGameEvent.ReqStartLoadArtRes:
                     // 开始加载本场景关键资源.  通知
                     OnLogicEvent_ReqStartLoadArtRes();
                     break;
 
-                case EGameEvent.EGameEvent_ReqInitViewAfterEnterGame:
+                case EGameEvent.ReqInitViewAfterEnterGame:
                     // 开始进入游戏，全面，初始化客户端界面。 通知
                     OnLogicEvent_ReqInitViewAfterEnterGame();
                     break;
 
-                case EGameEvent.EGameEvent_GetClientTextFromSrv:
+                case EGameEvent.GetClientTextFromSrv:
                     // 查看服务器下发，客户端显示文本
                     OnLogicEvent_GetClientTextFromSrv();
                     break;
 
                 // Handled on purpose with no action.
-                case EGameEvent.EGameEvent_BuildPanelInfo:
+                case EGameEvent.BuildPanelInfo:
                     //建立面板时
                     break;
 
-                case EGameEvent.EGameEvent_LanguageTextLoaded:
+                case EGameEvent.ShowUI:
+                    // StartStepMgr asks for the login page by its script name.
+                    if (typeof(UILogin).Name == param_list[0] as string)
+                        SingletonView<UIMgr>.Instance.ShowUI<UILogin>();
+                    break;
+
+                case EGameEvent.LanguageTextLoaded:
                     // 语言文本加载完毕。
                     OnLogicEvent_LanguageTextLoaded();
                     break;
 
-                case EGameEvent.EGameEvent_NtfVersion:
+                case EGameEvent.NtfVersion:
                     UILogin uilogin = SingletonView<UIMgr>.Instance.Get<UILogin>() as UILogin;
                     if (null != uilogin)
                         uilogin.RefreshVersionOnUI();
                     break;
 
-                case EGameEvent.EGameEvent_MatchDataChanged:
+                case EGameEvent.MatchDataChanged:
                     OnLogicEvent_MatchDataChanged();
                     break;
 
-                case EGameEvent.EGameEvent_RefreshPlayerProperty:
+                case EGameEvent.RefreshPlayerProperty:
                     OnLogicEvent_RefreshPlayerProperty();
                     break;
 
-                case EGameEvent.EGameEvent_AckCreateBattle:
+                case EGameEvent.OnAckCreateBattle:
                     OnLogicEvent_AckCreateBattle(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_ShowSignInDailyResult:
+                case EGameEvent.ShowSignInDailyResult:
                     OnLogicEvent_ShowSignInDailyResult(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_ShowExchangeResult:
+                case EGameEvent.ShowExchangeResult:
                     OnLogicEvent_ShowExchangeResult(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotStarPlayerList:
+                case EGameEvent.GotStarPlayerList:
                     OnLogicEvent_GotStarPlayerList(param_list);                                        
                     break;
                     
-                case EGameEvent.EGameEvent_GotRankData:
+                case EGameEvent.GotRankData:
                     OnLogicEvent_GotRankData(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotAckCreatePayOrder:
+                case EGameEvent.GotAckCreatePayOrder:
                     OnLogicEvent_GotAckCreatePayOrder(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotNotifyResultOfPay:
+                case EGameEvent.GotNotifyResultOfPay:
                     OnLogicEvent_GotNotifyResultOfPay(param_list);                                        
                     break;
 
@@ -232,7 +239,7 @@ namespace View
                 // The parameters are title key, text key and button-text key, in that order. The
                 // button text is read but not used. Closing the box runs resetStageStart, which
                 // sends the player back to the start stage.
-                case EGameEvent.EGameEvent_AckLoginSendCharacterInfoFail:
+                case EGameEvent.ShowErrTextDlg:
                     string title = param_list[0] as string;
                     string textName = param_list[1] as string;
                     string OkButtonText = param_list[2] as string;
@@ -241,59 +248,59 @@ namespace View
                     TipsManagerPanel.BoxTipText(titleDec, labelText, TipsManagerPanel.ButtonNumType.UseOneButton, false, resetStageStart, null, string.Empty);
                     break;
 
-                case EGameEvent.EGameEvent_GotRescueGold:
+                case EGameEvent.GotRescueGold:
                     OnLogicEvent_GotRescueGold(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotAckRoulette:
+                case EGameEvent.GotAckRoulette:
                     OnLogicEvent_GotAckRoulette(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotAckSetPortrait:
+                case EGameEvent.GotAckSetPortrait:
                     OnLogicEvent_GotAckSetPortrait(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotAckSetSignature:
+                case EGameEvent.GotAckSetSignature:
                     OnLogicEvent_GotAckSetSignature(param_list);
                     break;
 
-                case EGameEvent.EGameEvent_GotAckSetNick:
+                case EGameEvent.GotAckSetNick:
                     OnLogicEvent_GotAckSetNick(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetAckCreateRewardRace:
+                case EGameEvent.GetAckCreateRewardRace:
                     OnLogicEvent_GetAckCreateRewardRace(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetAckJoinRewardRace:
+                case EGameEvent.GetAckJoinRewardRace:
                     OnLogicEvent_GetAckJoinRewardRace(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetAckRewardRaceRegOp:
+                case EGameEvent.GetAckRewardRaceRegOp:
                     OnLogicEvent_GetAckRewardRaceRegOp(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GetNotifyRewardRaceRoomeState:
+                case EGameEvent.GetNotifyRewardRaceRoomeState:
                     OnLogicEvent_GetNotifyRewardRaceRoomeState(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotNotifyGameNotify:
+                case EGameEvent.GotNotifyGameNotify:
                     OnLogicEvent_GotNotifyGameNotify(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotNotifyAnnounce:
+                case EGameEvent.GotNotifyAnnounce:
                     OnLogicEvent_GotNotifyAnnounce(param_list);                                        
                     break;
 
-                case EGameEvent.EGameEvent_GotAckGetItemInMail:
+                case EGameEvent.GotAckGetItemInMail:
                     OnLogicEvent_GotAckGetItemInMail(param_list);
                     break;
 
                 //服务器预留提醒（停服维护公告）
-                case EGameEvent.EGameEvent_GotNotifyPreShutdownMessage:
+                case EGameEvent.GotNotifyPreShutdownMessage:
                     OnLogicEvent_GotNotifyPreShutdownMessage(param_list);
                     break;
-                case EGameEvent.EGameEvent_GotNotifyPlayerStatistic:
+                case EGameEvent.GotNotifyPlayerStatistic:
                     OnLogicEvent_GotNotifyPlayerStatistic(param_list);
                     break;
                 } // switch
@@ -399,11 +406,11 @@ namespace View
                 XVar r = null;
                 // The default's type decides how the key is read from disk, so reading one key as
                 // an int and later as a string returns whatever the first read cached.
-                if (def.Type == VarType.Int32)
+                if (def.Type == VarType.Int)
                 {
                     r = new XVar(PlayerPrefs.GetInt(name, def.GetInt()));
                 }
-                else if (def.Type == VarType.String)
+                else if (def.Type == VarType.Str)
                 {
                     r = new XVar(PlayerPrefs.GetString(name, def.GetStr()));
                 }
@@ -442,7 +449,7 @@ namespace View
                 v = mCache[k];
                 // A null value cached by PlayersPrefsCache_Get for an unsupported type makes this
                 // line throw, and that stops the save before PlayerPrefs.Save runs.
-                if (v.Type == VarType.Int32)
+                if (v.Type == VarType.Int)
                 {
                     // PlayerPrefs.GetInt returns 0 for a missing key, so a cached 0 that was never
                     // on disk counts as unchanged and is not written. It still reads back as 0.
@@ -457,7 +464,7 @@ namespace View
                             LogHelper.InfoFormat("PP int changed : '{0}', '{1}' >> '{2}'.", k, prev, curr);
                     }
                 }
-                else if (v.Type == VarType.String)
+                else if (v.Type == VarType.Str)
                 {
                     // A missing key reads back as an empty string, so a cached empty string is
                     // likewise not written.
@@ -1084,10 +1091,10 @@ namespace View
 
             LogHelper.InfoFormat("Get ack rrr op : op {0}, err {1}.  ===================", amsg.Op, amsg.Err);
 
-            if (amsg.Op == ERewardRaceRegOp.ERewardRaceRegOp_Start)
+            if (amsg.Op == ERewardRaceRegOp.StartBattle)
             {
             }
-            else if (amsg.Op == ERewardRaceRegOp.ERewardRaceRegOp_Cancel)
+            else if (amsg.Op == ERewardRaceRegOp.Quit)
             {
                 //取消报名
                 var uibase = SingletonView<UIMgr>.Instance.Get<MatchPanel>();
@@ -1116,7 +1123,7 @@ namespace View
                 LogHelper.InfoFormat("Get notify rr state : state {0}, RRRoom data:\n{1}", amsg.State, LogicSingleton<ClientLogicCore>.Inst.rewardRaceRoomState.ToString());
             }
 
-            if (amsg.State != EGameRoomStatus.EGameRoomStatus_Close)
+            if (amsg.State != EGameRoomStatus.Closed)
             {
                 var room_dv = LogicSingleton<ClientLogicCore>.Inst.rewardRaceRoomState;
                 // The panel data is refreshed only when both the logic room state and the
@@ -1191,7 +1198,7 @@ namespace View
                     battle_panel.BattlePreInit(real_str, (int)notifytype);
                 }
 
-                if(notifytype == EGameNotifyType.EGameNotifyType_LuckyDraw)
+                if(notifytype == EGameNotifyType.RouletteNews)
                 {
                     LogHelper.InfoFormat("Get ack rrr op : notify.TextKey-*---- {0}, notify.VarListInText.ToArray()----- {1}.  ===================", amsg.TextKey, amsg.VarListInText.ToArray());
                     LogHelper.InfoFormat("大转盘------------------- {0}", real_str);

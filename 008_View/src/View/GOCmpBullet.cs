@@ -57,7 +57,7 @@ namespace View
         {
             // It moves only while the game is running, and only when the logic layer is not
             // already moving bullets.
-            if (mBoard.gameStatus != EGameStatus.EGS_GameStart)
+            if (mBoard.gameStatus != EGameStatus.Running)
             {
                 return;
             }
@@ -169,11 +169,11 @@ namespace View
                                 // above it have the hit requested from the server.
                                 if (hit_ub.unitCfgData.Level < mBoard.GetMiniUnitLevelToReqHitDown())
                                 {
-                                    hit_ub.ChangeHp(-mCmpBullet.mDamage, EChangeHpCause.Hit);
+                                    hit_ub.ChangeHp(-mCmpBullet.mDamage, EChangeHpCause.BulletHit);
                                 }
                                 else
                                 {
-                                    mBoard.ReqHitDownUnitBySrv(hit_ub, EChangeHpCause.Hit);
+                                    mBoard.ReqHitDownUnitBySrv(hit_ub, EChangeHpCause.BulletHit);
                                 }
                                 HandleStopMove();
 
@@ -211,8 +211,8 @@ namespace View
             if (0 == mValidRect.size.x)
             {
                 Vector2 size = Vector2.zero;
-                size.x = LogicSingleton<GlobalCfg>.Inst.MapValidSizeX;
-                size.y = LogicSingleton<GlobalCfg>.Inst.MapValidSizeY;
+                size.x = (float)LogicSingleton<GlobalCfg>.Inst.MapValidSizeX;
+                size.y = (float)LogicSingleton<GlobalCfg>.Inst.MapValidSizeY;
                 mValidRect = new Rect(-0.5f * size, size);
             }
         }
@@ -247,7 +247,7 @@ namespace View
 
             // Relies on the enum order: every L2 type before Boss is treated as a normal unit with
             // a TopSpot/LvText label.
-            if ((int)hit_ub.unitCfgData.UnitL2Type < (int)EUnitCfgL2Type.Boss)
+            if ((int)hit_ub.unitCfgData.UnitL2Type < (int)EUnitL2Type.Boss)
             {
                 GameObject goc_level_root_go = hit_go.transform.Find("TopSpot").gameObject;
                 TextMesh ttm = goc_level_root_go.transform.Find("LvText").GetComponent<TextMesh>();

@@ -5,6 +5,8 @@ using System;
 using IntMath;
 using ElnoNia;
 using CyroZa;
+using JALNEDOR;
+using VectorI2 = UnityEngine.Vector2Int;
 namespace View
 {
     /// <summary>
@@ -140,7 +142,7 @@ namespace View
                         var sr = go.GetComponentInChildren<SpriteRenderer>();
                         if (null != sr)
                         {
-                            if (ElnoNia.EWangEdge.LINK == wang)
+                            if (ElnoNia.EWangEdge.Path == wang)
                                 sr.color = Color.green;
                             else
                                 sr.color = Color.red;

@@ -9,6 +9,7 @@ using GarteVik;
 using PWClientLogic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using VectorI2 = UnityEngine.Vector2Int;
 
 namespace View
 {
@@ -147,7 +148,7 @@ namespace View
                 }
                 if (Input.GetKeyDown(KeyCode.R))
                 {
-                    LogicSingleton<ClientLogicCore>.Inst.SendGMCmd("ResetCustomData", Group._8);
+                    LogicSingleton<ClientLogicCore>.Inst.SendGMCmd("ResetCustomData", Group.Center);
                 }
             }
 

@@ -1,5 +1,4 @@
 using JALNEDOR;
-using CF.FSM;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -77,7 +76,7 @@ namespace View
             // update.
             if (nPercent >= 100)
             {
-                SingletonView<UIMgr>.Instance.CloseUI<UILoading>(isImmediateClose: false);
+                SingletonView<UIMgr>.Instance.CloseUI<UILoading>(bUseAnim: true);
             }
         }
     }

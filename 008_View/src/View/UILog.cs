@@ -1,10 +1,10 @@
-using CF.FSM;
 using LitJson;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using CyroZa;
+using JALNEDOR;
 
 namespace View
 {
@@ -103,7 +103,7 @@ namespace View
 
         public void OnBtnClose(GameObject go)
         {
-            SingletonView<UIMgr>.Instance.CloseUI<UILog>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<UILog>(bUseAnim: true);
         }
     }
 }

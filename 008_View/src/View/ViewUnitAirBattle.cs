@@ -5,6 +5,7 @@ using UnityEngine;
 using CyroZa;
 using PWClientLogic;
 using ElnoNia;
+using JALNEDOR;
 
 namespace View
 {
@@ -140,28 +141,28 @@ namespace View
         {
             switch ((EGameEvent)event_id)
             {
-            case EGameEvent.UnitPreUse:
+            case EGameEvent.ElePreReuse:
                 PreUseImp();
                 break;
-            case EGameEvent.UnitPreReclaim:
+            case EGameEvent.ElePreReclaim:
                 PreReclaimImp();
                 break;
-            case EGameEvent.UnitStartMove:
+            case EGameEvent.StartMove:
                 RefreshLogicDir();
                 RefreshLogicSpeedEtc();
         		SetDirection(mUnitTsf.Dir.ToVector3());
                 gocUnit.HandleStartMove();
                 break;
-            case EGameEvent.UnitStopMove:
+            case EGameEvent.StopMove:
                 RefreshLogicDir();
                 RefreshLogicSpeedEtc();
                 gocUnit.mLogicSpeed = 0;
                 gocUnit.HandleStopMove();
                 break;
-            case EGameEvent.UnitChangeDir:
+            case EGameEvent.ChangeDir:
                 RefreshLogicDir();
                 break;
-            case EGameEvent.UnitChangePos:
+            case EGameEvent.ChangePos:
                 RefreshLogicSpeedEtc();
                 // Counts update intervals; the first event only sets a timestamp, so with n events
                 // the sum covers n-1 gaps.
@@ -176,12 +177,12 @@ namespace View
                 if (null != mGizmoTsf)
                 { mGizmoTsf.localPosition = mUnitTsf.Pos.ToVector3(); }
                 break;
-            case EGameEvent.UnitUpdateHp:
+            case EGameEvent.UpdateHp:
                 Handle_UpdateHp(args);
                 break;
-            case EGameEvent.UnitDead:
+            case EGameEvent.UnitDie:
                 {                    
-                    // UnitDead arguments: position, exp (boxed long), coupon (boxed long), an int
+                    // UnitDie arguments: position, exp (boxed long), coupon (boxed long), an int
                     // effect kind, and for kind 2 the killed unit's CmpUnitBase.
                     long exp = (long)args[1];
                     long addcoupon = (long)args[2];
@@ -201,7 +202,7 @@ namespace View
                     SetUnitDieEffectPlay(args);
                     break;
                 }
-            case EGameEvent.UnitChangeFacade:
+            case EGameEvent.SetFacadePrefab:
                 ChangeFacade(mUnitBase.prefabIndex);
                 break;
             }
@@ -234,10 +235,10 @@ namespace View
                 case 2:
                     if (args[4] is CmpUnitBase cub)
                     {
-                        if (cub.unitCfgData.UnitL2Type == EUnitL2Type.BulletProofInvincible)
+                        if (cub.unitCfgData.UnitL2Type == EUnitL2Type.Bomber)
                         {
                             var eCoin = SingletonView<BomberEffectPoolSingleton>.Instance.GetDiamondElePoolGroup.Create("Prefab/Effect/effect_FighterOfWarhead");
-                            // The bullet-proof invincible unit always shows a fixed 10 on its
+                            // The bomber (the warhead fighter) always shows a fixed 10 on its
                             // effect, whatever exp was passed.
                             exp = 10;
                             eCoin.StartRun(exp, pos);

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ElnoNia;
 using PWClientLogic;
+using JALNEDOR;
 
 namespace View
 {
@@ -43,7 +44,7 @@ namespace View
         void OnClick_BtnClose(GameObject go)
         {
             ClearList();
-            SingletonView<UIMgr>.Instance.CloseUI<WndMatchNodeGroupList>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<WndMatchNodeGroupList>(bUseAnim: true);
         }
 
         /// <summary>

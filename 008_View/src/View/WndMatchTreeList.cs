@@ -2,6 +2,7 @@ using CyroZa;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using JALNEDOR;
 
 namespace View
 {
@@ -41,7 +42,7 @@ namespace View
 
         void OnClick_BtnClose(GameObject go)
         {
-            SingletonView<UIMgr>.Instance.CloseUI<WndMatchTreeList>(isImmediateClose: false);
+            SingletonView<UIMgr>.Instance.CloseUI<WndMatchTreeList>(bUseAnim: true);
         }
 
         /// <summary>
