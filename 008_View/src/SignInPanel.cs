@@ -14,8 +14,7 @@ public class SignInPanel : UIBase
     private GameObject RewardPanel;
     private GameObject GridObj;
     /// <summary>
-    /// Holds exactly seven day slots. A grid with more than seven children would overflow this
-    /// array in OnInitUI.
+    /// Holds exactly seven day slots, the grid's first seven children.
     /// </summary>
     private GameObject[] obj = new GameObject[7];
     private Text   TextDescription;
@@ -43,7 +42,7 @@ public class SignInPanel : UIBase
         // Subscribed here and removed in OnClose, so each open panel instance receives the
         // server's sign-in reply exactly once.
         SignInReceliveDele.AppendCalls(SignInReceliveCallBack);
-        for (int i = 0; i < GridObj.transform.childCount; i++)
+        for (int i = 0; i < obj.Length; i++)
         {
             obj[i] = GridObj.transform.GetChild(i).gameObject;
             Data data = obj[i].GetComponent<Data>();
