@@ -48,7 +48,11 @@ namespace UnityPlayer
             GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Launcher"));
             root.name = "Launcher";
             root.SetActive(false);
-            root.AddComponent<View.Launcher>().mUICanvasTsf = canvasRect;
+            var launcher = root.AddComponent<View.Launcher>();
+            launcher.mUICanvasTsf = canvasRect;
+            // The music player holds the background clips the stages play (0 start, 1 lobby, 2 battle).
+            var music = launcher.mAudioSource.GetComponent<AudioManager>();
+            foreach (string clip in new[] { "BgStart", "BgLobby", "BgBattle" }) music.BgAudioSource.Add(Resources.Load<AudioClip>("Audio/" + clip));
             root.SetActive(true);
 
             var lines = new BlockingCollection<string>();
