@@ -7,7 +7,10 @@ namespace ElnoNia
 	{
 		Null = 0,
 		XXL = 1,
-		CatchCat = 2
+		CatchCat = 2,
+		TestSingle,
+		Invalid = Null,
+		Normal = XXL
 	}
 
 	public enum EGameRoomMode : short
@@ -16,7 +19,9 @@ namespace ElnoNia
 		PVPOnline = 1,
 		AllViewer = 2,
 		PVELocal = 3,
-		SingleOnline = 4
+		SingleOnline = 4,
+		Mission,
+		Invalid = Null
 	}
 
 	/// <summary>
@@ -28,14 +33,21 @@ namespace ElnoNia
 		WaitForClientReady = 1,
 		InBattle = 2,
 		BattleEnd = 3,
-		Closed = 4
+		Closed = 4,
+		E_DestroyForLerge = 5
 	}
 
 	public enum EGameRule
 	{
 		Null,
 		Single,
-		RewardRace
+		RewardRace,
+		Mission,
+		WeekActivity,
+		Bonanza,
+		BLK,
+		Unknown = Null,
+		Normal = Single
 	}
 
 	public enum EGameStatus
@@ -44,7 +56,11 @@ namespace ElnoNia
 		Stop,
 		MakeUpInput,
 		Running,
-		Pause
+		Pause,
+		Boom,
+		Unknown = Null,
+		Cover = Stop,
+		Pausing = Pause
 	}
 
 	/// <summary>
@@ -54,7 +70,11 @@ namespace ElnoNia
 	{
 		ReqToShop = 2,
 		NormalRun,
-		ShowPreStop
+		ShowPreStop,
+		Start = NormalRun,
+		GameOver = NormalRun,
+		Shop = ReqToShop,
+		PlayWin = ShowPreStop
 	}
 
 	public enum ESharedSdkPayResultState

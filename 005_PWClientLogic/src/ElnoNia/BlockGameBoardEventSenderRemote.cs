@@ -2,9 +2,7 @@ using System;
 
 using JALNEDOR;
 
-using GameCommand;
 
-using LibMath;
 
 using PWClientLogic;
 
@@ -40,8 +38,9 @@ namespace ElnoNia
             {
                 return;
             }
-            // Only non-Data events are logged, and only for boards that opt into printing.
-            if (re.GetEventType() != ERecordEventType.Data)
+            // Only events other than the tick-bucket tail are logged, and only for boards that opt
+            // into printing.
+            if (re.GetEventType() != ERecordEventType.TickBucketTail)
             {
                 if (CmpGameBoardAirBattle.NeedPrintEvent(this.mCmpBoard.boardIndex))
                 {
@@ -63,7 +62,7 @@ namespace ElnoNia
         public override void Update(long ElapseMSInput)
         {
             // Top-ups are requested only while the match is playing.
-            if (this.mCmpBoard.gameStatus != EGameStatus.EGS_Playing)
+            if (this.mCmpBoard.gameStatus != EGameStatus.Running)
             {
                 return;
             }
