@@ -151,6 +151,16 @@ namespace UnityEngine
 
     internal static class Placeholders
     {
+        // Data arrays of a placeholder (curves and the like) hold one blank entry; arrays of objects are empty.
+        static Array BlankArray(Type et)
+        {
+            bool blank = !typeof(Object).IsAssignableFrom(et) && et.IsClass && !et.IsAbstract && et != typeof(string)
+                && et.GetConstructor(Type.EmptyTypes) != null;
+            Array a = Array.CreateInstance(et, blank ? 1 : 0);
+            if (blank) a.SetValue(Activator.CreateInstance(et), 0);
+            return a;
+        }
+
         [ThreadStatic] static int fillDepth;
 
         // A blank placeholder prefab (an asset, not in the scene).
@@ -175,8 +185,8 @@ namespace UnityEngine
             typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters;
 
         // Fills the null serialized Component/GameObject fields of the game's component with placeholder
-        // children named after them; null arrays, lists, strings and serializable classes get empty
-        // values, as the engine's serializer gives them. The stand-in's own widgets are left as they are.
+        // children named after them; null lists, strings and serializable classes get empty values,
+        // as the engine's serializer gives them, and null arrays a blank one. The stand-in's own widgets are left as they are.
         internal static void FillSerializedFields(Component c)
         {
             if (fillDepth > 4) return;
@@ -197,7 +207,7 @@ namespace UnityEngine
                         f.SetValue(c, child.GetComponent(ft) ?? child.AddComponent(ft));
                     }
                     else if (ft.IsArray)
-                        f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                        f.SetValue(c, BlankArray(ft.GetElementType()));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                         f.SetValue(c, Activator.CreateInstance(ft));
                     else if (ft == typeof(string))

@@ -197,6 +197,7 @@ namespace UnityEngine
             foreach (GameObject go in Scene.Subtree(this, includeInactive))
                 foreach (Component c in go.m_Components)
                     if (c is T t && !c.m_Destroyed) return t;
+            if (m_IsPlaceholder && Placeholders.CanAdd(typeof(T))) return (T)(object)AddComponent(typeof(T));
             return default(T);
         }
 
