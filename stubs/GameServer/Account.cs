@@ -1,7 +1,8 @@
 // Stand-in for the game server's player records: one account, kept in memory while the server
 // runs. Its role is the "role" table row the client reads (schema tn.role_def), with the custom
-// data that travels Base64 in its CustomData column, and its order forms (tn.order_form_def). A new role takes the values of Tables/NewRole.txt: vars
-// named after a role column set that column, the others go into the custom data.
+// data that travels Base64 in its CustomData column, and its order forms (tn.order_form_def).
+// A new role takes the values of Tables/NewRole.txt: vars named after a role column set that
+// column, the others go into the custom data.
 using System;
 using System.Collections.Generic;
 using CyroZa;
@@ -47,7 +48,6 @@ namespace GameServer
         public ulong RoleId { get { return Role.TableFieldGetULong("role", 0, "Id"); } }
 
         public long Get(string column) { return CmpBlockPlayerData.GetProperty(Role, column); }
-        public void Set(string column, long v) { CmpBlockPlayerData.SetProperty(Role, column, v); }
 
         // The role as AckEnterGame / NotifySyncProperty carry it: the DV with the custom data inside.
         public byte[] AvatarData()
