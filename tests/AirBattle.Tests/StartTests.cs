@@ -13,45 +13,17 @@ namespace AirBattle.Tests
     // standard input, a Resources folder and a fresh data folder.
     public class StartTests
     {
-        static readonly string Root = FindRoot();
-        static readonly string Shipped = Path.Combine(Root, "008_View", "Resources");
+        static string Shipped { get { return PlayRig.Shipped; } }
 
-        static string FindRoot()
-        {
-            string d = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(d, "AirBattle.slnx"))) d = Path.GetDirectoryName(d.TrimEnd(Path.DirectorySeparatorChar));
-            return d;
-        }
-
-        // Runs the player; returns its standard output and error.
         static (string output, string log, string data) Play(string resources, string script)
         {
-            // The player is built beside the tests, in the same configuration (bin/<config>/<tfm>/).
-            var tfmDir = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            string dll = Path.Combine(Root, "stubs", "UnityPlayer", "bin", tfmDir.Parent.Name, tfmDir.Name, "UnityPlayer.dll");
-            string data = Directory.CreateTempSubdirectory("player-data").FullName;
-            string host = Environment.ProcessPath != null && Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath : "dotnet";
-            var psi = new ProcessStartInfo(host) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            foreach (string a in new[] { dll, "--resources", resources, "--data", data }) psi.ArgumentList.Add(a);
-            using var p = Process.Start(psi);
-            var err = p.StandardError.ReadToEndAsync();
-            p.StandardInput.Write(script);
-            p.StandardInput.Close();
-            string output = p.StandardOutput.ReadToEnd();
-            Assert.True(p.WaitForExit(60000), "the player did not end");
-            return (output, err.Result, data);
+            return PlayRig.Play(resources, script);
         }
 
         // A copy of the shipped Resources; edit(dir) changes it.
         static string Resources(Action<string> edit)
         {
-            string dir = Directory.CreateTempSubdirectory("player-res").FullName;
-            foreach (string f in Directory.GetFiles(Shipped, "*", SearchOption.AllDirectories))
-            {
-                string to = Path.Combine(dir, Path.GetRelativePath(Shipped, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to);
-            }
+            string dir = PlayRig.Resources();
             edit(dir);
             return dir;
         }
