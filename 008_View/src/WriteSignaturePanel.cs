@@ -85,12 +85,11 @@ public class WriteSignaturePanel : UIBase
     {
         if (_nModifyResult == 1)
         {
-            // Sends the Text_Content text, not inputField.text.
-            CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.ReqSetSignature(Text_Content.text);
+            CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.ReqSetSignature(inputField.text);
         }
         else if (_nModifyResult == 2)
         {
-            CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.ReqSetNick(Text_Content.text);
+            CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.ReqSetNick(inputField.text);
         }
         UIMgr.Instance.CloseUI<WriteSignaturePanel>();
     }
