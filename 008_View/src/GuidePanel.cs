@@ -176,12 +176,12 @@ public class GuidePanel : UIBase
             }
 
             string strPanelName = currGuideItem.strPanelName;
-            // Missing panel name or Canvas leaves the overlay as it was with no way forward; a
-            // panel not found under Canvas closes the guide instead.
+            // Missing panel name or UI canvas leaves the overlay as it was with no way forward; a
+            // panel not found under the UI canvas closes the guide instead.
             if (string.IsNullOrEmpty(strPanelName))
                 return;
 
-            GameObject objCanvas = GameObject.Find("Canvas");
+            Transform objCanvas = Launcher.Inst.uiCanvasTsf;
             if (null == objCanvas)
                 return;
 
