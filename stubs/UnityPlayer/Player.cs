@@ -1,7 +1,7 @@
 // Stand-in for the Unity player (the host): loads the start scene (a "Launcher" object with
 // View.Launcher and a "UICanvas"), runs the engine's frame loop in real time at a steady frame time,
 // and takes commands from standard input between frames:
-//   screen | click <path or name> | type <path or name> <text> | key <KeyCode> | wait <seconds> | quit
+//   screen | click <path or name> | type <path or name> <text> | key <KeyCode>... | wait <seconds> | quit
 // Settings: --resources DIR (or UNITY_RESOURCES_DIR; default 008_View/Resources) and --data DIR (or
 // UNITY_DATA_DIR; default UnityData), both from the working folder. Game logs go to standard error.
 using System;
@@ -118,8 +118,10 @@ namespace UnityPlayer
                     return 0;
                 }
                 case "key":
-                    if (Enum.TryParse(arg, true, out KeyCode key)) EngineLoop.PressKey(key);
-                    else output.WriteLine("unknown key: " + arg);
+                    // Several keys are held down together for the same frame ("key LeftControl D").
+                    foreach (string k in arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                        if (Enum.TryParse(k, true, out KeyCode key)) EngineLoop.PressKey(key);
+                        else output.WriteLine("unknown key: " + k);
                     return 0;
                 case "wait":
                     if (double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out double s) && s >= 0) return s;
@@ -128,7 +130,7 @@ namespace UnityPlayer
                 case "quit":
                     return -1;
                 default:
-                    output.WriteLine("commands: screen | click <path or name> | type <path or name> <text> | key <KeyCode> | wait <seconds> | quit");
+                    output.WriteLine("commands: screen | click <path or name> | type <path or name> <text> | key <KeyCode>... | wait <seconds> | quit");
                     return 0;
             }
         }
