@@ -2,7 +2,9 @@
 // one DataVessel, as the client reads it from a message:
 //   var <Name> <type> <value>          a variable (types as in the DV schemas: b i u ll ull f d s)
 //   table <Name> <Col:type,Col:type>   a table; the lines after it are its rows, fields split by '|'
-// '#' starts a comment line; a missing field is the type's zero.
+// '#' starts a comment line; a missing field is the type's zero. A field "file:<path>" names a file
+// shipped beside the program (e.g. file:Portraits/1.png) and becomes its file:// URL.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using CyroZa;
@@ -42,7 +44,11 @@ namespace GameServer
                         int row = dv.TableGetRowCount(table);
                         dv.TableRowInsertEmpty(table, row);
                         for (int c = 0; c < fields.Length; c++)
-                            dv.TableFieldSet(table, row, c, new XVar(dv.TableGetColType(table, c), fields[c].Trim()));
+                        {
+                            string v = fields[c].Trim();
+                            if (v.StartsWith("file:") && !v.StartsWith("file://")) v = new Uri(Path.Combine(AppContext.BaseDirectory, v.Substring(5))).AbsoluteUri;
+                            dv.TableFieldSet(table, row, c, new XVar(dv.TableGetColType(table, c), v));
+                        }
                     }
                 }
             }
