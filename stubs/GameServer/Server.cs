@@ -5,6 +5,7 @@
 // Lobby.cs...); the server finds them by reflection.
 // Settings: --login ip:port (or GAMESERVER_LOGIN; default 127.0.0.1:7001) and --gate ip:port (or
 // GAMESERVER_GATE; default 127.0.0.1:7010); port 0 takes a free one. The first output line names both.
+// Standard input takes operator commands, one a line ("<name> <arguments>"); features add them to Commands.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -30,6 +31,8 @@ namespace GameServer
         public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
         // The gate's client is ready (after AckEnterGame, before AckClientReady): the time for pushes.
         public event Action<Account> ClientReady;
+        // Operator commands by name; each gets the rest of its line.
+        public readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>();
 
         readonly Dictionary<long, Account> mBySession = new Dictionary<long, Account>();
         readonly Dictionary<ushort, Action<Account, byte[]>> mHandlers = new Dictionary<ushort, Action<Account, byte[]>>();
@@ -139,6 +142,17 @@ namespace GameServer
             using (var server = new Server(Setting(args, "--login", "GAMESERVER_LOGIN", "127.0.0.1:7001"), Setting(args, "--gate", "GAMESERVER_GATE", "127.0.0.1:7010")))
             {
                 Log("login server on {0}, gate on {1}", server.LoginAddress, server.GateAddress);
+                new Thread(() =>
+                {
+                    string line;
+                    while ((line = Console.ReadLine()) != null)
+                    {
+                        string[] cmd = line.Trim().Split(new[] { ' ' }, 2);
+                        Action<string> run;
+                        if (server.Commands.TryGetValue(cmd[0], out run)) context.Post(_ => run(cmd.Length > 1 ? cmd[1] : ""), null);
+                        else if (cmd[0].Length > 0) Log("commands: {0}", string.Join(", ", server.Commands.Keys));
+                    }
+                }) { IsBackground = true }.Start();
                 while (true)
                 {
                     Core.Run();
