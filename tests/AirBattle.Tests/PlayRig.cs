@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -72,6 +73,14 @@ namespace AirBattle.Tests
         // Runs the player against a game server of its own: the player's output and what the server printed.
         public static (string output, string server) PlayWithServer(string script)
         {
+            var (output, server, _) = PlayWithServer(script, "");
+            return (output, server);
+        }
+
+        // The same, with lines for the server's standard input (its operator commands) and (from, to)
+        // replacements in the player's Resources; the player's log too.
+        public static (string output, string server, string log) PlayWithServer(string script, string serverInput, params string[] replace)
+        {
             using (Process server = Start("GameServer", "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0"))
             {
                 try
@@ -79,9 +88,11 @@ namespace AirBattle.Tests
                     string login = Regex.Match(server.StandardOutput.ReadLine(), "login server on (\\S+),").Groups[1].Value;
                     var said = server.StandardOutput.ReadToEndAsync();
                     server.StandardError.ReadToEndAsync();
-                    string output = Play(Resources("127.0.0.1:7001", login), script).output;
+                    server.StandardInput.Write(serverInput);
+                    server.StandardInput.Flush();
+                    var (output, log, _) = Play(Resources(new[] { "127.0.0.1:7001", login }.Concat(replace).ToArray()), script);
                     server.Kill();
-                    return (output, said.Result);
+                    return (output, said.Result, log);
                 }
                 finally
                 {
