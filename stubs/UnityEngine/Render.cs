@@ -12,14 +12,15 @@ namespace UnityEngine
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] Rect m_Rect = new Rect(0, 0, 1, 1);
 
-        // The enabled camera tagged "MainCamera"; a scene always has one, so one is made if none is there.
+        // The enabled camera tagged "MainCamera"; a scene always has one, so one is made if none is there
+        // (a blank placeholder, as scene objects no file holds are: the components asked of it are there).
         public static Camera main
         {
             get
             {
                 foreach (Camera c in FindObjectsOfType<Camera>())
                     if (c.enabled && c.gameObject.m_Tag == "MainCamera") return c;
-                var go = new GameObject("Main Camera") { m_Tag = "MainCamera" };
+                var go = new GameObject("Main Camera") { m_Tag = "MainCamera", m_IsPlaceholder = true };
                 go.transform.position = new Vector3(0, 0, -10);
                 return go.AddComponent<Camera>();
             }
