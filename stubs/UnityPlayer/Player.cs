@@ -1,7 +1,7 @@
 // Stand-in for the Unity player (the host): loads the start scene (a "Launcher" object with
 // View.Launcher and a "UICanvas"), runs the engine's frame loop in real time at a steady frame time,
 // and takes commands from standard input between frames:
-//   screen | click <path or name> | type <path or name> <text> | key <KeyCode> | wait <seconds> | quit
+//   screen | click <path or name>[#n] | type <path or name>[#n] <text> | key <KeyCode> | wait <seconds> | quit
 // Settings: --resources DIR (or UNITY_RESOURCES_DIR; default 008_View/Resources) and --data DIR (or
 // UNITY_DATA_DIR; default UnityData), both from the working folder. Game logs go to standard error.
 using System;
@@ -113,7 +113,10 @@ namespace UnityPlayer
                     string[] pt = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
                     Transform t = pt.Length > 0 ? Find(canvas, pt[0], output) : null;
                     InputField field = t == null ? null : Widget<InputField>(t);
+                    // With no input field there, a Text is taken as the text component of one.
+                    Text shown = t == null || field != null ? null : Widget<Text>(t);
                     if (field != null) field.text = pt.Length > 1 ? pt[1] : "";
+                    else if (shown != null) shown.text = pt.Length > 1 ? pt[1] : "";
                     else if (t != null) output.WriteLine("no input field: " + pt[0]);
                     return 0;
                 }
@@ -168,13 +171,16 @@ namespace UnityPlayer
         static string PathOf(Transform t, Transform canvas) => t.parent == canvas || t.parent == null ? t.name : PathOf(t.parent, canvas) + "/" + t.name;
 
         // By path from the canvas ("UILogin/BtnLogin"; "(Clone)" may be left out), else the first active
-        // object whose path ends with the given name or path. Only what exists is looked at.
+        // object whose path ends with the given name or path ("name#3": the third). Only what exists is looked at.
         static Transform Find(Transform canvas, string spec, TextWriter output)
         {
             var found = new List<Transform>();
-            Collect(canvas, canvas, "/" + spec.Trim('/'), found);
-            if (found.Count == 0) output.WriteLine("not found: " + spec);
-            return found.Count == 0 ? null : found[0];
+            int hash = spec.LastIndexOf('#'), nth = 1;
+            string path = hash > 0 && int.TryParse(spec.Substring(hash + 1), out nth) ? spec.Substring(0, hash) : spec;
+            if (path == spec) nth = 1;
+            Collect(canvas, canvas, "/" + path.Trim('/'), found);
+            if (nth < 1 || found.Count < nth) output.WriteLine("not found: " + spec);
+            return nth < 1 || found.Count < nth ? null : found[nth - 1];
         }
 
         static void Collect(Transform t, Transform canvas, string suffix, List<Transform> found)
