@@ -1,6 +1,7 @@
 // Stand-in for the game server's player records: one account, kept in memory while the server
 // runs. Its role is the "role" table row the client reads (schema tn.role_def), with the custom
-// data that travels Base64 in its CustomData column, and its order forms (tn.order_form_def).
+// data that travels Base64 in its CustomData column (with the goods it bought, tn.rmb_buy_history),
+// and its order forms (tn.order_form_def).
 // A new role takes the values of Tables/NewRole.txt: vars named after a role column set that
 // column, the others go into the custom data.
 using System;
@@ -43,6 +44,7 @@ namespace GameServer
                 else Custom.VarSetValue(n, defaults.VarGet(n));
             }
             OrderForm.TableAdd(tn.order_form, tn.order_form_def);
+            Custom.TableAdd(tn.rmb_buy_history, tn.rmb_buy_history_def);
         }
 
         public ulong RoleId { get { return Role.TableFieldGetULong("role", 0, "Id"); } }
