@@ -671,10 +671,10 @@ public class MatchPanel : UIBase
 
 	private void LoadRoomEypadVolue()
 	{
-		for (int i = 0; i < this.ButtonGroup.transform.childCount; i++)
+		for (int i = 0; i < buttons_volue.Length; i++)
 		{
-			// buttons_volue holds ten entries, so the keypad may have at most ten buttons. Each
-			// button's child index is stored as the digit it types, so child 0 types 0.
+			// The keypad's ten buttons are its first ten children. Each button's child index is
+			// stored as the digit it types, so child 0 types 0.
 			buttons_volue[i] = this.ButtonGroup.transform.GetChild(i).GetComponent<Button>();
 			Data data = buttons_volue[i].gameObject.GetComponent<Data>();
 			if (null == data)
@@ -684,7 +684,7 @@ public class MatchPanel : UIBase
 			data.IData = i;
 			base.BindButton(buttons_volue[i], OnClick_RoomEypadVolue);
 		}
-		for (int j = 0; j < TextGroup.transform.childCount; j++)
+		for (int j = 0; j < Text_Password.Length; j++)
 		{
 			Text_Password[j] = TextGroup.transform.GetChild(j).GetComponent<Text>();
 			Text_Password[j].text = string.Empty;
@@ -696,7 +696,7 @@ public class MatchPanel : UIBase
 		int iData = obj.GetComponent<Data>().IData;
 		// Input stops once one digit has been entered for every display slot. The six slots give a
 		// six-digit room number.
-		if (frequency < TextGroup.transform.childCount)
+		if (frequency < Text_Password.Length)
 		{
 			roomNumberList.Add(iData);
 			Text_Password[frequency].text = iData.ToString();
@@ -704,7 +704,7 @@ public class MatchPanel : UIBase
 			// The join request is sent automatically when the last digit is entered. The entered
 			// digits are not cleared here, so further presses are ignored until deleteOne or
 			// deleteAll is used.
-			if (frequency == TextGroup.transform.childCount)
+			if (frequency == Text_Password.Length)
 			{
 				// The digits are joined in the order they were typed. For example, 0,1,2,3,4,5
 				// gives "012345", which parses to 12345 because the leading zero is dropped.
@@ -748,7 +748,7 @@ public class MatchPanel : UIBase
 	private void SetInitialize()
 	{
 		roomNumberList.Clear();
-		for (int i = 0; i < TextGroup.transform.childCount; i++)
+		for (int i = 0; i < Text_Password.Length; i++)
 		{
 			Text_Password[i] = TextGroup.transform.GetChild(i).GetComponent<Text>();
 			Text_Password[i].text = string.Empty;
