@@ -1,0 +1,95 @@
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace AirBattle.Tests
+{
+    // J21, the reward race: MatchPanel's create, join by number, start and quit against the game
+    // server's stand-in (its first room is number 100001).
+    public class JobRaceTests
+    {
+        // Lobby -> MatchPanel -> its first page.
+        const string ToMatch = "click btnMatch\nwait 1\nclick Button_1\nwait 0.5\n";
+        // The create page with its defaults (coupons, 2 players, 1 minute, 1000 points) -> the room.
+        const string Create = "click Button_Establish\nwait 0.5\nclick MatchPanel/Establish\nwait 1\n";
+
+        static string Keypad(string number)
+        {
+            string s = "click Button_Join\nwait 0.5\n";
+            foreach (char c in number) s += "click ButtonGroup/ButtonGroup_" + c + "\n";
+            return s + "wait 1\n";
+        }
+
+        // Two players against one game server, the second starting 3 s after the first: their
+        // screens, the second's log and what the server printed.
+        static (string first, string second, string secondLog, string server) PlayTwo(string first, string second)
+        {
+            var tfm = new DirectoryInfo(System.AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            foreach (string a in new[] { Path.Combine(PlayRig.Root, "stubs", "GameServer", "bin", tfm.Parent.Name, tfm.Name, "GameServer.dll"), "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0" })
+                psi.ArgumentList.Add(a);
+            using (Process server = Process.Start(psi))
+            {
+                try
+                {
+                    string login = Regex.Match(server.StandardOutput.ReadLine(), "login server on (\\S+),").Groups[1].Value;
+                    var said = server.StandardOutput.ReadToEndAsync();
+                    server.StandardError.ReadToEndAsync();
+                    string res = PlayRig.Resources("127.0.0.1:7001", login);
+                    var one = Task.Run(() => PlayRig.Play(res, first));
+                    var two = Task.Run(() => PlayRig.Play(res, "wait 3\n" + second));
+                    Task.WaitAll(one, two);
+                    server.Kill();
+                    return (one.Result.output, two.Result.output, two.Result.log, said.Result);
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
+        }
+
+        // J21: the owner creates a room and sees its number, length and target with the start
+        // button; a second player types that number, enters the same room and waits; the owner
+        // starts the race and the room's state (InBattle, both players) reaches the other member.
+        [Fact]
+        public void ARaceRoomIsCreatedJoinedByItsNumberAndStarted()
+        {
+            var (owner, joiner, joinerLog, server) = PlayTwo(
+                string.Format(PlayRig.LogIn, "owner") + ToMatch + Create + "screen\nwait 6\nclick KAISH\nwait 1.5\nquit\n",
+                string.Format(PlayRig.LogIn, "joiner") + ToMatch + Keypad("100001") + "screen\nwait 5\nquit\n");
+            foreach (string screen in new[] { owner, joiner })
+            {
+                Assert.Contains("MatchPanel(Clone)/roomNumber \"房间号：100001\"", screen);
+                Assert.Contains("MatchPanel(Clone)/playerTime4 \"比赛时长：1分钟\"", screen);
+                Assert.Contains("MatchPanel(Clone)/palyerFractin4 \"目标分数：1000\"", screen);
+            }
+            Assert.Contains("MatchPanel(Clone)/KAISH [button]", owner);
+            Assert.DoesNotContain("MatchPanel(Clone)/Text_Wait", owner);
+            Assert.Contains("MatchPanel(Clone)/Text_Wait", joiner);
+            Assert.DoesNotContain("MatchPanel(Clone)/KAISH", joiner);
+            Assert.Contains("'internal:owner' created room 100001: type '0', 2 players, 60000 ms, bet 100, target 1000", server);
+            Assert.Contains("'internal:joiner' joins room 100001: 2 of 2 players", server);
+            Assert.Contains("'internal:owner' StartBattle room 100001: InBattle, 2 players", server);
+            Assert.Matches("state InBattle, RRRoom data:(.*\\n)*?.*10001\\|owner\\|\\|0\\|True\\|\\n.*10002\\|joiner\\|\\|0\\|False\\|", joinerLog);
+        }
+
+        // A number no room has is refused with the server's text and the number in a box; after a
+        // create, the room's back button quits it: the room page closes and the room is gone.
+        [Fact]
+        public void AnUnknownNumberIsRefusedAndQuittingClosesTheRoom()
+        {
+            var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "solo") + ToMatch + Keypad("123456")
+                + "screen\nclick Button_Back5\n" + Create + "click Button_Back4\nwait 1\nscreen\nquit\n");
+            Assert.Contains("boxTipContent \"No reward race room has the number 123456.\"", screen);
+            Assert.Contains("'internal:solo' joins room 123456: RewardRaceNoRoom", server);
+            Assert.Contains("'internal:solo' created room 100001", server);
+            Assert.Contains("'internal:solo' Quit room 100001: Closed, 0 players", server);
+            string after = screen.Substring(screen.LastIndexOf("> screen"));
+            Assert.DoesNotContain("MatchPanel(Clone)/MatchPanel_4", after);
+            Assert.Contains("MatchPanel(Clone)/MatchPanel_2", after);
+        }
+    }
+}
