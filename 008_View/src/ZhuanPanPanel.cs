@@ -120,9 +120,8 @@ public class ZhuanPanPanel : UIBase
         UtilTools.SetActiveSafe(rewardItem, false);
         rewardRootTran = uiRewardPanelComBind.Get<RectTransform>("rootTran");
 
-        // Each wheel child is one prize slot, in order. More than 12 children would overflow
-        // ItemAwardObj.
-        for (int i = 0; i < imageZhuanPanTran.transform.childCount; i++)
+        // The wheel's first 12 children are its prize slots, in order.
+        for (int i = 0; i < ItemAwardObj.Length; i++)
         {
             ItemAwardObj[i] = imageZhuanPanTran.transform.GetChild(i).gameObject;
         }
