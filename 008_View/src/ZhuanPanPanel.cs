@@ -222,10 +222,8 @@ public class ZhuanPanPanel : UIBase
         // Only refreshes the remaining-chance text; the boolean result is ignored.
         CalculateRemainTimes(1);
 
-        // This check uses the persistent count, while the displayed count uses the daily count, so
-        // the two can differ.
         int nCanGetTimes = CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.cmpPlayerData.GetRouletteCountInDayMax()
-            - CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.cmpPlayerData.GetRouletteCountPersistMax();
+            - CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.cmpPlayerData.GetRouletteCountInDay();
         if (nCanGetTimes > 0)
         {
             CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.ReqRoulette();
