@@ -2,7 +2,7 @@
 // runs. Its role is the "role" table row the client reads (schema tn.role_def), with the custom
 // data that travels Base64 in its CustomData column, and its order forms (tn.order_form_def).
 // A new role takes the values of Tables/NewRole.txt: vars named after a role column set that
-// column, the others go into the custom data.
+// column, the others go into the custom data. The server's --new-role "Var=value,..." replaces some.
 using System;
 using System.Collections.Generic;
 using CyroZa;
@@ -20,6 +20,8 @@ namespace GameServer
         public readonly DataVessel Role;
         public readonly DataVessel Custom = new DataVessel();
         public readonly DataVessel OrderForm = new DataVessel();
+        // Start values for new roles over those of NewRole.txt: "Var=value,Var=value".
+        public static string NewRole = "";
 
         public Account(string at, string name, ulong role_id)
         {
@@ -33,6 +35,11 @@ namespace GameServer
             Role.TableFieldSetStr("role", 0, "Nick", name);
             Role.TableFieldSetStr("role", 0, "CreateTime", TimeUtil.DateTimeToDBString(DateTime.Now));
             DataVessel defaults = Tables.Load("NewRole");
+            foreach (string set in NewRole.Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] nv = set.Split('=');
+                defaults.VarSetValue(nv[0], new XVar(defaults.VarGetType(nv[0]), nv[1]));
+            }
             var columns = new HashSet<string>();
             for (int c = 0; c < Role.TableGetColCount("role"); c++) columns.Add(Role.TableGetColName("role", c));
             var names = new List<string>();

@@ -5,6 +5,7 @@
 // Lobby.cs...); the server finds them by reflection.
 // Settings: --login ip:port (or GAMESERVER_LOGIN; default 127.0.0.1:7001) and --gate ip:port (or
 // GAMESERVER_GATE; default 127.0.0.1:7010); port 0 takes a free one. The first output line names both.
+// --new-role Var=value,... (or GAMESERVER_NEW_ROLE) sets start values of new roles over Tables/NewRole.txt.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -134,6 +135,7 @@ namespace GameServer
 
         public static int Main(string[] args)
         {
+            Account.NewRole = Setting(args, "--new-role", "GAMESERVER_NEW_ROLE", "");
             var context = new UnitySynchronizationContext("GameServer");
             SynchronizationContext.SetSynchronizationContext(context);
             using (var server = new Server(Setting(args, "--login", "GAMESERVER_LOGIN", "127.0.0.1:7001"), Setting(args, "--gate", "GAMESERVER_GATE", "127.0.0.1:7010")))

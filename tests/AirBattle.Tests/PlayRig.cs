@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -69,10 +70,11 @@ namespace AirBattle.Tests
             }
         }
 
-        // Runs the player against a game server of its own: the player's output and what the server printed.
-        public static (string output, string server) PlayWithServer(string script)
+        // Runs the player against a game server of its own (started with server_args too): the
+        // player's output and what the server printed.
+        public static (string output, string server) PlayWithServer(string script, params string[] server_args)
         {
-            using (Process server = Start("GameServer", "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0"))
+            using (Process server = Start("GameServer", new[] { "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0" }.Concat(server_args).ToArray()))
             {
                 try
                 {
