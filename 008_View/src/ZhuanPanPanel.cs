@@ -120,9 +120,8 @@ public class ZhuanPanPanel : UIBase
         UtilTools.SetActiveSafe(rewardItem, false);
         rewardRootTran = uiRewardPanelComBind.Get<RectTransform>("rootTran");
 
-        // Each wheel child is one prize slot, in order. More than 12 children would overflow
-        // ItemAwardObj.
-        for (int i = 0; i < imageZhuanPanTran.transform.childCount; i++)
+        // The wheel's first 12 children are its prize slots, in order.
+        for (int i = 0; i < ItemAwardObj.Length; i++)
         {
             ItemAwardObj[i] = imageZhuanPanTran.transform.GetChild(i).gameObject;
         }
@@ -223,10 +222,8 @@ public class ZhuanPanPanel : UIBase
         // Only refreshes the remaining-chance text; the boolean result is ignored.
         CalculateRemainTimes(1);
 
-        // This check uses the persistent count, while the displayed count uses the daily count, so
-        // the two can differ.
         int nCanGetTimes = CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.cmpPlayerData.GetRouletteCountInDayMax()
-            - CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.cmpPlayerData.GetRouletteCountPersistMax();
+            - CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.cmpPlayerData.GetRouletteCountInDay();
         if (nCanGetTimes > 0)
         {
             CyroZa.LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.ReqRoulette();
