@@ -5,12 +5,12 @@ namespace AirBattle.Tests
 {
     // The shops (J9-J13) through the player and game server programs, as a user starts them: the
     // exchange shop, its record and the mail, the points shop, the recharge and activity shops and
-    // the VIP panel. A new role has 20000 gold, 500 coupons, 100 points and a welcome mail.
+    // the VIP panel. A new role has 20000 gold, 500 coupons and a welcome mail.
     public class JobShopTests
     {
-        static string[] Play(string account, string script, out string server)
+        static string[] Play(string account, string script, out string server, params string[] server_args)
         {
-            var (output, said) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, account) + script + "quit\n");
+            var (output, said) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, account) + script + "quit\n", server_args);
             server = said;
             return Regex.Split(output, "> screen\n");
         }
@@ -66,13 +66,14 @@ namespace AirBattle.Tests
             Assert.Contains("MainPanel(Clone)/txtGoldValue \"25000\"", screens[3]);
         }
 
-        // J11: btnIntegral -> the goods -> OK: 50 points and 1000 gold for 5000 gold; VIP 0 has one
-        // points exchange a day, so the second try is refused with the count and sends nothing.
+        // J11: btnIntegral -> the goods -> OK (the role has 100 points): 50 points and 1000 gold for
+        // 5000 gold; VIP 0 has one points exchange a day, so the second try is refused with the count
+        // and sends nothing.
         [Fact]
         public void ThePointsShopExchangesOnceADayAtVipZero()
         {
             string[] screens = Play("shop4", "click btnIntegral\nwait 1\nscreen\nclick Grid_Commodity/Item\nclick Button_Ok_2\nwait 1\nscreen\n"
-                + "click boxTipBtnOne\nclick Grid_Commodity/Item\nwait 0.3\nscreen\n", out string server);
+                + "click boxTipBtnOne\nclick Grid_Commodity/Item\nwait 0.3\nscreen\n", out string server, "--new-role", "AccPoint=100");
             Assert.Contains("IntegralExchangePanel(Clone)/Grid_Commodity/Item/Button_Commodity_1/Text_Integral \"50\"", screens[1]);
             Assert.Contains("IntegralExchangePanel(Clone)/Text_Integral \"100\"", screens[1]);
             Assert.Single(Regex.Matches(server, "exchanged goods"));
