@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Resources (reads the game's Resources folder on disk),
 // TextAsset, ResourceRequest/AsyncOperation. Text files become TextAssets; an XML file whose root
-// element names a loaded ScriptableObject type becomes that asset (XmlSerializer); a prefab is a blank
-// placeholder GameObject named after the path's last segment, with the children its <path>.prefab
-// file (if any) lists.
+// element names a loaded ScriptableObject type becomes that asset (XmlSerializer); a prefab that no
+// file holds is a blank placeholder GameObject named after the path's last segment.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,16 +102,8 @@ namespace UnityEngine
                 }
                 if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(bytes, name);
             }
-            // Prefabs and art are not written: a blank stand-in. A <path>.prefab text file gives the
-            // prefab's layout: one child path ("a/b/c") a line, made in that order; "-a/b" is inactive.
-            if (type == typeof(Object) || type == typeof(GameObject))
-            {
-                GameObject prefab = Placeholders.MakeAsset(name);
-                string layout = Path.Combine(Directory, path) + ".prefab";
-                foreach (string line in File.Exists(layout) ? File.ReadAllLines(layout) : new string[0])
-                    if (line.Trim().Length > 0) prefab.transform.Find(line.Trim().TrimStart('-')).gameObject.SetActive(!line.Trim().StartsWith("-"));
-                return prefab;
-            }
+            // Prefabs and art are not written: a blank stand-in.
+            if (type == typeof(Object) || type == typeof(GameObject)) return Placeholders.MakeAsset(name);
             if (IsBlankArt(type))
             {
                 var art = (Object)Activator.CreateInstance(type, true);
