@@ -72,14 +72,14 @@ namespace AirBattle.Tests
         [Fact]
         public void ThePointsShopExchangesOnceADayAtVipZero()
         {
-            string[] screens = Play("shop4", "click btnIntegral\nwait 1\nscreen\nclick Grid_Commodity/Item\nclick Button_Ok_2\nwait 1\nscreen\n"
-                + "click boxTipBtnOne\nclick Grid_Commodity/Item\nwait 0.3\nscreen\n", out string server, "--new-role", "AccPoint=100");
+            string[] screens = Play("shop4", "click btnIntegral\nwait 1\nscreen\nclick Grid_Commodity/Item#2\nclick Button_Ok_2\nwait 1\nscreen\n"
+                + "click boxTipBtnOne\nclick Grid_Commodity/Item#2\nwait 0.3\nscreen\n", out string server, "--new-role", "AccPoint=100");
             Assert.Contains("IntegralExchangePanel(Clone)/Grid_Commodity/Item/Button_Commodity_1/Text_Integral \"50\"", screens[1]);
             Assert.Contains("IntegralExchangePanel(Clone)/Text_Integral \"100\"", screens[1]);
             Assert.Single(Regex.Matches(server, "exchanged goods"));
-            Assert.Matches("exchanged goods '3' \\(5000 gold\\) for AccPoint,50;Gold,1000: order \\d+, delivered; gold 24000, coupon 500, points 50", server);
+            Assert.Matches("exchanged goods '9' \\(2 warheads\\) for AccPoint,50;Gold,1000: order \\d+, delivered; gold 19000, coupon 500, points 50", server);
             Assert.Contains("IntegralExchangePanel(Clone)/Text_Integral \"50\"", screens[2]);
-            Assert.Contains("IntegralExchangePanel(Clone)/Text_Gold \"24000\"", screens[2]);
+            Assert.Contains("IntegralExchangePanel(Clone)/Text_Gold \"19000\"", screens[2]);
             Assert.Contains("boxTipContent \"Exchanges today: 1/1\"", screens[3]);
         }
 
@@ -88,15 +88,15 @@ namespace AirBattle.Tests
         [Fact]
         public void RechargeAndActivityOrdersStayUnpaid()
         {
-            string[] screens = Play("shop5", "click btnGold\nwait 1\nscreen\nclick Grid_Commodity/Item\nwait 1\nscreen\n"
-                + "click boxTipBtnOne\nclick RechargeShopPanel/Button_Back\nwait 1\nclick btnActivity\nwait 1\nclick gridGold/Item\nwait 1\nscreen\n", out string server);
+            string[] screens = Play("shop5", "click btnGold\nwait 1\nscreen\nclick Grid_Commodity/Item#2\nwait 1\nscreen\n"
+                + "click boxTipBtnOne\nclick RechargeShopPanel/Button_Back\nwait 1\nclick btnActivity\nwait 1\nclick gridGold/Item#2\nwait 1\nscreen\n", out string server);
             Assert.Contains("RechargeShopPanel(Clone)/Grid_Commodity/Item/Text_Commodity \"6元\"", screens[1]);
-            Assert.Matches("ordered goods '4' \\(60000 gold\\) for 600 cents on 'internal': order (\\d+), unpaid", server);
+            Assert.Matches("ordered goods '10' \\(130000 gold\\) for 1200 cents on 'internal': order (\\d+), unpaid", server);
             Assert.Matches("billing: order \\d+ of 'internal:shop5' is not paid", server);
             Assert.Contains("boxTipContent \"Recharge failed.\"", screens[2]);
             Assert.Contains("RechargeShopPanel(Clone)/Text_Gold \"20000\"", screens[2]);
             Assert.Contains("ActivityShopPanel(Clone)/gridGold/Item/Name_Commodity \"Starter pack\"", screens[3]);
-            Assert.Matches("ordered goods '5' \\(Starter pack\\) for 300 cents on 'internal'", server);
+            Assert.Matches("ordered goods '11' \\(Gold pack\\) for 600 cents on 'internal'", server);
             Assert.Contains("boxTipContent \"Recharge failed.\"", screens[3]);
         }
 
