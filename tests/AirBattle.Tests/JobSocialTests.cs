@@ -8,6 +8,7 @@ namespace AirBattle.Tests
     public class JobSocialTests
     {
         const string Lobby = "click SignInPanel/btnClose\nclick NoticePanel/btnBack\nwait 0.5\n";
+        static readonly string[] None = new string[0];
         const string Visitor = "<Channel Value=\"visitor\" />";
 
         static string LogIn(string account) => string.Format(PlayRig.LogIn, account) + Lobby;
@@ -47,7 +48,7 @@ namespace AirBattle.Tests
         [Fact]
         public void TheStarPanelOpensOverTheServersStarPlayers()
         {
-            var (screen, _, log) = PlayRig.PlayWithServer(LogIn("fan") + "wait 1\nclick btnStar2\nwait 0.5\nclick btnReplace\nwait 0.5\nscreen\nquit\n", "");
+            var (screen, _, log) = PlayRig.PlayWithServer(LogIn("fan") + "wait 1\nclick btnStar2\nwait 0.5\nclick btnReplace\nwait 0.5\nscreen\nquit\n", None, "");
             Assert.Contains("MainPanel(Clone)/starPanelObj", Last(screen));
             Assert.DoesNotContain("The game has quit", screen);
             Assert.Equal(40, Regex.Matches(log.Substring(log.IndexOf("Got star player list")), "\\|file:///[^|]*Portraits/\\d\\.png\\|").Count);
@@ -75,7 +76,7 @@ namespace AirBattle.Tests
             var (screen, server, _) = PlayRig.PlayWithServer("wait 3\nclick BtnLogin\nwait 4\n" + Lobby + "click playerIcon\nwait 0.5\n"
                 + "click btnModifyNickName\nwait 0.5\ntype inputField\nclick btnOk\nwait 1\nscreen\nclick boxTipBtnOne\n"
                 + "click btnModifyNickName\nwait 0.5\ntype inputField Red Baron\nclick btnOk\nwait 1\nclick PlayerSettingPanel/btnClose\nwait 0.5\nscreen\nquit\n",
-                "", "<Channel Value=\"internal\" />", Visitor);
+                None, "", "<Channel Value=\"internal\" />", Visitor);
             string refused = screen.Substring(0, screen.LastIndexOf("> screen"));
             Assert.Contains("TipsManagerPanel(Clone)/boxTipContent \"Please enter a nickname.\"", refused);
             Assert.Contains("MainPanel(Clone)/playerName \"Red Baron\"", Last(screen));
@@ -118,7 +119,7 @@ namespace AirBattle.Tests
         [Fact]
         public void TheShutdownHintShowsAndBlocksPlay()
         {
-            var (screen, server, _) = PlayRig.PlayWithServer(LogIn("late") + "wait 1\nclick btn_playGame\nwait 0.5\nclick btnNotice\nwait 0.5\nscreen\nquit\n", "shutdown 600\n");
+            var (screen, server, _) = PlayRig.PlayWithServer(LogIn("late") + "wait 1\nclick btn_playGame\nwait 0.5\nclick btnNotice\nwait 0.5\nscreen\nquit\n", None, "shutdown 600\n");
             Assert.Matches("VitalLEDHintPanel\\(Clone\\)/VitalText \"The server stops in 5\\d\\d s. Please log in again later.\"", Last(screen));
             Assert.Contains("TipsManagerPanel(Clone)/boxTipContent \"服务器即将关服，稍后请重新登录！\"", Last(screen));
             Assert.DoesNotContain("ReadyPanel", Last(screen));

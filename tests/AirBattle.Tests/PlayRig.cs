@@ -70,18 +70,19 @@ namespace AirBattle.Tests
             }
         }
 
-        // Runs the player against a game server of its own: the player's output and what the server printed.
-        public static (string output, string server) PlayWithServer(string script)
+        // Runs the player against a game server of its own (started with server_args too): the
+        // player's output and what the server printed.
+        public static (string output, string server) PlayWithServer(string script, params string[] server_args)
         {
-            var (output, server, _) = PlayWithServer(script, "");
+            var (output, server, _) = PlayWithServer(script, server_args, "");
             return (output, server);
         }
 
         // The same, with lines for the server's standard input (its operator commands) and (from, to)
         // replacements in the player's Resources; the player's log too.
-        public static (string output, string server, string log) PlayWithServer(string script, string serverInput, params string[] replace)
+        public static (string output, string server, string log) PlayWithServer(string script, string[] server_args, string serverInput, params string[] replace)
         {
-            using (Process server = Start("GameServer", "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0"))
+            using (Process server = Start("GameServer", new[] { "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0" }.Concat(server_args).ToArray()))
             {
                 try
                 {
