@@ -62,8 +62,9 @@ namespace ElnoNia
             int rnd = 0;
             if (AISelectMode.Random == mSelectMode)
             {
-                // Random mode draws from the generator shared by the whole tree.
-                rnd = Tree.GetRandom().Next(0, mSortedList.Count);
+                // Random mode draws from the generator shared by the whole tree;
+                // its Next(min, max) includes max.
+                rnd = Tree.GetRandom().Next(0, mSortedList.Count - 1);
             }
             else
             {
