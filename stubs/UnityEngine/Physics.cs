@@ -1,8 +1,23 @@
 // Stand-in for the Unity engine (UnityEngine): 2D colliders and Physics2D. No physics runs here:
-// a raycast hits nothing.
+// the objects hold no shapes, so a collider covers a circle of radius 0.5 (in its object's scale)
+// about its object, and a raycast hits the enabled colliders of active objects that its segment
+// (from origin, distance along direction; a point when direction is zero) touches.
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-    public class Collider2D : Behaviour { }
+    public class Collider2D : Behaviour
+    {
+        internal bool Touches(Vector2 from, Vector2 to)
+        {
+            Vector3 p = transform.position, s = transform.lossyScale;
+            float r = 0.5f * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
+            Vector2 c = new Vector2(p.x, p.y), d = to - from;
+            float t = d.sqrMagnitude > 0 ? Math.Clamp(Vector2.Dot(c - from, d) / d.sqrMagnitude, 0f, 1f) : 0f;
+            return (from + d * t - c).sqrMagnitude <= r * r;
+        }
+    }
     public class PolygonCollider2D : Collider2D { }
 
     public struct RaycastHit2D
@@ -13,6 +28,13 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) => new RaycastHit2D[0];
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
+        {
+            Vector2 to = direction.sqrMagnitude > 0 ? origin + direction * (distance / direction.magnitude) : origin;
+            var hits = new List<RaycastHit2D>();
+            foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
+                if (c.enabled && c.Touches(origin, to)) hits.Add(new RaycastHit2D { m_Collider = c });
+            return hits.ToArray();
+        }
     }
 }
