@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.EventSystems): the pointer-event interfaces, the event
 // data, EventTrigger, ExecuteEvents and EventSystem. Nothing is drawn, so nothing is under a
 // pointer; a host delivers a click to an object with ExecuteEvents.Click (or EngineLoop.Click):
-// pointer down, pointer up and click run on every handler on that object, as the event system does.
+// pointer down, pointer up and click run on every handler on that object, as the event system does;
+// and a drag with ExecuteEvents.Drag.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -86,6 +87,20 @@ namespace UnityEngine.EventSystems
             Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
             Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
             return Execute<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick((PointerEventData)d));
+        }
+
+        // A drag on the object from one screen point to another: pointer down, a drag event at each
+        // point, the end of the drag, pointer up.
+        public static void Drag(GameObject target, Vector2 from, Vector2 to)
+        {
+            if (target == null) return;
+            var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = target }, position = from, pressPosition = from };
+            Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
+            Execute<IDragHandler>(target, data, (h, d) => h.OnDrag((PointerEventData)d));
+            data.position = to;
+            Execute<IDragHandler>(target, data, (h, d) => h.OnDrag((PointerEventData)d));
+            Execute<IEndDragHandler>(target, data, (h, d) => h.OnEndDrag((PointerEventData)d));
+            Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Unity player (the host): loads the start scene (a "Launcher" object with
 // View.Launcher and a "UICanvas"), runs the engine's frame loop in real time at a steady frame time,
 // and takes commands from standard input between frames:
-//   screen | click <path or name> | type <path or name> <text> | key <KeyCode> | wait <seconds> | quit
+//   screen | click <path or name> | drag <path or name> <dx> <dy> (pixels, from the screen's centre)
+//   | type <path or name> <text> | key <KeyCode> | wait <seconds> | quit
 // Settings: --resources DIR (or UNITY_RESOURCES_DIR; default 008_View/Resources) and --data DIR (or
 // UNITY_DATA_DIR; default UnityData), both from the working folder. Game logs go to standard error.
 using System;
@@ -53,6 +54,8 @@ namespace UnityPlayer
             // The music player holds the background clips the stages play (0 start, 1 lobby, 2 battle).
             var music = launcher.mAudioSource.GetComponent<AudioManager>();
             foreach (string clip in new[] { "BgStart", "BgLobby", "BgBattle" }) music.BgAudioSource.Add(Resources.Load<AudioClip>("Audio/" + clip));
+            // The main camera shakes when a big unit goes down.
+            Camera.main.gameObject.AddComponent<ShakeCamera>();
             root.SetActive(true);
 
             var lines = new BlockingCollection<string>();
@@ -108,6 +111,19 @@ namespace UnityPlayer
                     if (t != null) { EngineLoop.Click(t.gameObject); output.WriteLine("clicked " + PathOf(t, canvas)); }
                     return 0;
                 }
+                case "drag":
+                {
+                    string[] pt = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    Transform t = pt.Length == 3 ? Find(canvas, pt[0], output) : null;
+                    if (t != null && float.TryParse(pt[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx) && float.TryParse(pt[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy))
+                    {
+                        var from = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                        UnityEngine.EventSystems.ExecuteEvents.Drag(t.gameObject, from, from + new Vector2(dx, dy));
+                        output.WriteLine("dragged " + PathOf(t, canvas));
+                    }
+                    else if (pt.Length != 3) output.WriteLine("drag <path or name> <dx> <dy>");
+                    return 0;
+                }
                 case "type":
                 {
                     string[] pt = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -128,7 +144,7 @@ namespace UnityPlayer
                 case "quit":
                     return -1;
                 default:
-                    output.WriteLine("commands: screen | click <path or name> | type <path or name> <text> | key <KeyCode> | wait <seconds> | quit");
+                    output.WriteLine("commands: screen | click <path or name> | drag <path or name> <dx> <dy> | type <path or name> <text> | key <KeyCode> | wait <seconds> | quit");
                     return 0;
             }
         }
