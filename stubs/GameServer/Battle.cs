@@ -5,10 +5,11 @@
 // ReqStartGameScene -> AckStartGameScene, and the project's own AirBattleArbiter paces the battle:
 // every 5th tick a NotifyTickBucketInput. The client's record events come in through
 // ReqSubmitTickBucketInput: consume/income reports move the battle's gold and coupon, a hit-down
-// request is granted (NotifyHitDownUnit + AckHitDownUnit) and its drop booked, a game over ends the
-// battle with a RecordEventGameResult; the account then keeps the battle's gold, coupon and points
-// (NotifySyncProperty). ReqGetIncomePoint lends the income points asked for. Tables/RoomUnitCfg is
-// pushed to a ready client.
+// request is granted (NotifyHitDownUnit + AckHitDownUnit; its drop comes back in a report), a boom
+// request takes the warheads for Tables/Battle's BombGold each (RecordEventBoomResult), a game over
+// ends the battle with a RecordEventGameResult; the account then keeps the battle's gold, coupon,
+// points and warheads (NotifySyncProperty). ReqGetIncomePoint lends the income points asked for.
+// Tables/RoomUnitCfg is pushed to a ready client.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -97,7 +98,8 @@ namespace GameServer
                 room.Arbiter.UpdateArbiter(now - last);
                 last = now;
             }
-            mRooms.Remove(room.Acc);
+            Room current;
+            if (mRooms.TryGetValue(room.Acc, out current) && current == room) mRooms.Remove(room.Acc);
         }
 
         // One battle: the room its arbiter asks for the players, and the arbiter's sender (tick
@@ -156,6 +158,14 @@ namespace GameServer
                     track.ChangeConsume(report.ConsumeInc);
                     track.ChangeIncomeOfTrack(report.IncomeInc);
                 }
+                var boom = re as RecordEventReqBoom;
+                if (boom != null && boom.UseBombCount > 0 && track.GetBomb() >= boom.UseBombCount)
+                {
+                    long gold = boom.UseBombCount * Tables.Load("Battle").VarGetLong("BombGold", 0);
+                    track.ChangeBomb(-boom.UseBombCount);
+                    track.ChangeGold(gold);
+                    track.AddSrvEvent(new RecordEventBoomResult(mRoom.Arbiter.GenerateEventNum(), mRoom.Arbiter.curTick, re.mBoardIndex, boom.AffairId, boom.UseBombCount, gold, 0));
+                }
                 var hit = re as RecordEventReqHitDownUnit;
                 if (hit != null)
                 {
@@ -170,6 +180,7 @@ namespace GameServer
                 CmpBlockPlayerData.SetProperty(acc.Role, "Gold", re.GetGold);
                 CmpBlockPlayerData.SetProperty(acc.Role, "Coupon", re.GetCoupon);
                 CmpBlockPlayerData.ChangeProperty(acc.Role, "AccPoint", re.GetAccPoint);
+                CmpBlockPlayerData.SetProperty(acc.Role, "Bomb", mRoom.Arbiter.GetGameBoardTrackData(re.mBoardIndex).GetBomb());
                 Server.Log("battle: room {0} ends: '{1}' keeps gold {2}, coupon {3}, points {4}", mRoom.Id, acc.AT, acc.Get("Gold"), acc.Get("Coupon"), acc.Get("AccPoint"));
                 mRoom.Server.Send(acc, new NotifySyncPropertyMessage { RoleId = acc.RoleId, AvatarData = acc.AvatarData(), InRoomData = new byte[0] });
             }
