@@ -961,6 +961,14 @@ namespace PWClientLogic
 
 		public void ReqStartGameScene()
 		{
+			// With no network the local arbiter paces the battle stage's room and players.
+			if (LogicSingleton<DebugConfig>.Inst.NoNetwork) {
+				LogicStageBattle stageBattle = (LogicStageBattle)StageMgr.GetState("Battle");
+				mLocalArbiter.InitArbiter(mClientGameRoom, EArbiterMode.Battle, new BlockArbiterEventSenderLocal(mClientGameRoom.gameRoom), null, stageBattle.mParamForRoom, stageBattle.mPlayerParamList);
+				mLocalArbiter.StartArbiter();
+				OnNotifyStartGameSceneMessageDummy();
+				return;
+			}
 			ReqStartGameSceneMessage req = new ReqStartGameSceneMessage();
 			if (LogicSingleton<DebugConfig>.Inst.BoardLog) LogHelper.InfoFormat("Pre send : req start game scene. at '{0}', role id {1}.", account, curRoleId);
 			mClient.SendCustomMsgToGate(req);

@@ -182,6 +182,7 @@ namespace PWClientLogic {
 				}
 			}
 			mTickCount++;
+			if (LogicSingleton<DebugConfig>.Inst.NoNetwork) localArbiter.UpdateArbiter(elapse_ms);
 			LogicSingleton<ClientLogicCore>.Inst.clientGameRoom.OnUpdateGame(elapse_ms);
 		}
 
