@@ -1,4 +1,7 @@
 using System.Text.RegularExpressions;
+using CyroZa;
+using ElnoNia;
+using PWClientLogic;
 using Xunit;
 
 namespace AirBattle.Tests
@@ -71,6 +74,68 @@ namespace AirBattle.Tests
             var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace7") + "click btn_playGame\nwait 1\nclick btn_room3\nwait 1\nscreen\nquit\n");
             Assert.Contains("TipsManagerPanel(Clone)/boxTipContent \"Not enough gold for this room.\"", screen);
             Assert.DoesNotContain("battle:", server);
+        }
+    }
+
+    // The battle's rules inside the client logic.
+    [Collection("ElnoLogic")]
+    public class BattleRuleTests
+    {
+        class Done : AIBTNodeAction
+        {
+            public int Runs;
+            public Done(AIBehavioursTree tree) : base(tree, null, 0) { }
+            protected override AIBTResult ActionTick(long elapse_ms) { Runs++; return AIBTResult.Success; }
+        }
+
+        // An enemy unit's behaviour tree is a looping random select: each pick is one of the
+        // children that evaluate (a pick past them failed the unit's tree in its first battle).
+        [Fact]
+        public void ARandomSelectPicksOnlyAmongItsChildren()
+        {
+            var tree = new AIBehavioursTree(null, new AIBTDatabase());
+            var select = tree.SetRoot(new AIBTNodeControlSelect(tree, null, 0, true, AIBTNodeControlSelect.AISelectMode.Random));
+            var a = new Done(tree);
+            var b = new Done(tree);
+            select.AddChild(a);
+            select.AddChild(b);
+            tree.ActivateBTTree();
+            tree.SetIsRunning(true);
+            for (int i = 0; i < 200; i++) tree.UpdateMS(50);
+            Assert.True(a.Runs > 0 && b.Runs > 0 && a.Runs + b.Runs >= 90, a.Runs + " / " + b.Runs);
+        }
+
+        // With no network (DebugConfig NoNetwork) the battle runs against the local arbiter: it
+        // starts the scene, paces the board with its tick buckets and ends the battle with a result
+        // when the player ends it.
+        [Fact]
+        public void WithNoNetworkTheLocalArbiterPacesAndEndsTheBattle()
+        {
+            using (var rig = new ClientRig())
+            {
+                rig.LogInToLobby();
+                rig.Texts["DebugConfig"] = "<Config><NoNetwork Value='1'/></Config>";
+                LogicSingleton<DebugConfig>.Inst.ReadDebugConfig("");
+                rig.Texts["AirMap"] = "<map orientation='orthogonal' width='1' height='1' tilewidth='32' tileheight='32'><tileset firstgid='1' source='Scene.tsx'/>"
+                    + "<layer name='Ground' width='1' height='1'><data encoding='base64'>AQAAAA==</data></layer></map>";
+                rig.Texts["Scene"] = "<tileset name='Scene' tilewidth='32' tileheight='32' columns='1'><image source='s.png' width='32' height='32'/></tileset>";
+                LogicSingleton<GlobalCfg>.Inst.LoadFromFile("<Config><MapName Value='AirMap'/><MaxUnitCountInScene Value='20'/></Config>");
+                LevelCfg.ReadCfgFile("<Config><Level LevelId='1' PlayerPrefabList='p' BulletPrefabList='b'/></Config>", "/Config/Level");
+                UnitCfg.ReadCfgFile("<Config><Unit UnitID='FighterOfPlayer' UnitType='Army' CampType='Player' MoveMode='2' HitRadius='0.5' MoveSpeed='3' StoreCount='1' CarpetSize='1,1' CollisionSize='1,1'/></Config>", "/Config/Unit");
+                rig.Logic.roomRule.TableAdd("RoomRule", "RoomLevel:i,MultipleList:s,FitMinFireSec:i");
+                rig.Logic.roomRule.TableRowInsert("RoomRule", 0, 1, "10,50", 90);
+                rig.Logic.roomUnitCfg.TableAdd("RoomUnitCfg", "RoomLevel:i,UnitID:s,Level:i,ArmorMin:i,ArmorMax:i,HitDownRate:d");
+
+                rig.Logic.ReqCreateBattle_Single(1);
+                rig.Until(() => rig.LastEvent(EGameEvent.OnNotifyStartGameScene) != null);
+                var board = rig.Logic.GetLocalGameBoard();
+                board.ResumeGame();
+                rig.Until(() => board.curTick >= 9);
+                rig.Logic.ReqEndBattle("Quit");
+                rig.Until(() => board.gotGameResult);
+                Assert.NotNull(rig.LastEvent(EGameEvent.GetGameResult));
+                Assert.NotEqual(EGameResult.None, rig.Logic.localArbiter.result);
+            }
         }
     }
 }
