@@ -273,10 +273,8 @@ public class BattlePanel : UIBase
     //初始化核弹
     private void InitWarhead()
     {
-        // Only children whose index is also in boomCount get set up. With 6 entries, children past
-        // index 5 get no button binding, and a grid with fewer children leaves later amounts
-        // unused.
-        for (int i = 0; i < GridBoom.transform.childCount; i++)
+        // The grid's first six children are the six warhead buttons, one for each boomCount entry.
+        for (int i = 0; i < boomObj.Length; i++)
         {
             string[] boomName = boomCount.Split(',');
             for (int j = 0; j < boomName.Length; j++)
