@@ -181,7 +181,7 @@ namespace GameServer
                 CmpBlockPlayerData.SetProperty(acc.Role, "Coupon", re.GetCoupon);
                 CmpBlockPlayerData.ChangeProperty(acc.Role, "AccPoint", re.GetAccPoint);
                 CmpBlockPlayerData.SetProperty(acc.Role, "Bomb", mRoom.Arbiter.GetGameBoardTrackData(re.mBoardIndex).GetBomb());
-                Server.Log("battle: room {0} ends: '{1}' keeps gold {2}, coupon {3}, points {4}", mRoom.Id, acc.AT, acc.Get("Gold"), acc.Get("Coupon"), acc.Get("AccPoint"));
+                Server.Log("battle: room {0} ends: '{1}' keeps gold {2}, coupon {3}, points {4}, warheads {5}", mRoom.Id, acc.AT, acc.Get("Gold"), acc.Get("Coupon"), acc.Get("AccPoint"), acc.Get("Bomb"));
                 mRoom.Server.Send(acc, new NotifySyncPropertyMessage { RoleId = acc.RoleId, AvatarData = acc.AvatarData(), InRoomData = new byte[0] });
             }
         }

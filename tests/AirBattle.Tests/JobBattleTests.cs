@@ -18,26 +18,44 @@ namespace AirBattle.Tests
             return Regex.Match(screen, Regex.Escape(path) + " \"([^\"]*)\"").Groups[1].Value;
         }
 
-        // J4 + J5: the plane is dragged and fires, gold and coupons change on the BattlePanel; the
-        // settings' game over brings the settlement with the points the server gave, and its back
-        // button the lobby with the gold the server kept.
+        // J4 + J5: the plane is dragged and fires, the bet multiple steps down, a warhead booms, and
+        // gold and coupons change on the BattlePanel; the fire button stops the fire; the settings'
+        // game over brings the settlement with the points the server gave, and its back button the
+        // lobby with the gold and coupons the server kept.
         [Fact]
         public void ABattleChangesTheGoldAndItsSettlementReturnsToTheLobbyWithTheServersBooks()
         {
             var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace4") + ToBattle
-                + "drag UIBattleOp 150 0\nwait 5\nscreen\nclick btnSetting\nwait 0.5\nclick btnGameOver\nwait 0.5\nclick boxTipBtnOk\nwait 2\nscreen\nclick btnBack4\nwait 2\nscreen\nquit\n");
+                + "drag UIBattleOp 150 0\nclick btn_Minus\nclick btnWarHead\nclick gridBoom_0\nwait 4\nscreen\nclick btnFire\nwait 0.5\nscreen\n"
+                + "click btnSetting\nwait 0.5\nclick btnGameOver\nwait 0.5\nclick boxTipBtnOk\nwait 2\nscreen\nclick btnBack4\nwait 2\nscreen\nquit\n");
             string[] screens = screen.Split("> screen\n");
             Assert.Matches("battle: 'internal:ace4' is in room \\d+, level 1, gold 20000", server);
             Assert.Contains("dragged UIBattleOp(Clone)", screen);
-            Assert.Equal("20", Field(screens[1], "BattlePanel(Clone)/txtMagnification"));
+            Assert.Equal("10", Field(screens[1], "BattlePanel(Clone)/txtMagnification"));
+            Assert.Equal("4", Field(screens[1], "BattlePanel(Clone)/txtWarHeadNum"));
             Assert.NotEqual("20000", Field(screens[1], "BattlePanel(Clone)/textGold"));
-            Match ends = Regex.Match(server, "room \\d+ ends: 'internal:ace4' keeps gold (\\d+), coupon (\\d+), points (\\d+)");
+            Assert.Contains("BattlePanel(Clone)/tipsClose", screens[2]);
+            Assert.DoesNotContain("BattlePanel(Clone)/tipsOpen", screens[2]);
+            Match ends = Regex.Match(server, "room \\d+ ends: 'internal:ace4' keeps gold (\\d+), coupon (\\d+), points (\\d+), warheads 4");
             Assert.True(ends.Success, server);
-            Assert.Equal(ends.Groups[3].Value, Field(screens[2], "BattlePanel(Clone)/textIntegral"));
+            Assert.Equal(ends.Groups[3].Value, Field(screens[3], "BattlePanel(Clone)/textIntegral"));
+            Assert.Contains("BattlePanel(Clone)/btnBack4 [button]", screens[3]);
+            Assert.Equal(ends.Groups[1].Value, Field(screens[4], "MainPanel(Clone)/txtGoldValue"));
+            Assert.Equal(ends.Groups[2].Value, Field(screens[4], "MainPanel(Clone)/txtCouponValue"));
+            Assert.DoesNotContain("BattlePanel", screens[4]);
+        }
+
+        // J5, gold running out: a player whose gold no longer pays a shot is told the battle ends,
+        // and its box brings the settlement; the server ends the battle.
+        [Fact]
+        public void WhenTheGoldRunsOutTheBattleEndsWithTheSettlement()
+        {
+            var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace8")
+                + "click btn_playGame\nwait 1\nclick btn_room1\nwait 10\nscreen\nclick boxTipBtnOne\nwait 2\nscreen\nquit\n", "--new-role", "Gold=100");
+            string[] screens = screen.Split("> screen\n");
+            Assert.Contains("TipsManagerPanel(Clone)/boxTipContent \"Not enough gold to go on. The battle ends.\"", screens[1]);
+            Assert.Matches("room \\d+ ends: 'internal:ace8' keeps gold \\d+, ", server);
             Assert.Contains("BattlePanel(Clone)/btnBack4 [button]", screens[2]);
-            Assert.Equal(ends.Groups[1].Value, Field(screens[3], "MainPanel(Clone)/txtGoldValue"));
-            Assert.Equal(ends.Groups[2].Value, Field(screens[3], "MainPanel(Clone)/txtCouponValue"));
-            Assert.DoesNotContain("BattlePanel", screens[3]);
         }
 
         // J23: the battle's help button shows the help panel, whose close button closes it.
