@@ -169,6 +169,7 @@ namespace GameServer
                 var hit = re as RecordEventReqHitDownUnit;
                 if (hit != null)
                 {
+                    Server.Log("battle: room {0} hit down {1} '{2}' for gold {3}", mRoom.Id, hit.TargetObjId, hit.UnitCfg, hit.GoldReqSum);
                     mRoom.Server.Send(mRoom.Acc, new NotifyHitDownUnitMessage { RoleId = mRoom.Acc.RoleId, TargetObjId = hit.TargetObjId, Multiple = hit.Multiple, UnitCfg = hit.UnitCfg, DropGold = hit.GoldReqSum, DropCoupon = hit.CouponReqSum, Text = "" });
                     mRoom.Server.Send(mRoom.Acc, new AckHitDownUnitMessage { TargetObjId = hit.TargetObjId, Multiple = hit.Multiple, UnitCfg = hit.UnitCfg, GoldReq = hit.GoldReqSum, CouponReq = hit.CouponReqSum });
                 }
