@@ -1,5 +1,6 @@
 // Stand-in for the game server's battle side. ReqCreateBattle (room level and settings from the
-// client) is refused when the gold is below the level's MiniGold in Tables/RoomRule; otherwise
+// client) is refused when the gold is below the level's MiniGold in Tables/RoomRule or a battle of
+// the account still runs (it ends by itself 40 s after the client's last input); otherwise
 // AckCreateBattle, then NotifyInitGameScene with one board (scene mode SingleOnline, the client's
 // settings plus a random seed as the room param, the account's role as the board's player).
 // ReqStartGameScene -> AckStartGameScene, and the project's own AirBattleArbiter paces the battle:
@@ -36,7 +37,8 @@ namespace GameServer
                 int level = settings.VarGetInt("LevelId", 0);
                 DataVessel rule = Tables.Load("RoomRule");
                 int row = rule.TableRowFind("RoomRule", "RoomLevel", new XVar(level));
-                if (row < 0 || acc.Get("Gold") < rule.TableFieldGetLong("RoomRule", row, "MiniGold") || mRooms.ContainsKey(acc))
+                Room running;
+                if (row < 0 || acc.Get("Gold") < rule.TableFieldGetLong("RoomRule", row, "MiniGold") || (mRooms.TryGetValue(acc, out running) && running.Started))
                 {
                     Server.Log("battle: '{0}' may not play room level {1} with gold {2}", acc.AT, level, acc.Get("Gold"));
                     server.Send(acc, new AckCreateBattleMessage { WorkNum = req.WorkNum, AT = acc.AT, RoleId = acc.RoleId, Err = 1, PromptKey = "ReadyPanelTipsPanel1_01" });
