@@ -54,8 +54,6 @@ namespace UnityPlayer
             // The music player holds the background clips the stages play (0 start, 1 lobby, 2 battle).
             var music = launcher.mAudioSource.GetComponent<AudioManager>();
             foreach (string clip in new[] { "BgStart", "BgLobby", "BgBattle" }) music.BgAudioSource.Add(Resources.Load<AudioClip>("Audio/" + clip));
-            // The main camera shakes when a big unit goes down.
-            Camera.main.gameObject.AddComponent<ShakeCamera>();
             root.SetActive(true);
 
             var lines = new BlockingCollection<string>();
