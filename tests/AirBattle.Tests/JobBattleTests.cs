@@ -1,0 +1,159 @@
+using System.Text.RegularExpressions;
+using CyroZa;
+using ElnoNia;
+using PWClientLogic;
+using Xunit;
+
+namespace AirBattle.Tests
+{
+    // The battle jobs through the player and server programs: J4 battle, J5 settlement, J23 battle
+    // help, the battle's debug keys (J24).
+    public class JobBattleTests
+    {
+        // Logs in and takes room 1 from the lobby's ReadyPanel; the battle starts once a bet multiple is picked.
+        const string ToBattle = "click btn_playGame\nwait 1\nclick btn_room1\nwait 3\nclick Magn_obj02\n";
+
+        static string Field(string screen, string path)
+        {
+            return Regex.Match(screen, Regex.Escape(path) + " \"([^\"]*)\"").Groups[1].Value;
+        }
+
+        // J4 + J5: the plane is dragged and fires, the bet multiple steps down, a warhead booms, and
+        // gold and coupons change on the BattlePanel; the fire button stops the fire; the settings'
+        // game over brings the settlement with the points the server gave, and its back button the
+        // lobby with the gold and coupons the server kept.
+        [Fact]
+        public void ABattleChangesTheGoldAndItsSettlementReturnsToTheLobbyWithTheServersBooks()
+        {
+            var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace4") + ToBattle
+                + "drag UIBattleOp 150 0\nclick btn_Minus\nclick btnWarHead\nclick gridBoom_0\nwait 4\nscreen\nclick btnFire\nwait 0.5\nscreen\n"
+                + "click btnSetting\nwait 0.5\nclick btnGameOver\nwait 0.5\nclick boxTipBtnOk\nwait 2\nscreen\nclick btnBack4\nwait 2\nscreen\nquit\n");
+            string[] screens = screen.Split("> screen\n");
+            Assert.Matches("battle: 'internal:ace4' is in room \\d+, level 1, gold 20000", server);
+            Assert.Contains("dragged UIBattleOp(Clone)", screen);
+            Assert.Equal("10", Field(screens[1], "BattlePanel(Clone)/txtMagnification"));
+            Assert.Equal("4", Field(screens[1], "BattlePanel(Clone)/txtWarHeadNum"));
+            Assert.NotEqual("20000", Field(screens[1], "BattlePanel(Clone)/textGold"));
+            Assert.Contains("BattlePanel(Clone)/tipsClose", screens[2]);
+            Assert.DoesNotContain("BattlePanel(Clone)/tipsOpen", screens[2]);
+            Match ends = Regex.Match(server, "room \\d+ ends: 'internal:ace4' keeps gold (\\d+), coupon (\\d+), points (\\d+), warheads 4");
+            Assert.True(ends.Success, server);
+            Assert.Equal(ends.Groups[3].Value, Field(screens[3], "BattlePanel(Clone)/textIntegral"));
+            Assert.Contains("BattlePanel(Clone)/btnBack4 [button]", screens[3]);
+            Assert.Equal(ends.Groups[1].Value, Field(screens[4], "MainPanel(Clone)/txtGoldValue"));
+            Assert.Equal(ends.Groups[2].Value, Field(screens[4], "MainPanel(Clone)/txtCouponValue"));
+            Assert.DoesNotContain("BattlePanel", screens[4]);
+        }
+
+        // J5, gold running out: a player whose gold no longer pays a shot is told the battle ends,
+        // and its box brings the settlement; the server ends the battle.
+        [Fact]
+        public void WhenTheGoldRunsOutTheBattleEndsWithTheSettlement()
+        {
+            var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace8")
+                + "click btn_playGame\nwait 1\nclick btn_room1\nwait 10\nscreen\nclick boxTipBtnOne\nwait 2\nscreen\nquit\n", "--new-role", "Gold=100");
+            string[] screens = screen.Split("> screen\n");
+            Assert.Contains("TipsManagerPanel(Clone)/boxTipContent \"Not enough gold to go on. The battle ends.\"", screens[1]);
+            Assert.Matches("room \\d+ ends: 'internal:ace8' keeps gold \\d+, ", server);
+            Assert.Contains("BattlePanel(Clone)/btnBack4 [button]", screens[2]);
+        }
+
+        // J23: the battle's help button shows the help panel, whose close button closes it.
+        [Fact]
+        public void TheBattleHelpOpensAndCloses()
+        {
+            var (screen, _) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace5") + ToBattle
+                + "click btnHelp\nwait 0.5\nscreen\nclick btnColoe\nwait 0.5\nscreen\nquit\n");
+            string[] screens = screen.Split("> screen\n");
+            Assert.Contains("BattleHelpPanel(Clone)/btnColoe [button]", screens[1]);
+            Assert.DoesNotContain("BattleHelpPanel", screens[2]);
+            Assert.Contains("BattlePanel(Clone)/btnHelp [button]", screens[2]);
+        }
+
+        // J24, the battle's debug keys: B asks for a boom with 1-3 warheads, which the server pays in
+        // gold; R resets the role's custom data by a GM command; S logs out to the login screen.
+        [Fact]
+        public void TheBattlesDebugKeysBoomResetAndLogOut()
+        {
+            var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace6") + ToBattle
+                + "wait 1\nkey B\nwait 2\nscreen\nkey R\nwait 1\nkey S\nwait 2\nscreen\nquit\n");
+            string[] screens = screen.Split("> screen\n");
+            int warheads = int.Parse(Field(screens[1], "BattlePanel(Clone)/txtWarHeadNum"));
+            Assert.InRange(warheads, 2, 4);
+            Assert.Contains("gm: 'internal:ace6' ran 'ResetCustomData': custom data reset", server);
+            Assert.Contains("UILogin(Clone)/BtnLogin [button]", screens[2]);
+        }
+
+        // The ReadyPanel keeps a player out of a room his gold does not reach: a box says so and the
+        // server is never asked.
+        [Fact]
+        public void ARoomTheGoldDoesNotReachIsRefusedWithABox()
+        {
+            var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace7") + "click btn_playGame\nwait 1\nclick btn_room3\nwait 1\nscreen\nquit\n");
+            Assert.Contains("TipsManagerPanel(Clone)/boxTipContent \"Not enough gold for this room.\"", screen);
+            Assert.DoesNotContain("battle:", server);
+        }
+    }
+
+    // The battle's rules inside the client logic.
+    [Collection("ElnoLogic")]
+    public class BattleRuleTests
+    {
+        class Done : AIBTNodeAction
+        {
+            public int Runs;
+            public Done(AIBehavioursTree tree) : base(tree, null, 0) { }
+            protected override AIBTResult ActionTick(long elapse_ms) { Runs++; return AIBTResult.Success; }
+        }
+
+        // An enemy unit's behaviour tree is a looping random select: each pick is one of the
+        // children that evaluate (a pick past them failed the unit's tree in its first battle).
+        [Fact]
+        public void ARandomSelectPicksOnlyAmongItsChildren()
+        {
+            var tree = new AIBehavioursTree(null, new AIBTDatabase());
+            var select = tree.SetRoot(new AIBTNodeControlSelect(tree, null, 0, true, AIBTNodeControlSelect.AISelectMode.Random));
+            var a = new Done(tree);
+            var b = new Done(tree);
+            select.AddChild(a);
+            select.AddChild(b);
+            tree.ActivateBTTree();
+            tree.SetIsRunning(true);
+            for (int i = 0; i < 200; i++) tree.UpdateMS(50);
+            Assert.True(a.Runs > 0 && b.Runs > 0 && a.Runs + b.Runs >= 90, a.Runs + " / " + b.Runs);
+        }
+
+        // With no network (DebugConfig NoNetwork) the battle runs against the local arbiter: it
+        // starts the scene, paces the board with its tick buckets and ends the battle with a result
+        // when the player ends it.
+        [Fact]
+        public void WithNoNetworkTheLocalArbiterPacesAndEndsTheBattle()
+        {
+            using (var rig = new ClientRig())
+            {
+                rig.LogInToLobby();
+                rig.Texts["DebugConfig"] = "<Config><NoNetwork Value='1'/></Config>";
+                LogicSingleton<DebugConfig>.Inst.ReadDebugConfig("");
+                rig.Texts["AirMap"] = "<map orientation='orthogonal' width='1' height='1' tilewidth='32' tileheight='32'><tileset firstgid='1' source='Scene.tsx'/>"
+                    + "<layer name='Ground' width='1' height='1'><data encoding='base64'>AQAAAA==</data></layer></map>";
+                rig.Texts["Scene"] = "<tileset name='Scene' tilewidth='32' tileheight='32' columns='1'><image source='s.png' width='32' height='32'/></tileset>";
+                LogicSingleton<GlobalCfg>.Inst.LoadFromFile("<Config><MapName Value='AirMap'/><MaxUnitCountInScene Value='20'/></Config>");
+                LevelCfg.ReadCfgFile("<Config><Level LevelId='1' PlayerPrefabList='p' BulletPrefabList='b'/></Config>", "/Config/Level");
+                UnitCfg.ReadCfgFile("<Config><Unit UnitID='FighterOfPlayer' UnitType='Army' CampType='Player' MoveMode='2' HitRadius='0.5' MoveSpeed='3' StoreCount='1' CarpetSize='1,1' CollisionSize='1,1'/></Config>", "/Config/Unit");
+                rig.Logic.roomRule.TableAdd("RoomRule", "RoomLevel:i,MultipleList:s,FitMinFireSec:i");
+                rig.Logic.roomRule.TableRowInsert("RoomRule", 0, 1, "10,50", 90);
+                rig.Logic.roomUnitCfg.TableAdd("RoomUnitCfg", "RoomLevel:i,UnitID:s,Level:i,ArmorMin:i,ArmorMax:i,HitDownRate:d");
+
+                rig.Logic.ReqCreateBattle_Single(1);
+                rig.Until(() => rig.LastEvent(EGameEvent.OnNotifyStartGameScene) != null);
+                var board = rig.Logic.GetLocalGameBoard();
+                board.ResumeGame();
+                rig.Until(() => board.curTick >= 9);
+                rig.Logic.ReqEndBattle("Quit");
+                rig.Until(() => board.gotGameResult);
+                Assert.NotNull(rig.LastEvent(EGameEvent.GetGameResult));
+                Assert.NotEqual(EGameResult.None, rig.Logic.localArbiter.result);
+            }
+        }
+    }
+}
