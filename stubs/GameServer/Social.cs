@@ -5,10 +5,10 @@
 //   notify <text>      an LED line (NotifyGameNotify) to every player online
 //   shutdown <sec>     the pre-shutdown hint (NotifyPreShutdown and an LED line) to every player
 //                      online, and to each that enters before the time is up; then the server stops
-// GM commands (ReqGMCmd, on the sender's account):
+// GM commands (GM.Commands, on the sender's account):
 //   SetProperty <gold> <warheads> <coupons> <vip level>   sets them (the VIP level by the recharge sum)
 //   test_recharge <name> <cents>                          sets the recharge sum
-//   test_inform<n>                                        the LED line "Test inform <n>" to everyone
+//   test_inform0, test_inform1                            the LED line "Test inform <n>" to everyone
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,7 +87,33 @@ namespace GameServer
                     req.OpenNetLog, req.OpenHBLog, req.DevMode, req.LogClientMessage, req.PrintNetWorkStatus ? "; players online: " + Online(server).Count() : "");
                 server.Send(acc, new AckSetBaseDebugConfigMessage());
             });
-            server.On<ReqGMCmdMessage>((acc, req) => GMCommand(server, acc, req));
+            GM.Commands["SetProperty"] = (acc, words) =>
+            {
+                if (words.Length < 5) return null;
+                acc.Role.TableFieldSetLong("role", 0, "Gold", Number(words, 1));
+                acc.Role.TableFieldSetLong("role", 0, "Bomb", Number(words, 2));
+                acc.Role.TableFieldSetLong("role", 0, "Coupon", Number(words, 3));
+                // The recharge sum (cents) of the highest VIP level up to the one asked for.
+                DataVessel vip = Tables.Load("VipCfg");
+                int level = 0;
+                long yuan = 0;
+                for (int i = 0; i < vip.TableGetRowCount("VipCfg"); i++)
+                    if (vip.TableFieldGetInt("VipCfg", i, "VipLevel") <= Number(words, 4))
+                    {
+                        level = vip.TableFieldGetInt("VipCfg", i, "VipLevel");
+                        yuan = vip.TableFieldGetLong("VipCfg", i, "YuanMini");
+                    }
+                acc.Role.TableFieldSetLong("role", 0, "RechargeSum", yuan * 100);
+                return string.Format("gold {0}, warheads {1}, coupons {2}, VIP {3}", Number(words, 1), Number(words, 2), Number(words, 3), level);
+            };
+            GM.Commands["test_recharge"] = (acc, words) =>
+            {
+                if (words.Length < 3) return null;
+                acc.Role.TableFieldSetLong("role", 0, "RechargeSum", Number(words, 2));
+                return "recharge sum " + Number(words, 2) + " cents";
+            };
+            GM.Commands["test_inform0"] = (acc, words) => "LED line to " + Notify(server, EGameNotifyType.System, "Test inform 0") + " online";
+            GM.Commands["test_inform1"] = (acc, words) => "LED line to " + Notify(server, EGameNotifyType.System, "Test inform 1") + " online";
 
             server.Commands["notify"] = text => Notify(server, EGameNotifyType.System, text);
             server.Commands["shutdown"] = arg =>
@@ -132,7 +158,7 @@ namespace GameServer
             server.Send(acc, new NotifySyncPropertyMessage { RoleId = acc.RoleId, AvatarData = acc.AvatarData(), InRoomData = new byte[0] });
         }
 
-        static void Notify(Server server, EGameNotifyType type, string text)
+        static int Notify(Server server, EGameNotifyType type, string text)
         {
             int count = 0;
             foreach (Account a in Online(server))
@@ -141,6 +167,7 @@ namespace GameServer
                 count++;
             }
             Server.Log("notify: '{0}' to {1} online", text, count);
+            return count;
         }
 
         void PreShutdown(Server server, Account acc)
@@ -155,37 +182,6 @@ namespace GameServer
         {
             Match m = i < args.Length ? Regex.Match(args[i], "^-?\\d+") : Match.Empty;
             return m.Success ? long.Parse(m.Value) : 0;
-        }
-
-        static void GMCommand(Server server, Account acc, ReqGMCmdMessage req)
-        {
-            string[] args = (req.Cmd ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            string name = args.Length > 0 ? args[0] : "";
-            int result = 0;
-            if (name == "SetProperty")
-            {
-                acc.Role.TableFieldSetLong("role", 0, "Gold", Number(args, 1));
-                acc.Role.TableFieldSetLong("role", 0, "Bomb", Number(args, 2));
-                acc.Role.TableFieldSetLong("role", 0, "Coupon", Number(args, 3));
-                // The recharge sum (cents) of the highest VIP level up to the one asked for.
-                DataVessel vip = Tables.Load("VipCfg");
-                long yuan = 0;
-                for (int i = 0; i < vip.TableGetRowCount("VipCfg"); i++)
-                    if (vip.TableFieldGetInt("VipCfg", i, "VipLevel") <= Number(args, 4)) yuan = vip.TableFieldGetLong("VipCfg", i, "YuanMini");
-                acc.Role.TableFieldSetLong("role", 0, "RechargeSum", yuan * 100);
-                Sync(server, acc);
-            }
-            else if (name == "test_recharge")
-            {
-                acc.Role.TableFieldSetLong("role", 0, "RechargeSum", Number(args, 2));
-                Sync(server, acc);
-            }
-            else if (name.StartsWith("test_inform"))
-                Notify(server, EGameNotifyType.System, "Test inform " + name.Substring("test_inform".Length));
-            else result = 1;
-            server.Send(acc, new AckGMCmdMessage { ReqAffairId = req.ReqAffairId, Cmd = req.Cmd ?? "", AT = acc.AT, RoleId = acc.RoleId, Result = result,
-                ResultMsg = result == 0 ? "done" : "unknown command", DVData1 = new byte[0], DVData2 = new byte[0] });
-            Server.Log("gm: '{0}' ran '{1}': {2}", acc.AT, req.Cmd, result == 0 ? "done" : "unknown command");
         }
     }
 }

@@ -34,7 +34,7 @@ namespace AirBattle.Tests
         {
             var (screen, server) = PlayRig.PlayWithServer(LogIn("rich") + "key Z\nwait 0.5\nkey S\nwait 2\n" + LogIn("poor")
                 + "click btn_Star\nwait 1\nscreen\nkey K Alpha3\nwait 1\nscreen\nquit\n");
-            Assert.Contains("gm: 'internal:rich' ran 'SetProperty 990000 50000 70000 20': done", server);
+            Assert.Contains("gm: 'internal:rich' ran 'SetProperty 990000 50000 70000 20': gold 990000, warheads 50000, coupons 70000, VIP 3", server);
             Assert.Contains("rank: 'internal:poor' asked for the 'Coupon' ranking: 2 rows", server);
             string row = "RankingPanel(Clone)/Grid_ScorllRoot/ScrollItem/";
             string[] screens = Regex.Split(screen, "> screen\n");
@@ -143,7 +143,7 @@ namespace AirBattle.Tests
             var (screen, server) = PlayRig.PlayWithServer(LogIn("dev") + "key D\nwait 0.3\nkey I\nwait 0.3\nkey T\nwait 0.3\nkey Z\nwait 1\nscreen\nquit\n");
             Assert.Contains("debug: 'internal:dev' set login log True, db log True, net log True, heartbeat log True, dev mode True, client messages False; players online: 1", server);
             Assert.Contains("notify: 'Test inform 0' to 1 online", server);
-            Assert.Contains("gm: 'internal:dev' ran 'test_recharge test_recharge 1000000;': done", server);
+            Assert.Contains("gm: 'internal:dev' ran 'test_recharge test_recharge 1000000;': recharge sum 1000000 cents", server);
             Assert.Contains("MainPanel(Clone)/txtGoldValue \"990000\"", Last(screen));
             Assert.Contains("MainPanel(Clone)/txtCouponValue \"70000\"", Last(screen));
             Assert.Contains("MainPanel(Clone)/playerVipLevel \"VIP 3\"", Last(screen));
