@@ -59,7 +59,7 @@ namespace AirBattle.Tests
         {
             var (owner, joiner, joinerLog, server) = PlayTwo(
                 string.Format(PlayRig.LogIn, "owner") + ToMatch + Create + "screen\nwait 6\nclick KAISH\nwait 1.5\nquit\n",
-                string.Format(PlayRig.LogIn, "joiner") + ToMatch + Keypad("100001") + "screen\nwait 5\nquit\n");
+                string.Format(PlayRig.LogIn, "joiner") + ToMatch + Keypad("100001") + "screen\nwait 10\nquit\n");
             foreach (string screen in new[] { owner, joiner })
             {
                 Assert.Contains("MatchPanel(Clone)/roomNumber \"房间号：100001\"", screen);
