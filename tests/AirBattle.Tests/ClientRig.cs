@@ -88,6 +88,20 @@ namespace AirBattle.Tests
             GateSession.SendMessage(new GateToClientShellMessage { L2Opcode = msg.getId(), L2MsgBytes = msg.ToBytes() });
         }
 
+        // A one-cell map, one level, the player's fighter, one room rule, no room unit rows.
+        public void LoadOneCellBattle()
+        {
+            Texts["AirMap"] = "<map orientation='orthogonal' width='1' height='1' tilewidth='32' tileheight='32'><tileset firstgid='1' source='Scene.tsx'/>"
+                + "<layer name='Ground' width='1' height='1'><data encoding='base64'>AQAAAA==</data></layer></map>";
+            Texts["Scene"] = "<tileset name='Scene' tilewidth='32' tileheight='32' columns='1'><image source='s.png' width='32' height='32'/></tileset>";
+            LogicSingleton<GlobalCfg>.Inst.LoadFromFile("<Config><MapName Value='AirMap'/><MaxUnitCountInScene Value='20'/></Config>");
+            LevelCfg.ReadCfgFile("<Config><Level LevelId='1' PlayerPrefabList='p' BulletPrefabList='b'/></Config>", "/Config/Level");
+            UnitCfg.ReadCfgFile("<Config><Unit UnitID='FighterOfPlayer' UnitType='Army' CampType='Player' MoveMode='2' HitRadius='0.5' MoveSpeed='3' StoreCount='1' CarpetSize='1,1' CollisionSize='1,1'/></Config>", "/Config/Unit");
+            Logic.roomRule.TableAdd("RoomRule", "RoomLevel:i,MultipleList:s,FitMinFireSec:i");
+            Logic.roomRule.TableRowInsert("RoomRule", 0, 1, "10,50", 90);
+            Logic.roomUnitCfg.TableAdd("RoomUnitCfg", "RoomLevel:i,UnitID:s,Level:i,ArmorMin:i,ArmorMax:i,HitDownRate:d");
+        }
+
         // Start, then the login page's button: the acks come back until the Lobby.
         public void LogInToLobby()
         {

@@ -134,15 +134,7 @@ namespace AirBattle.Tests
                 rig.LogInToLobby();
                 rig.Texts["DebugConfig"] = "<Config><NoNetwork Value='1'/></Config>";
                 LogicSingleton<DebugConfig>.Inst.ReadDebugConfig("");
-                rig.Texts["AirMap"] = "<map orientation='orthogonal' width='1' height='1' tilewidth='32' tileheight='32'><tileset firstgid='1' source='Scene.tsx'/>"
-                    + "<layer name='Ground' width='1' height='1'><data encoding='base64'>AQAAAA==</data></layer></map>";
-                rig.Texts["Scene"] = "<tileset name='Scene' tilewidth='32' tileheight='32' columns='1'><image source='s.png' width='32' height='32'/></tileset>";
-                LogicSingleton<GlobalCfg>.Inst.LoadFromFile("<Config><MapName Value='AirMap'/><MaxUnitCountInScene Value='20'/></Config>");
-                LevelCfg.ReadCfgFile("<Config><Level LevelId='1' PlayerPrefabList='p' BulletPrefabList='b'/></Config>", "/Config/Level");
-                UnitCfg.ReadCfgFile("<Config><Unit UnitID='FighterOfPlayer' UnitType='Army' CampType='Player' MoveMode='2' HitRadius='0.5' MoveSpeed='3' StoreCount='1' CarpetSize='1,1' CollisionSize='1,1'/></Config>", "/Config/Unit");
-                rig.Logic.roomRule.TableAdd("RoomRule", "RoomLevel:i,MultipleList:s,FitMinFireSec:i");
-                rig.Logic.roomRule.TableRowInsert("RoomRule", 0, 1, "10,50", 90);
-                rig.Logic.roomUnitCfg.TableAdd("RoomUnitCfg", "RoomLevel:i,UnitID:s,Level:i,ArmorMin:i,ArmorMax:i,HitDownRate:d");
+                rig.LoadOneCellBattle();
 
                 rig.Logic.ReqCreateBattle_Single(1);
                 rig.Until(() => rig.LastEvent(EGameEvent.OnNotifyStartGameScene) != null);

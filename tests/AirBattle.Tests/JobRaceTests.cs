@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -26,29 +24,14 @@ namespace AirBattle.Tests
         // screens, the second's log and what the server printed.
         static (string first, string second, string secondLog, string server) PlayTwo(string first, string second)
         {
-            var tfm = new DirectoryInfo(System.AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            foreach (string a in new[] { Path.Combine(PlayRig.Root, "stubs", "GameServer", "bin", tfm.Parent.Name, tfm.Name, "GameServer.dll"), "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0" })
-                psi.ArgumentList.Add(a);
-            using (Process server = Process.Start(psi))
+            var (two, server) = PlayRig.WithServer(new string[0], "", new string[0], res =>
             {
-                try
-                {
-                    string login = Regex.Match(server.StandardOutput.ReadLine(), "login server on (\\S+),").Groups[1].Value;
-                    var said = server.StandardOutput.ReadToEndAsync();
-                    server.StandardError.ReadToEndAsync();
-                    string res = PlayRig.Resources("127.0.0.1:7001", login);
-                    var one = Task.Run(() => PlayRig.Play(res, first));
-                    var two = Task.Run(() => PlayRig.Play(res, "wait 3\n" + second));
-                    Task.WaitAll(one, two);
-                    server.Kill();
-                    return (one.Result.output, two.Result.output, two.Result.log, said.Result);
-                }
-                finally
-                {
-                    server.Kill();
-                }
-            }
+                var one = Task.Run(() => PlayRig.Play(res, first));
+                var other = Task.Run(() => PlayRig.Play(res, "wait 3\n" + second));
+                Task.WaitAll(one, other);
+                return (one.Result.output, other.Result.output, other.Result.log);
+            });
+            return (two.Item1, two.Item2, two.Item3, server);
         }
 
         // J21: the owner creates a room and sees its number, length and target with the start

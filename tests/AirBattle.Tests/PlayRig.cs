@@ -82,6 +82,14 @@ namespace AirBattle.Tests
         // replacements in the player's Resources; the player's log too.
         public static (string output, string server, string log) PlayWithServer(string script, string[] server_args, string serverInput, params string[] replace)
         {
+            var ((output, log, _), server) = WithServer(server_args, serverInput, replace, res => Play(res, script));
+            return (output, server, log);
+        }
+
+        // Runs play(resources) while a game server of its own runs, the Resources pointing at it:
+        // what play returned and what the server printed.
+        public static (T result, string server) WithServer<T>(string[] server_args, string serverInput, string[] replace, Func<string, T> play)
+        {
             using (Process server = Start("GameServer", new[] { "--login", "127.0.0.1:0", "--gate", "127.0.0.1:0" }.Concat(server_args).ToArray()))
             {
                 try
@@ -91,9 +99,9 @@ namespace AirBattle.Tests
                     server.StandardError.ReadToEndAsync();
                     server.StandardInput.Write(serverInput);
                     server.StandardInput.Flush();
-                    var (output, log, _) = Play(Resources(new[] { "127.0.0.1:7001", login }.Concat(replace).ToArray()), script);
+                    T result = play(Resources(new[] { "127.0.0.1:7001", login }.Concat(replace).ToArray()));
                     server.Kill();
-                    return (output, said.Result, log);
+                    return (result, said.Result);
                 }
                 finally
                 {
