@@ -5,6 +5,19 @@ using IntMath;
 namespace ElnoNia
 {
     #region data
+    // twin of the fuller EEleFunMask in ProjStdConst.cs, which is the one built
+#if TWIN_IN_PROJSTDCONST_CS
+    /// <summary>
+    /// Bit flags; several may be combined in one FunMask value.
+    /// </summary>
+    public enum EEleFunMask
+    {
+        FunNormal = 0x0001,
+        FunBomb = 0x0002,
+        FunRainbow = 0x0004,
+        FunPos = 0x0008,
+    }
+#endif
     #endregion
 
     public class EleCfgData : CfgDataBase

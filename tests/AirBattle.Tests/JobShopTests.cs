@@ -31,8 +31,9 @@ namespace AirBattle.Tests
         }
 
         // J9's rules for goods sent by post, J10's record: VIP-locked goods and goods the coupons do
-        // not cover are refused with a box, an empty phone number too, with nothing sent; with the
-        // phone typed twice the order goes out and the exchange record lists it as pending.
+        // not cover are refused with a box (its button offers the recharge), an empty phone number
+        // too, with nothing sent; with the phone typed twice the order goes out and the exchange
+        // record lists it as pending.
         [Fact]
         public void GoodsByPostAreRefusedWithoutPhoneOrFundsAndTheRecordListsTheOrder()
         {
@@ -46,6 +47,7 @@ namespace AirBattle.Tests
             Assert.Matches("exchanged goods '6' \\(Phone card 10\\) for Coupon,300: order \\d+, to send to '13800138000'; gold 20000, coupon 200", server);
             Assert.Contains("boxTipContent \"Exchange done. The goods will be sent to you.\"", screens[3]);
             Assert.Contains("boxTipContent \"Not enough to pay for it.\"", screens[4]);
+            Assert.Contains("boxTipBtnOne \"Recharge\" [button]", screens[4]);
             Assert.Contains("ExchangeRecordPanel(Clone)/recordRoot/BaseItem/itemName \"Phone card 10\"", screens[5]);
             Assert.Contains("ExchangeRecordPanel(Clone)/recordRoot/BaseItem/itemState \"Pending\"", screens[5]);
         }
