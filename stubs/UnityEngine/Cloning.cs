@@ -184,9 +184,19 @@ namespace UnityEngine
         internal static bool CanAdd(Type t) =>
             typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters;
 
+        static bool IsChild(Type t) => t == typeof(GameObject) || CanAdd(t);
+
+        // The placeholder child of that name, or its component of type t.
+        static object Child(Component c, string name, Type t)
+        {
+            GameObject child = c.transform.Find(name).gameObject;
+            return t == typeof(GameObject) ? child : (object)(child.GetComponent(t) ?? child.AddComponent(t));
+        }
+
         // Fills the null serialized Component/GameObject fields of the game's component with placeholder
-        // children named after them; null lists, strings and serializable classes get empty values,
-        // as the engine's serializer gives them, and null arrays a blank one. The stand-in's own widgets are left as they are.
+        // children named after them, and the empty entries of such arrays that the code sized with
+        // children named after the field and the index; null lists, strings and serializable classes
+        // get empty values, as the engine's serializer gives them, and null arrays a blank one. The stand-in's own widgets are left as they are.
         internal static void FillSerializedFields(Component c)
         {
             if (fillDepth > 4) return;
@@ -198,14 +208,15 @@ namespace UnityEngine
                     if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
                     object v = f.GetValue(c);
                     Type ft = f.FieldType;
-                    if (v is Object o ? o != null : v != null) continue;
-                    if (ft == typeof(GameObject))
-                        f.SetValue(c, c.transform.Find(f.Name).gameObject);
-                    else if (CanAdd(ft))
+                    if (v is Array a && IsChild(ft.GetElementType()))
                     {
-                        GameObject child = c.transform.Find(f.Name).gameObject;
-                        f.SetValue(c, child.GetComponent(ft) ?? child.AddComponent(ft));
+                        for (int i = 0; i < a.Length; i++)
+                            if (a.GetValue(i) as Object == null) a.SetValue(Child(c, f.Name + "_" + i, ft.GetElementType()), i);
+                        continue;
                     }
+                    if (v is Object o ? o != null : v != null) continue;
+                    if (IsChild(ft))
+                        f.SetValue(c, Child(c, f.Name, ft));
                     else if (ft.IsArray)
                         f.SetValue(c, BlankArray(ft.GetElementType()));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
