@@ -329,7 +329,7 @@ public class MatchPanel : UIBase
 			base.BindButton(ButtonGroup_Time[i], new PointerClickListener.VoidDelegate(SetButtonGroup_Time));
 			base.BindButton(ButtonGroup_Fraction[i], new PointerClickListener.VoidDelegate(SetButtonGroup_Fraction));
 		}
-		for (int j = 0; j < Group_RewardObj.transform.childCount; j++)
+		for (int j = 0; j < ButtonGroup_Reward.Length; j++)
 		{
 			GameObject gameObject = Group_RewardObj.transform.GetChild(j).gameObject;
 			// Slots below the current player count are only switched on here, never off. Slots
@@ -338,8 +338,8 @@ public class MatchPanel : UIBase
 			{
 				GameDefine.SetActiveSafe(gameObject, true);
 			}
-			// Each reward slot child must contain a child named "InputField". ButtonGroup_Reward
-			// has four entries, so a fifth child would throw an index error.
+			// The four reward slots are the group's first four children, each with a child named
+			// "InputField".
 			ButtonGroup_Reward[j] = gameObject.transform.Find("InputField").GetComponent<InputField>();
 			ButtonGroup_Reward[j].text = string.Empty;
 			// The reward icons are refreshed once per child slot. The call does not depend on j,
