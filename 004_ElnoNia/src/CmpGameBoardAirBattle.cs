@@ -2132,16 +2132,16 @@ namespace ElnoNia
         }
 
         /// <summary>
-        /// Without an earlier resume, a normal game starts paused and a mission game starts
-        /// running. Income points reset to 0 after the align, so anything granted before play began
-        /// is dropped.
+        /// Without an earlier resume, a normal game starts paused (its bet pick resumes it), and a
+        /// mission game and a reward race (no bet to pick) start running. Income points reset to 0
+        /// after the align, so anything granted before play began is dropped.
         /// </summary>
         public int BeginGamePlay(int srv_tail_tick)
         {
             if (mReqResumeCount > 0) SetGameStatus(EGameStatus.Running);
             else
             {
-                if ( gameRule == EGameRule.Mission) SetGameStatus(EGameStatus.Running);
+                if ( gameRule == EGameRule.Mission || gameRule == EGameRule.RewardRace) SetGameStatus(EGameStatus.Running);
                 else SetGameStatus(EGameStatus.Pausing);
             }
 
