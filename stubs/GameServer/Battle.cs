@@ -3,13 +3,16 @@
 // the account still runs (it ends by itself 40 s after the client's last input); otherwise
 // AckCreateBattle, then NotifyInitGameScene with one board (scene mode SingleOnline, the client's
 // settings plus a random seed as the room param, the account's role as the board's player).
-// ReqStartGameScene -> AckStartGameScene, and the project's own AirBattleArbiter paces the battle:
-// every 5th tick a NotifyTickBucketInput. The client's record events come in through
+// A reward race's start (RewardRace.cs) opens a room for its members the same way (StartRace): a
+// board a member in seat order, the race's settings as the room param, the scene to every member.
+// ReqStartGameScene from every member of the room -> AckStartGameScene to each, and the project's own
+// AirBattleArbiter paces the battle: every 5th tick a NotifyTickBucketInput to the board's player. The client's record events come in through
 // ReqSubmitTickBucketInput: consume/income reports move the battle's gold and coupon, a hit-down
 // request is granted (NotifyHitDownUnit + AckHitDownUnit; its drop comes back in a report), a boom
 // request takes the warheads for Tables/Battle's BombGold each (RecordEventBoomResult), a game over
-// ends the battle with a RecordEventGameResult; the account then keeps the battle's gold, coupon,
-// points and warheads (NotifySyncProperty). ReqGetIncomePoint lends the income points asked for.
+// ends the battle with a RecordEventGameResult; each account then keeps its board's gold, coupon,
+// points and warheads (NotifySyncProperty). A race's progress runs every second of the battle and
+// once more when its result is out, before the members get it. ReqGetIncomePoint lends the income points asked for.
 // Tables/RoomUnitCfg is pushed to a ready client.
 using System;
 using System.Collections.Generic;
@@ -26,9 +29,11 @@ namespace GameServer
         readonly Dictionary<Account, Room> mRooms = new Dictionary<Account, Room>();
         readonly Random mRandom = new Random();
         uint mLastRoomId;
+        Server mServer;
 
         public override void Register(Server server)
         {
+            mServer = server;
             server.ClientReady += acc => server.Send(acc, new NotifyCfgFromServerMessage { CfgTblName = "RoomUnitCfg", CfgBin = Tables.Bytes("RoomUnitCfg") });
             server.On<ReqCreateBattleMessage>((acc, req) =>
             {
@@ -44,21 +49,9 @@ namespace GameServer
                     server.Send(acc, new AckCreateBattleMessage { WorkNum = req.WorkNum, AT = acc.AT, RoleId = acc.RoleId, Err = 1, PromptKey = "ReadyPanelTipsPanel1_01" });
                     return;
                 }
-                var room = new Room(server, acc, ++mLastRoomId);
-                mRooms[acc] = room;
-                settings.VarSetInt("RandomSeed", mRandom.Next(1, 100000));
-                byte[] avatar = acc.AvatarData();
-                var player = new DataVessel();
-                DirtyData.LoadDataVesselFromBytes(avatar, player);
-                var players = new ListEx<DataVessel> { player };
-                room.Arbiter.InitArbiter(room, EArbiterMode.Battle, room, new Books(room), settings, players);
+                Room room = Open(new List<Account> { acc }, settings);
                 server.Send(acc, new AckCreateBattleMessage { WorkNum = req.WorkNum, AT = acc.AT, RoleId = acc.RoleId, TempRoomNum = (int)room.Id, PromptKey = "" });
-                var init = new NotifyInitGameSceneMessage { RoomId = room.Id };
-                init.StartBean.GameSceneMode = EGameRoomMode.SingleOnline;
-                init.StartBean.mRoomParam = DirtyData.SaveDataVesselToBytes(settings);
-                init.StartBean.mBeanList.Add(new PlayerBriefBean { RoleId = acc.RoleId, AT = acc.AT, AvatarData = avatar });
-                init.RoleList.Add(acc.RoleId);
-                server.Send(acc, init);
+                Init(room);
                 Server.Log("battle: '{0}' is in room {1}, level {2}, gold {3}", acc.AT, room.Id, level, acc.Get("Gold"));
             });
             server.On<ReqStartGameSceneMessage>((acc, req) =>
@@ -69,9 +62,12 @@ namespace GameServer
                     server.Send(acc, new AckStartGameSceneMessage { Err = 1, ClientAfid = req.ClientAfid });
                     return;
                 }
+                room.Ready[acc] = req.ClientAfid;
+                if (room.Ready.Count < room.Members.Count) return;
                 room.Arbiter.StartArbiter();
                 room.Started = true;
-                server.Send(acc, new AckStartGameSceneMessage { ClientAfid = req.ClientAfid, SrcTailTick = room.Arbiter.curTick });
+                foreach (KeyValuePair<Account, long> ready in room.Ready)
+                    server.Send(ready.Key, new AckStartGameSceneMessage { ClientAfid = ready.Value, SrcTailTick = room.Arbiter.curTick });
                 Server.Log("battle: room {0} starts", room.Id);
                 Run(room);
             });
@@ -88,6 +84,51 @@ namespace GameServer
             });
         }
 
+        // A battle room for the accounts in seat order: its arbiter set up with the settings (a random
+        // seed added) and a board for each account's role.
+        Room Open(List<Account> members, DataVessel settings)
+        {
+            var room = new Room(mServer, members, ++mLastRoomId);
+            foreach (Account acc in members) mRooms[acc] = room;
+            settings.VarSetInt("RandomSeed", mRandom.Next(1, 100000));
+            room.Settings = settings;
+            var players = new ListEx<DataVessel>();
+            foreach (Account acc in members)
+            {
+                var player = new DataVessel();
+                DirtyData.LoadDataVesselFromBytes(acc.AvatarData(), player);
+                players.Add(player);
+            }
+            room.Arbiter.InitArbiter(room, EArbiterMode.Battle, room, new Books(room), settings, players);
+            return room;
+        }
+
+        // NotifyInitGameScene to every member: a board a member in seat order, the settings as the room param.
+        void Init(Room room)
+        {
+            var init = new NotifyInitGameSceneMessage { RoomId = room.Id };
+            init.StartBean.GameSceneMode = EGameRoomMode.SingleOnline;
+            init.StartBean.mRoomParam = DirtyData.SaveDataVesselToBytes(room.Settings);
+            foreach (Account acc in room.Members)
+            {
+                init.StartBean.mBeanList.Add(new PlayerBriefBean { RoleId = acc.RoleId, AT = acc.AT, AvatarData = acc.AvatarData() });
+                init.RoleList.Add(acc.RoleId);
+            }
+            foreach (Account acc in room.Members) mServer.Send(acc, init);
+        }
+
+        // A reward race's battle for its members in seat order, with the race's settings (RewardRace
+        // rule, players, length, target score): the members get the scene; progress runs every second
+        // of the battle and once more when its result is out. The race's arbiter.
+        public AirBattleArbiter StartRace(List<Account> members, DataVessel settings, Action progress)
+        {
+            Room room = Open(members, settings);
+            room.Progress = progress;
+            Init(room);
+            Server.Log("battle: race room {0} for {1} players, {2} ms, target score {3}", room.Id, members.Count, settings.VarGetLong("RoomMaxDurationMS", 0), settings.VarGetLong("RoomGoalScore", 0));
+            return room.Arbiter;
+        }
+
         // Runs the room's arbiter in real time until its result is out.
         async void Run(Room room)
         {
@@ -100,28 +141,35 @@ namespace GameServer
                 room.Arbiter.UpdateArbiter(now - last);
                 last = now;
             }
-            Room current;
-            if (mRooms.TryGetValue(room.Acc, out current) && current == room) mRooms.Remove(room.Acc);
+            foreach (Account acc in room.Members)
+            {
+                Room current;
+                if (mRooms.TryGetValue(acc, out current) && current == room) mRooms.Remove(acc);
+            }
         }
 
-        // One battle: the room its arbiter asks for the players, and the arbiter's sender (tick
-        // buckets to the client).
+        // One battle: the room its arbiter asks for the players (the members, in seat order), and the
+        // arbiter's sender (tick buckets to each board's player).
         sealed class Room : ArbiterEventSender, IGameRoom
         {
             public readonly Server Server;
-            public readonly Account Acc;
+            public readonly List<Account> Members;
             public readonly uint Id;
             public readonly AirBattleArbiter Arbiter = new AirBattleArbiter();
+            public DataVessel Settings;
+            // The members that asked to start, with their affair ids.
+            public readonly Dictionary<Account, long> Ready = new Dictionary<Account, long>();
             public bool Started;
+            public Action Progress;
 
-            public Room(Server server, Account acc, uint id)
+            public Room(Server server, List<Account> members, uint id)
             {
                 Server = server;
-                Acc = acc;
+                Members = members;
                 Id = id;
             }
 
-            public List<ulong> GetRoleList() { return new List<ulong> { Acc.RoleId }; }
+            public List<ulong> GetRoleList() { return Members.ConvertAll(m => m.RoleId); }
 
             public override void SendSrvRecordEvent(ulong role_id, int tail_tick, short board_index, ListEx<RecordEvent> el)
             {
@@ -129,7 +177,7 @@ namespace GameServer
                 tbi.Set(TickBucketInputType.Srv, false, role_id, tail_tick, board_index, el);
                 var buf = new DynamicBuffer(256, 1 << 16);
                 tbi.write(buf);
-                Server.Send(Acc, new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
+                Server.Send(Members.Find(m => m.RoleId == role_id), new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
             }
 
             public override void SendRecordEventToViewers(ICollection<ulong> viewer_list, int tail_tick, short board_index, ListEx<RecordEvent> el, bool lock_input) { }
@@ -142,10 +190,18 @@ namespace GameServer
         sealed class Books : ArbiterEventHandler
         {
             readonly Room mRoom;
+            long mProgressMS;
 
             public Books(Room room) { mRoom = room; }
 
-            public override void OnArbiterUpdate(long elapse_ms) { }
+            public override void OnArbiterUpdate(long elapse_ms)
+            {
+                if (mRoom.Progress == null || mRoom.Arbiter.result != EGameResult.None) return;
+                mProgressMS += elapse_ms;
+                if (mProgressMS < 1000) return;
+                mProgressMS = 0;
+                mRoom.Progress();
+            }
             public override void OnScoreChanged(ulong role_id) { }
             public override void AfterGenerateGameResult() { }
 
@@ -171,15 +227,17 @@ namespace GameServer
                 var hit = re as RecordEventReqHitDownUnit;
                 if (hit != null)
                 {
+                    Account acc = mRoom.Members[re.mBoardIndex];
                     Server.Log("battle: room {0} hit down {1} '{2}' for gold {3}", mRoom.Id, hit.TargetObjId, hit.UnitCfg, hit.GoldReqSum);
-                    mRoom.Server.Send(mRoom.Acc, new NotifyHitDownUnitMessage { RoleId = mRoom.Acc.RoleId, TargetObjId = hit.TargetObjId, Multiple = hit.Multiple, UnitCfg = hit.UnitCfg, DropGold = hit.GoldReqSum, DropCoupon = hit.CouponReqSum, Text = "" });
-                    mRoom.Server.Send(mRoom.Acc, new AckHitDownUnitMessage { TargetObjId = hit.TargetObjId, Multiple = hit.Multiple, UnitCfg = hit.UnitCfg, GoldReq = hit.GoldReqSum, CouponReq = hit.CouponReqSum });
+                    mRoom.Server.Send(acc, new NotifyHitDownUnitMessage { RoleId = acc.RoleId, TargetObjId = hit.TargetObjId, Multiple = hit.Multiple, UnitCfg = hit.UnitCfg, DropGold = hit.GoldReqSum, DropCoupon = hit.CouponReqSum, Text = "" });
+                    mRoom.Server.Send(acc, new AckHitDownUnitMessage { TargetObjId = hit.TargetObjId, Multiple = hit.Multiple, UnitCfg = hit.UnitCfg, GoldReq = hit.GoldReqSum, CouponReq = hit.CouponReqSum });
                 }
             }
 
             public override void OnGenerateGameResultForOneTrack(RecordEventGameResult re)
             {
-                Account acc = mRoom.Acc;
+                if (re.mBoardIndex == 0 && mRoom.Progress != null) mRoom.Progress();
+                Account acc = mRoom.Members[re.mBoardIndex];
                 CmpBlockPlayerData.SetProperty(acc.Role, "Gold", re.GetGold);
                 CmpBlockPlayerData.SetProperty(acc.Role, "Coupon", re.GetCoupon);
                 CmpBlockPlayerData.ChangeProperty(acc.Role, "AccPoint", re.GetAccPoint);

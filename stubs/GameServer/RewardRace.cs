@@ -3,8 +3,12 @@
 // its number (ReqJoinRewardRace); the owner starts the race once every seat is taken, a member quits
 // (ReqRewardRaceRegOp; the owner's quit closes the room). Rooms are numbered from 100001 up. The
 // room's state travels as a DataVessel (vars vn.RRRoomNum, OwnerId, RewardType..., tables
-// tn.RewardRacePlayerInfoList and tn.RewardRaceRewardList); each change reaches the members whom no
-// ack told of it as NotifyRewardRaceRoomeState. The race's battle itself is not run here.
+// tn.RewardRacePlayerInfoList and tn.RewardRaceRewardList, the rewards by rank); each change reaches
+// the members whom no ack told of it as NotifyRewardRaceRoomeState. The owner's start runs the race's
+// battle (Battle.StartRace, room level 1's map): the members' scores (RRScore) and the time left reach
+// them every second; when the arbiter ends the race (time out or the target score reached) they get
+// the final state (BattleEnd, the final scores) before their result, and the room is gone.
+using System;
 using System.Collections.Generic;
 using CyroZa;
 using ElnoNia;
@@ -20,6 +24,7 @@ namespace GameServer
             public ReqCreateRewardRaceMessage Rule;
             public readonly List<Account> Players = new List<Account>();
             public EGameRoomStatus State = EGameRoomStatus.WaitForClientReady;
+            public AirBattleArbiter Race;
         }
 
         readonly Dictionary<int, Room> mRooms = new Dictionary<int, Room>();
@@ -71,6 +76,7 @@ namespace GameServer
                 {
                     room.State = EGameRoomStatus.InBattle;
                     Notify(room, null);
+                    Start(room);
                 }
                 ack.Err = ack.ErrMsg.Length == 0 ? 0 : 1;
                 Server.Log("reward race: '{0}' {1} room {2}: {3}", acc.AT, req.Op, req.RoomNum, ack.Err == 0 ? (room.State + ", " + room.Players.Count + " players") : ack.ErrMsg);
@@ -84,22 +90,56 @@ namespace GameServer
             mRoomOf[acc] = room;
         }
 
-        // Takes the account out of its room, if any; the others learn of it, and the owner's leaving closes the room.
+        // Takes the account out of its room, if any; the others learn of it, and the owner's leaving
+        // closes the room (its last state, sent to the others, still names him as its owner).
         void Leave(Account acc)
         {
             Room room;
             if (!mRoomOf.TryGetValue(acc, out room)) return;
             mRoomOf.Remove(acc);
-            bool owner = room.Players[0] == acc;
-            room.Players.Remove(acc);
-            if (owner)
+            if (room.Players[0] != acc)
             {
-                room.State = EGameRoomStatus.Closed;
-                mRooms.Remove(room.Num);
-                foreach (Account other in room.Players) mRoomOf.Remove(other);
+                room.Players.Remove(acc);
+                Notify(room, null);
+                return;
             }
+            room.State = EGameRoomStatus.Closed;
+            mRooms.Remove(room.Num);
+            Notify(room, acc);
+            foreach (Account other in room.Players) mRoomOf.Remove(other);
+            room.Players.Clear();
+        }
+
+        // The race's battle: a board a member in seat order, with the rule, the length, the bet
+        // multiple and the target score of the create request.
+        void Start(Room room)
+        {
+            var settings = new DataVessel();
+            settings.VarSetInt("LevelId", 1);
+            settings.VarSetInt("GameRule", (int)EGameRule.RewardRace);
+            settings.VarSetInt("RoomMaxPlayerCount", room.Players.Count);
+            settings.VarSetLong("RoomMaxDurationMS", room.Rule.MaxRaceMS);
+            settings.VarSetLong("BetMultiple", room.Rule.BetMultiple);
+            settings.VarSetLong("RoomGoalScore", room.Rule.TargetScore);
+            room.Race = mServer.Get<Battle>().StartRace(new List<Account>(room.Players), settings, () => Progress(room));
+        }
+
+        // The race's scores and time left to its members; at its end the final state, the ranking in
+        // the log, and the room is gone.
+        void Progress(Room room)
+        {
+            if (room.Race.result != EGameResult.None) room.State = EGameRoomStatus.BattleEnd;
             Notify(room, null);
-            if (owner) room.Players.Clear();
+            if (room.State != EGameRoomStatus.BattleEnd) return;
+            mRooms.Remove(room.Num);
+            var ranking = new List<string>();
+            foreach (AirBattleArbiter.TrackSortDataByScore rank in room.Race.trackSortDataList)
+            {
+                Account member = room.Players.Find(p => p.RoleId == rank.Track.RoleId);
+                if (member != null && mRoomOf.TryGetValue(member, out Room of) && of == room) mRoomOf.Remove(member);
+                ranking.Add(string.Format("{0}. '{1}' {2}", ranking.Count + 1, rank.Track.AT, rank.Track.GetCurScore()));
+            }
+            Server.Log("reward race: room {0} ends: {1}", room.Num, string.Join(", ", ranking));
         }
 
         void Notify(Room room, Account skip)
@@ -117,7 +157,7 @@ namespace GameServer
             dv.VarSetStr(vn.RewardType, room.Rule.RewardType ?? "");
             dv.VarSetInt(vn.RoomMaxPlayerCount, room.Rule.PlayerCount);
             dv.VarSetLong(vn.RoomMaxDurationMS, room.Rule.MaxRaceMS);
-            dv.VarSetLong(vn.ResidualRaceMS, room.Rule.MaxRaceMS);
+            dv.VarSetLong(vn.ResidualRaceMS, room.Race == null ? room.Rule.MaxRaceMS : Math.Max(0, room.Race.GetResidualMS()));
             dv.VarSetLong(vn.BetMultiple, room.Rule.BetMultiple);
             dv.VarSetLong(vn.RoomGoalScore, room.Rule.TargetScore);
             dv.TableAdd(tn.RewardRacePlayerInfoList, tn.RewardRacePlayerInfoList_Def);
@@ -129,6 +169,8 @@ namespace GameServer
                 dv.TableFieldSetStr(tn.RewardRacePlayerInfoList, i, "Nick", role.TableFieldGetStr("role", 0, "Nick"));
                 dv.TableFieldSetStr(tn.RewardRacePlayerInfoList, i, "Portrait", role.TableFieldGetStr("role", 0, "Portrait"));
                 dv.TableFieldSetBool(tn.RewardRacePlayerInfoList, i, "IsRoomOwner", i == 0);
+                GameBoardTrackData track = room.Race?.GetGameBoardTrackData(room.Players[i].RoleId);
+                if (track != null) dv.TableFieldSetLong(tn.RewardRacePlayerInfoList, i, "RRScore", track.GetCurScore());
             }
             dv.TableAdd(tn.RewardRaceRewardList, tn.RewardRaceRewardList_Def);
             for (int i = 0; i < room.Rule.RewardList.Count; i++)

@@ -37,6 +37,7 @@ namespace GameServer
 
         readonly Dictionary<long, Account> mBySession = new Dictionary<long, Account>();
         readonly Dictionary<ushort, Action<Account, byte[]>> mHandlers = new Dictionary<ushort, Action<Account, byte[]>>();
+        readonly List<Feature> mFeatures = new List<Feature>();
         ulong mLastRoleId = 10000;
 
         public Server(string login_address, string gate_address)
@@ -48,7 +49,14 @@ namespace GameServer
             Gate.OnDisconnected += (net, ss) => mBySession.Remove(ss.GetId());
             foreach (Type t in typeof(Server).Assembly.GetTypes())
                 if (t.IsSubclassOf(typeof(Feature)) && !t.IsAbstract)
-                    ((Feature)Activator.CreateInstance(t)).Register(this);
+                    mFeatures.Add((Feature)Activator.CreateInstance(t));
+            foreach (Feature f in mFeatures) f.Register(this);
+        }
+
+        // The feature of that type, for a feature that hands work on to another.
+        public T Get<T>() where T : Feature
+        {
+            return (T)mFeatures.Find(f => f is T);
         }
 
         // The account of a token, made on its first login.
