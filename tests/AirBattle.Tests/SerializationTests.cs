@@ -67,6 +67,20 @@ namespace AirBattle.Tests
             Assert.Equal(42UL, back.TableFieldGetULong("role", 0, "Id"));
         }
 
+        // A table the vessel lacks (the lobby's shop, sign-in and wheel tables and the room rule
+        // that only a server sends) is logged and read as empty, as a missing value is.
+        [Fact]
+        public void TableGettersOnAMissingTableGiveDefaults()
+        {
+            var dv = MakeVessel();
+            Assert.Equal(0, dv.TableGetRowCount("ExchangeShop"));
+            Assert.Equal(0, dv.TableGetColCount("ExchangeShop"));
+            Assert.Equal(-1, dv.TableGetColIndex("RoomRule", "MaxGold"));
+            Assert.Equal(-1, dv.TableRowFind("RoomRule", "RoomLevel", new XVar(1)));
+            Assert.Equal(0L, dv.TableFieldGetLong("RoomRule", 0, "MaxGold"));
+            Assert.Equal(0, dv.TableFieldGetInt("RoomRule", 0, 2));
+        }
+
         [Fact]
         public void ShortOrCorruptStreamIsRefused()
         {

@@ -302,25 +302,25 @@ namespace CyroZa
         public int TableGetRowCount(string Name)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303980 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303980 Can't find table {Name}."); return 0; }
             return t.GetRowCount();
         }
         public int TableGetColCount(string Name)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303981 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303981 Can't find table {Name}."); return 0; }
             return t.GetColCount();
         }
         public int TableGetColIndex(string Name, string ColName)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303982 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303982 Can't find table {Name}."); return -1; }
             return t.GetColIndex(ColName);
         }
         public string TableGetColName(string Name, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303983 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303983 Can't find table {Name}."); return ""; }
             ColTypeInfo colinfo = t.GetColTypeInfo(Col);
             if (null == colinfo) LogHelper.Inst.Log.ErrorFormat($"Exp303984 col {Col}, table {Name}.");
             return colinfo.colName;
@@ -328,7 +328,7 @@ namespace CyroZa
         public VarType TableGetColType(string Name, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303986 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303986 Can't find table {Name}."); return VarType.Null; }
             ColTypeInfo colinfo = t.GetColTypeInfo(Col);
             if (null == colinfo) LogHelper.Inst.Log.ErrorFormat($"Exp303988 col {Col}, table {Name}.");
             return colinfo.colType;
@@ -336,7 +336,7 @@ namespace CyroZa
         public int TableGetAllColType(string Name, List<VarType> list_type)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303256 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303256 Can't find table {Name}."); return -1; }
             for (int i=0; i<t.GetColCount(); ++i)
             {
                 list_type.Add(t.GetColTypeInfo(i).colType);
@@ -346,7 +346,7 @@ namespace CyroZa
         public int TableGetColTypeInfoList(string Name, List<ColTypeInfo> res_list)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303258 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303258 Can't find table {Name}."); return -1; }
             List<ColTypeInfo> inner_list = t.GetColTypeInfoList();
             res_list.AddRange(inner_list);
             return 0;
@@ -354,7 +354,7 @@ namespace CyroZa
         public string TableGetDefineStr(string Name)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303258 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303258 Can't find table {Name}."); return ""; }
             return t.GetColTypeInfoStr();
         }
 
@@ -621,7 +621,7 @@ namespace CyroZa
         public int TableRowFind(string Name, string field_name, XVar field_value)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303986 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303986 Can't find table {Name}."); return -1; }
             return t.FindRow(field_name, field_value);
         }
 
@@ -758,7 +758,7 @@ namespace CyroZa
         public XVar TableFieldGet(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp3039850 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp3039850 Can't find table {Name}."); return null; }
             return t.GetField(Row, Col);
         }
         
@@ -771,7 +771,7 @@ namespace CyroZa
         public bool TableFieldGetBool(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp3039851 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp3039851 Can't find table {Name}."); return false; }
             XVar v = t.GetField(Row, Col);
             if (null == v) LogHelper.Inst.Log.ErrorFormat($"Exp3039852 Can't find row {Row}, col {Col} of table {Name}.");
             return v.GetBool();
@@ -779,7 +779,7 @@ namespace CyroZa
         public int TableFieldGetInt(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp3039853 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp3039853 Can't find table {Name}."); return 0; }
             XVar v = t.GetField(Row, Col);
             if (null == v) LogHelper.Inst.Log.ErrorFormat($"Exp3039854 Can't find row {Row}, col {Col} of table {Name}.");
             return v.GetInt();
@@ -787,7 +787,7 @@ namespace CyroZa
         public uint TableFieldGetUInt(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303955 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303955 Can't find table {Name}."); return 0; }
             XVar v = t.GetField(Row, Col);
             if (null == v) LogHelper.Inst.Log.ErrorFormat($"Exp303956 Can't find row {Row}, col {Col} of table {Name}.");
             return v.GetUInt();
@@ -795,7 +795,7 @@ namespace CyroZa
         public long TableFieldGetLong(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp3039857 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp3039857 Can't find table {Name}."); return 0; }
             XVar v = t.GetField(Row, Col);
             if (null == v) LogHelper.Inst.Log.ErrorFormat($"Exp303958 Can't find row {Row}, col {Col} of table {Name}.");
             return v.GetLong();
@@ -803,7 +803,7 @@ namespace CyroZa
         public ulong TableFieldGetULong(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp303959 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp303959 Can't find table {Name}."); return 0; }
             XVar v = t.GetField(Row, Col);
             if (null == v) LogHelper.Inst.Log.ErrorFormat($"Exp303960 Can't find row {Row}, col {Col} of table {Name}.");
             return v.GetULong();
@@ -811,7 +811,7 @@ namespace CyroZa
         public df.dfloat TableFieldGetFloat(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp3039861 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp3039861 Can't find table {Name}."); return df.dfloat.zero; }
             XVar v = t.GetField(Row, Col);
             if (null == v) LogHelper.Inst.Log.ErrorFormat($"Exp3039862 Can't find row {Row}, col {Col} of table {Name}.");
             return v.GetFloat();
@@ -819,7 +819,7 @@ namespace CyroZa
         public double TableFieldGetDouble(string Name, int Row, int Col)
         {
             VarTable t = m_Tables.GetTable(Name);
-            if (null == t) LogHelper.Inst.Log.ErrorFormat($"Exp3039864 Can't find table {Name}.");
+            if (null == t) { LogHelper.Inst.Log.ErrorFormat($"Exp3039864 Can't find table {Name}."); return 0; }
             XVar v = t.GetField(Row, Col);
             if (null == v) LogHelper.Inst.Log.ErrorFormat($"Exp3039865 Can't find row {Row}, col {Col} of table {Name}.");
             return v.GetDouble();
