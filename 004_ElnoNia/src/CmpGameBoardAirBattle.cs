@@ -1094,7 +1094,7 @@ namespace ElnoNia
 
         /// <summary>
         /// The first listed multiple becomes the bet. An entry that cannot be parsed falls back to
-        /// 10. If the level has no RoomRule row the list is empty, and index 0 throws.
+        /// 10. If the level has no RoomRule row the list stays empty and the bet keeps its multiple.
         /// </summary>
         private void InitLevelParam(DataVessel room_rule)
         {
@@ -1120,10 +1120,10 @@ namespace ElnoNia
                     mBetMultipleList.Add(mul);
                     if (DebugConfig.Inst.BoardLog) LogHelper.InfoFormat("Add bet mul : Level '{0}', mul '{1}'.", level, mul);
                 }
-            }
 
-            mBetMultiple = mBetMultipleList[0];
-            if (DebugConfig.Inst.BoardLog) LogHelper.InfoFormat("Debug usage : First multiple {0}.  First bet mul {1}. $  $  $  $  $  $  $  $  $  $  $  $  $  $  $  $  $", mBetMultipleList[0], betMultiple);
+                mBetMultiple = mBetMultipleList[0];
+                if (DebugConfig.Inst.BoardLog) LogHelper.InfoFormat("Debug usage : First multiple {0}.  First bet mul {1}. $  $  $  $  $  $  $  $  $  $  $  $  $  $  $  $  $", mBetMultipleList[0], betMultiple);
+            }
         }
 
         /// <summary>
