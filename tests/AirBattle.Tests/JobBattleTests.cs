@@ -7,7 +7,7 @@ using Xunit;
 namespace AirBattle.Tests
 {
     // The battle jobs through the player and server programs: J4 battle, J5 settlement, J23 battle
-    // help, the battle's debug keys (J24).
+    // help, the battle's debug keys (J24), and J2-J5 offline (DebugConfig NoNetwork).
     public class JobBattleTests
     {
         // Logs in and takes room 1 from the lobby's ReadyPanel; the battle starts once a bet multiple is picked.
@@ -84,6 +84,28 @@ namespace AirBattle.Tests
             Assert.Contains("UILogin(Clone)/BtnLogin [button]", screens[2]);
         }
 
+        // Offline (DebugConfig NoNetwork 1, no server): the login is answered locally, the lobby
+        // shows the local role, room 3 (the only one its gold reaches with no room rule) starts a
+        // battle that the local arbiter paces, the fire button stops and starts the fire, and the
+        // settings' game over brings the arbiter's result to the settlement, whose back button
+        // the lobby.
+        [Fact]
+        public void OfflineTheLocalRoleLogsInPlaysABattleAndReturnsToTheLobby()
+        {
+            var (screen, log, _) = PlayRig.Play(PlayRig.Resources("<NoNetwork Value=\"0\" />", "<NoNetwork Value=\"1\" />"),
+                "wait 3\nclick BtnLogin\nwait 4\nscreen\nclick btn_playGame\nwait 1\nclick btn_room3\nwait 4\nclick btnFire\nwait 1\nclick btnFire\nwait 2\nscreen\n"
+                + "click btnSetting\nwait 0.5\nclick btnGameOver\nwait 0.5\nclick boxTipBtnOk\nwait 2\nscreen\nclick btnBack4\nwait 2\nscreen\nquit\n");
+            string[] screens = screen.Split("> screen\n");
+            Assert.Equal("Nick0", Field(screens[1], "MainPanel(Clone)/playerName"));
+            Assert.Contains("BattlePanel(Clone)/tipsOpen", screens[2]);
+            Assert.DoesNotContain("BattlePanel(Clone)/tipsClose", screens[2]);
+            Assert.Equal("", Field(screens[2], "BattlePanel(Clone)/textIntegral"));
+            Assert.Equal("0", Field(screens[3], "BattlePanel(Clone)/textIntegral"));
+            Assert.Contains("MainPanel(Clone)/btn_playGame [button]", screens[4]);
+            Assert.DoesNotContain("BattlePanel", screens[4]);
+            Assert.DoesNotContain("Fatal Error", log);
+        }
+
         // The ReadyPanel keeps a player out of a room his gold does not reach: a box says so and the
         // server is never asked.
         [Fact]
@@ -121,31 +143,6 @@ namespace AirBattle.Tests
             tree.SetIsRunning(true);
             for (int i = 0; i < 200; i++) tree.UpdateMS(50);
             Assert.True(a.Runs > 0 && b.Runs > 0 && a.Runs + b.Runs >= 90, a.Runs + " / " + b.Runs);
-        }
-
-        // With no network (DebugConfig NoNetwork) the battle runs against the local arbiter: it
-        // starts the scene, paces the board with its tick buckets and ends the battle with a result
-        // when the player ends it.
-        [Fact]
-        public void WithNoNetworkTheLocalArbiterPacesAndEndsTheBattle()
-        {
-            using (var rig = new ClientRig())
-            {
-                rig.LogInToLobby();
-                rig.Texts["DebugConfig"] = "<Config><NoNetwork Value='1'/></Config>";
-                LogicSingleton<DebugConfig>.Inst.ReadDebugConfig("");
-                rig.LoadOneCellBattle();
-
-                rig.Logic.ReqCreateBattle_Single(1);
-                rig.Until(() => rig.LastEvent(EGameEvent.OnNotifyStartGameScene) != null);
-                var board = rig.Logic.GetLocalGameBoard();
-                board.ResumeGame();
-                rig.Until(() => board.curTick >= 9);
-                rig.Logic.ReqEndBattle("Quit");
-                rig.Until(() => board.gotGameResult);
-                Assert.NotNull(rig.LastEvent(EGameEvent.GetGameResult));
-                Assert.NotEqual(EGameResult.None, rig.Logic.localArbiter.result);
-            }
         }
     }
 }
