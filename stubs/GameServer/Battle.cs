@@ -14,6 +14,11 @@
 // points and warheads (NotifySyncProperty). A race's progress runs every second of the battle and
 // once more when its result is out, before the members get it. ReqGetIncomePoint lends the income points asked for.
 // Tables/RoomUnitCfg is pushed to a ready client.
+// A battle goes on while its player is away (logged out, the connection lost) until the arbiter ends
+// it; the account enters the game with GSNodeId 1 meanwhile (Running), and its ReqReturnGameScene
+// gets the scene again (its board with the gold the battle holds) and AckReturnGameScene, or an error
+// when the battle has ended; its ReqStartGameScene then gets the history of the board (the arbiter's
+// SendHistoryFinalInput, the input locked while it replays) and the arbiter's tick to go on from.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -51,13 +56,34 @@ namespace GameServer
                 }
                 Room room = Open(new List<Account> { acc }, settings);
                 server.Send(acc, new AckCreateBattleMessage { WorkNum = req.WorkNum, AT = acc.AT, RoleId = acc.RoleId, TempRoomNum = (int)room.Id, PromptKey = "" });
-                Init(room);
+                Init(room, acc);
                 Server.Log("battle: '{0}' is in room {1}, level {2}, gold {3}", acc.AT, room.Id, level, acc.Get("Gold"));
+            });
+            server.On<ReqReturnGameSceneMessage>((acc, req) =>
+            {
+                Room room;
+                if (!Running(acc))
+                {
+                    Server.Log("battle: '{0}' has no battle to return to", acc.AT);
+                    server.Send(acc, new AckReturnGameSceneMessage { ClientAfid = req.ClientAfid, Err = 1, ErrMsg = "BattleEnded" });
+                    return;
+                }
+                mRooms.TryGetValue(acc, out room);
+                room.Returning.Add(acc);
+                Init(room, acc);
+                server.Send(acc, new AckReturnGameSceneMessage { ClientAfid = req.ClientAfid });
+                Server.Log("battle: '{0}' returns to room {1} at tick {2}, gold {3}", acc.AT, room.Id, room.Arbiter.curTick, room.Arbiter.GetGameBoardTrackData(acc.RoleId).GetGold());
             });
             server.On<ReqStartGameSceneMessage>((acc, req) =>
             {
                 Room room;
-                if (!mRooms.TryGetValue(acc, out room) || room.Started)
+                if (mRooms.TryGetValue(acc, out room) && room.Started && room.Returning.Remove(acc))
+                {
+                    room.Arbiter.SendHistoryFinalInput(acc.RoleId);
+                    server.Send(acc, new AckStartGameSceneMessage { ClientAfid = req.ClientAfid, SrcTailTick = room.Arbiter.curTick });
+                    return;
+                }
+                if (room == null || room.Started)
                 {
                     server.Send(acc, new AckStartGameSceneMessage { Err = 1, ClientAfid = req.ClientAfid });
                     return;
@@ -103,18 +129,28 @@ namespace GameServer
             return room;
         }
 
-        // NotifyInitGameScene to every member: a board a member in seat order, the settings as the room param.
-        void Init(Room room)
+        // The account's battle has started and its result is not out.
+        public bool Running(Account acc)
+        {
+            Room room;
+            return mRooms.TryGetValue(acc, out room) && room.Started && room.Arbiter.result == EGameResult.None;
+        }
+
+        // NotifyInitGameScene to the accounts given: a board a member in seat order (its role as the
+        // battle holds it), the settings as the room param.
+        void Init(Room room, params Account[] to)
         {
             var init = new NotifyInitGameSceneMessage { RoomId = room.Id };
             init.StartBean.GameSceneMode = EGameRoomMode.SingleOnline;
             init.StartBean.mRoomParam = DirtyData.SaveDataVesselToBytes(room.Settings);
-            foreach (Account acc in room.Members)
+            for (int i = 0; i < room.Members.Count; i++)
             {
-                init.StartBean.mBeanList.Add(new PlayerBriefBean { RoleId = acc.RoleId, AT = acc.AT, AvatarData = acc.AvatarData() });
+                Account acc = room.Members[i];
+                byte[] avatar = DirtyData.SaveDataVesselToBytes(room.Arbiter.GetGameBoardTrackData(i).avatarData);
+                init.StartBean.mBeanList.Add(new PlayerBriefBean { RoleId = acc.RoleId, AT = acc.AT, AvatarData = avatar });
                 init.RoleList.Add(acc.RoleId);
             }
-            foreach (Account acc in room.Members) mServer.Send(acc, init);
+            foreach (Account acc in to) mServer.Send(acc, init);
         }
 
         // A reward race's battle for its members in seat order, with the race's settings (RewardRace
@@ -124,7 +160,7 @@ namespace GameServer
         {
             Room room = Open(members, settings);
             room.Progress = progress;
-            Init(room);
+            Init(room, members.ToArray());
             Server.Log("battle: race room {0} for {1} players, {2} ms, target score {3}", room.Id, members.Count, settings.VarGetLong("RoomMaxDurationMS", 0), settings.VarGetLong("RoomGoalScore", 0));
             return room.Arbiter;
         }
@@ -159,6 +195,8 @@ namespace GameServer
             public DataVessel Settings;
             // The members that asked to start, with their affair ids.
             public readonly Dictionary<Account, long> Ready = new Dictionary<Account, long>();
+            // The members that came back and did not ask to start yet.
+            public readonly HashSet<Account> Returning = new HashSet<Account>();
             public bool Started;
             public Action Progress;
 
@@ -171,16 +209,29 @@ namespace GameServer
 
             public List<ulong> GetRoleList() { return Members.ConvertAll(m => m.RoleId); }
 
+            // A member that came back gets the tick buckets in the history, once it asks to start.
             public override void SendSrvRecordEvent(ulong role_id, int tail_tick, short board_index, ListEx<RecordEvent> el)
             {
+                Account acc = Members.Find(m => m.RoleId == role_id);
+                if (Returning.Contains(acc)) return;
                 var tbi = new TickBucketInput();
                 tbi.Set(TickBucketInputType.Srv, false, role_id, tail_tick, board_index, el);
                 var buf = new DynamicBuffer(256, 1 << 16);
                 tbi.write(buf);
-                Server.Send(Members.Find(m => m.RoleId == role_id), new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
+                Server.Send(acc, new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
             }
 
-            public override void SendRecordEventToViewers(ICollection<ulong> viewer_list, int tail_tick, short board_index, ListEx<RecordEvent> el, bool lock_input) { }
+            public override void SendRecordEventToViewers(ICollection<ulong> viewer_list, int tail_tick, short board_index, ListEx<RecordEvent> el, bool lock_input)
+            {
+                foreach (ulong role_id in viewer_list)
+                {
+                    var tbi = new TickBucketInput();
+                    tbi.Set(TickBucketInputType.Final, lock_input, role_id, tail_tick, board_index, el);
+                    var buf = new DynamicBuffer(256, 1 << 16);
+                    tbi.write(buf);
+                    Server.Send(Members.Find(m => m.RoleId == role_id), new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
+                }
+            }
             public override void Update() { }
             public override void GetCupChange(out int WinCup, out int DrawCup, out int LoseCup) { WinCup = 26; DrawCup = 0; LoseCup = 21; }
             public override void OnSetGameOverTick(ulong role_id, int tick, short board_index) { Server.Log("battle: room {0} is over at tick {1}", Id, tick); }

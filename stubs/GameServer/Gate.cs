@@ -1,6 +1,6 @@
 // Stand-in for the game's gate: ReqEnterGame (the account token and the gate key from the login)
 // -> AckEnterGame with the role, then ReqClientReady -> the ClientReady pushes -> AckClientReady.
-// The client enters the lobby (GSNodeId 0).
+// The client enters the lobby (GSNodeId 0), or returns to its battle while that runs (GSNodeId 1).
 using JALNEDOR;
 
 namespace GameServer
@@ -20,8 +20,9 @@ namespace GameServer
                 }
                 acc.GateKey = 0;
                 server.Bind(acc, ss);
-                Server.Log("gate: '{0}' entered the game: nick '{1}', gold {2}, coupon {3}", acc.AT, acc.Role.TableFieldGetStr("role", 0, "Nick"), acc.Get("Gold"), acc.Get("Coupon"));
-                ss.SendMessage(new AckEnterGameMessage { AvatarDatta = acc.AvatarData() });
+                bool in_battle = server.Get<Battle>().Running(acc);
+                Server.Log("gate: '{0}' entered the game: nick '{1}', gold {2}, coupon {3}{4}", acc.AT, acc.Role.TableFieldGetStr("role", 0, "Nick"), acc.Get("Gold"), acc.Get("Coupon"), in_battle ? ", in a battle" : "");
+                ss.SendMessage(new AckEnterGameMessage { AvatarDatta = acc.AvatarData(), GSNodeId = (ushort)(in_battle ? 1 : 0) });
             });
             server.Gate.MessageHandle.Add<ReqClientReadyMessage>(ReqClientReadyMessage.OpCode, (ss, req) =>
             {

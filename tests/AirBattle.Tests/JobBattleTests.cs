@@ -7,7 +7,8 @@ using Xunit;
 namespace AirBattle.Tests
 {
     // The battle jobs through the player and server programs: J4 battle, J5 settlement, J23 battle
-    // help, the battle's debug keys (J24), and J2-J5 offline (DebugConfig NoNetwork).
+    // help, the battle's debug keys (J24), J25 the return to a running battle, and J2-J5 offline
+    // (DebugConfig NoNetwork).
     public class JobBattleTests
     {
         // Logs in and takes room 1 from the lobby's ReadyPanel; the battle starts once a bet multiple is picked.
@@ -82,6 +83,21 @@ namespace AirBattle.Tests
             Assert.InRange(warheads, 2, 4);
             Assert.Contains("gm: 'internal:ace6' ran 'ResetCustomData': custom data reset", server);
             Assert.Contains("UILogin(Clone)/BtnLogin [button]", screens[2]);
+        }
+
+        // J25: a player who logs out of a running battle (debug key S) and logs in again as the same
+        // account is back in the battle with the gold the server holds for it, and plays on.
+        [Fact]
+        public void LoggingInAgainReturnsToTheRunningBattleWithTheServersGold()
+        {
+            var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace25") + ToBattle
+                + "wait 2\nkey S\nwait 2\ntype IntpuAccount ace25\nclick BtnLogin\nwait 6\nscreen\nclick Magn_obj02\nwait 3\nscreen\nquit\n");
+            string[] screens = screen.Split("> screen\n");
+            Assert.Contains("'internal:ace25' entered the game: nick 'ace25', gold 20000, coupon 500, in a battle", server);
+            Match back = Regex.Match(server, "'internal:ace25' returns to room \\d+ at tick \\d+, gold (\\d+)");
+            Assert.True(back.Success, server);
+            Assert.Equal(back.Groups[1].Value, Field(screens[1], "BattlePanel(Clone)/textGold"));
+            Assert.NotEqual(back.Groups[1].Value, Field(screens[2], "BattlePanel(Clone)/textGold"));
         }
 
         // Offline (DebugConfig NoNetwork 1, no server): the login is answered locally, the lobby
