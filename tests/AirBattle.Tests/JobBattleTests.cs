@@ -52,7 +52,7 @@ namespace AirBattle.Tests
         public void WhenTheGoldRunsOutTheBattleEndsWithTheSettlement()
         {
             var (screen, server) = PlayRig.PlayWithServer(string.Format(PlayRig.LogIn, "ace8")
-                + "click btn_playGame\nwait 1\nclick btn_room1\nwait 10\nscreen\nclick boxTipBtnOne\nwait 2\nscreen\nquit\n", "--new-role", "Gold=100");
+                + "click btn_playGame\nwait 1\nclick btn_room1\nwait 10\nscreen\nclick boxTipBtnOne\nwait 2\nscreen\nquit\n", "--new-role", "Gold=10");
             string[] screens = screen.Split("> screen\n");
             Assert.Contains("TipsManagerPanel(Clone)/boxTipContent \"Not enough gold to go on. The battle ends.\"", screens[1]);
             Assert.Matches("room \\d+ ends: 'internal:ace8' keeps gold \\d+, ", server);
