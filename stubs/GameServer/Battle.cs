@@ -5,14 +5,15 @@
 // settings plus a random seed as the room param, the account's role as the board's player).
 // A reward race's start (RewardRace.cs) opens a room for its members the same way (StartRace): a
 // board a member in seat order, the race's settings as the room param, the scene to every member.
-// ReqStartGameScene from every member of the room -> AckStartGameScene to each, and the project's own
-// AirBattleArbiter paces the battle: every 5th tick a NotifyTickBucketInput to the board's player. The client's record events come in through
-// ReqSubmitTickBucketInput: consume/income reports move the battle's gold and coupon, a hit-down
+// ReqStartGameScene from every member of the room -> AckStartGameScene to each, and the project's
+// own AirBattleArbiter paces the battle: every 5th tick a NotifyTickBucketInput to the board's
+// player. The client's record events come in through ReqSubmitTickBucketInput: consume/income reports move the battle's gold and coupon, a hit-down
 // request is granted (NotifyHitDownUnit + AckHitDownUnit; its drop comes back in a report), a boom
 // request takes the warheads for Tables/Battle's BombGold each (RecordEventBoomResult), a game over
 // ends the battle with a RecordEventGameResult; each account then keeps its board's gold, coupon,
 // points and warheads (NotifySyncProperty). A race's progress runs every second of the battle and
-// once more when its result is out, before the members get it. ReqGetIncomePoint lends the income points asked for.
+// once more when its result is out, before the members get it. ReqGetIncomePoint lends the income
+// points asked for.
 // Tables/RoomUnitCfg is pushed to a ready client.
 // A battle goes on while its player is away (logged out, the connection lost) until the arbiter ends
 // it; the account enters the game with GSNodeId 1 meanwhile (Running), and its ReqReturnGameScene
@@ -212,25 +213,24 @@ namespace GameServer
             // A member that came back gets the tick buckets in the history, once it asks to start.
             public override void SendSrvRecordEvent(ulong role_id, int tail_tick, short board_index, ListEx<RecordEvent> el)
             {
-                Account acc = Members.Find(m => m.RoleId == role_id);
-                if (Returning.Contains(acc)) return;
-                var tbi = new TickBucketInput();
-                tbi.Set(TickBucketInputType.Srv, false, role_id, tail_tick, board_index, el);
-                var buf = new DynamicBuffer(256, 1 << 16);
-                tbi.write(buf);
-                Server.Send(acc, new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
+                if (!Returning.Contains(Members.Find(m => m.RoleId == role_id)))
+                    SendBucket(TickBucketInputType.Srv, false, role_id, tail_tick, board_index, el);
             }
 
             public override void SendRecordEventToViewers(ICollection<ulong> viewer_list, int tail_tick, short board_index, ListEx<RecordEvent> el, bool lock_input)
             {
                 foreach (ulong role_id in viewer_list)
-                {
-                    var tbi = new TickBucketInput();
-                    tbi.Set(TickBucketInputType.Final, lock_input, role_id, tail_tick, board_index, el);
-                    var buf = new DynamicBuffer(256, 1 << 16);
-                    tbi.write(buf);
-                    Server.Send(Members.Find(m => m.RoleId == role_id), new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
-                }
+                    SendBucket(TickBucketInputType.Final, lock_input, role_id, tail_tick, board_index, el);
+            }
+
+            // A tick bucket to the member of that role.
+            void SendBucket(TickBucketInputType type, bool lock_input, ulong role_id, int tail_tick, short board_index, ListEx<RecordEvent> el)
+            {
+                var tbi = new TickBucketInput();
+                tbi.Set(type, lock_input, role_id, tail_tick, board_index, el);
+                var buf = new DynamicBuffer(256, 1 << 16);
+                tbi.write(buf);
+                Server.Send(Members.Find(m => m.RoleId == role_id), new NotifyTickBucketInputMessage { TickBucketInputData = buf.ToBytes() });
             }
             public override void Update() { }
             public override void GetCupChange(out int WinCup, out int DrawCup, out int LoseCup) { WinCup = 26; DrawCup = 0; LoseCup = 21; }

@@ -132,13 +132,10 @@ namespace GameServer
             Notify(room, null);
             if (room.State != EGameRoomStatus.BattleEnd) return;
             mRooms.Remove(room.Num);
+            foreach (Account member in room.Players) mRoomOf.Remove(member);
             var ranking = new List<string>();
             foreach (AirBattleArbiter.TrackSortDataByScore rank in room.Race.trackSortDataList)
-            {
-                Account member = room.Players.Find(p => p.RoleId == rank.Track.RoleId);
-                if (member != null && mRoomOf.TryGetValue(member, out Room of) && of == room) mRoomOf.Remove(member);
                 ranking.Add(string.Format("{0}. '{1}' {2}", ranking.Count + 1, rank.Track.AT, rank.Track.GetCurScore()));
-            }
             Server.Log("reward race: room {0} ends: {1}", room.Num, string.Join(", ", ranking));
         }
 

@@ -196,7 +196,8 @@ namespace UnityEngine
         // Fills the null serialized Component/GameObject fields of the game's component with placeholder
         // children named after them, and the empty entries of such arrays that the code sized with
         // children named after the field and the index; null lists, strings and serializable classes
-        // get empty values, as the engine's serializer gives them, and null arrays a blank one. The stand-in's own widgets are left as they are.
+        // get empty values, as the engine's serializer gives them, and null arrays a blank one. The
+        // stand-in's own widgets are left as they are.
         internal static void FillSerializedFields(Component c)
         {
             if (fillDepth > 4) return;
