@@ -173,9 +173,8 @@ public class DynamicBuffer : IBuffer
     // 返回可用的容量
     public override int capacity()
     {
-        // Maximum size minus the unused tail of the current array, e.g. max 16384, size 1024 and
-        // write pos 100 gives 15460.
-        return mMaxSize - (mBufferSize - mWritePos);
+        // Maximum size minus the write position, e.g. max 16384 and write pos 100 gives 16284.
+        return mMaxSize - mWritePos;
     }
 
     // 返回全部数据
