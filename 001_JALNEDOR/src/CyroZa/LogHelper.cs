@@ -31,7 +31,7 @@ namespace CyroZa
 
         /// <summary>
         /// Passing null makes every later static call throw inside its own try, and the catch then
-        /// calls Error, which throws again with no limit.
+        /// calls Error, whose own failure goes to the standard error stream.
         /// </summary>
         public void SetLogger(ILogger log)
         {
@@ -116,8 +116,8 @@ namespace CyroZa
         }
 
         /// <summary>
-        /// The catch calls Error again, so a logger whose Error itself throws keeps recursing until
-        /// the stack runs out.
+        /// The catch writes to the standard error stream, so a logger whose Error itself throws does
+        /// not recurse.
         /// </summary>
         public static void Error(string s)
         {
@@ -127,8 +127,8 @@ namespace CyroZa
             }
             catch (Exception exp)
             {
-                LogHelper.Error("Exp3939209 " + exp.ToString());
-                LogHelper.Error(exp.StackTrace);
+                Console.Error.WriteLine("Exp3939209 " + exp.ToString());
+                Console.Error.WriteLine(exp.StackTrace);
             }
         }
 
