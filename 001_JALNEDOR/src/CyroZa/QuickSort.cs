@@ -4,7 +4,7 @@ namespace CyroZa
 {
     /// <summary>
     /// Quicksort that takes the first element as its pivot. It is not stable, and input that is
-    /// already sorted gives the deepest recursion, one level per element.
+    /// already sorted is its slowest case; recursion goes only into the smaller part.
     /// </summary>
     public class QuickSort
     {
@@ -35,7 +35,7 @@ namespace CyroZa
 
         /// <summary>
         /// Past a depth of 512 this only logs, and it logs again on every deeper call; sorting
-        /// continues, so a deep stack can still overflow.
+        /// continues.
         /// </summary>
         internal static void SortImp<T>(IList<T> list, System.Comparison<T> comparison, int low, int high, int depth)
         {
@@ -45,13 +45,20 @@ namespace CyroZa
             }
             // Ranges of zero or one element are left as they are, which also covers high = -1 for
             // an empty list.
-            if (low < high)
+            while (low < high)
             {
                 int key = SortUnit(list, comparison, low, high);	// 基准
 
-                SortImp(list, comparison, low, key - 1, depth + 1);	// 小数组递归
-
-                SortImp(list, comparison, key + 1, high, depth + 1);	// 大数组递归
+                if (key - low < high - key)
+                {
+                    SortImp(list, comparison, low, key - 1, depth + 1);	// 小数组递归
+                    low = key + 1;
+                }
+                else
+                {
+                    SortImp(list, comparison, key + 1, high, depth + 1);	// 大数组递归
+                    high = key - 1;
+                }
             }
         }
 
