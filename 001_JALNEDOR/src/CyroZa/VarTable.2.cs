@@ -164,6 +164,7 @@ namespace CyroZa
         {
             ColTypeInfo cti = new ColTypeInfo(ColName, ColType);
             m_ListColTypeInfo.Add(cti);
+            m_DicColNameToIndex[ColName] = m_ListColTypeInfo.Count - 1;
             return 0;
         }
 
