@@ -82,7 +82,7 @@ namespace CyroZa
         public void Write(string value)  //utf8 绑定这个方法，Write函数自动调用这个方法！
         {
             // The encoder emits no BOM through GetBytes, and its second flag makes invalid
-            // surrogates throw; the empty catch then writes nothing at all.
+            // surrogates throw; the catch then writes a zero length, so an empty string is read back.
             Encoding encoding = new UTF8Encoding(true, true);
             try
             {
@@ -99,6 +99,7 @@ namespace CyroZa
             }
             catch
             {
+                Write((ushort)0);
             }
         }
 
