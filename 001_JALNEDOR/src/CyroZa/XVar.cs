@@ -35,8 +35,8 @@ namespace CyroZa
             else
             {
                 // Equal types are required first, so Int 1 and Long 1 are never equal. For Null,
-                // m_Value is null and this throws.
-                return a.m_Value.Equals(b.m_Value);
+                // both values are null and compare equal.
+                return object.Equals(a.m_Value, b.m_Value);
             }
         }
 
@@ -131,11 +131,13 @@ namespace CyroZa
         }
 
         /// <summary>
-        /// Copies the reference in m_Value. For a mismatched source, the null value makes
-        /// CheckVarType throw.
+        /// Copies the reference in m_Value. A Null source, or one whose construction failed, gives
+        /// a new Null XVar.
         /// </summary>
         public XVar Clone()
         {
+            if (m_Type == VarType.Null)
+                return new XVar();
             return new XVar(Type, m_Value);
         }
 
