@@ -96,6 +96,7 @@ public static class FxMessageExtends
         catch (Exception e)
         {
             Context.Error(string.Format("Decode Message  {0} failed \n {1} ", opcode, e.ToString()));
+            msg = null;
         }
         finally
         {
