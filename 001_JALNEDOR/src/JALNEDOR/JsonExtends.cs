@@ -67,8 +67,9 @@ namespace JALNEDOR
             using (BsonReader reader = new BsonReader(memoryStream))
             {
                 // A BSON root is read as a document unless ReadRootValueAsArray is set, so array
-                // targets must set it before reading. Only these exact type tests turn it on.
-                if (type.IsArray || type == typeof(ICollection) || type == typeof(ICollection<>))
+                // targets must set it before reading. Only these type tests turn it on.
+                if (type.IsArray || type == typeof(ICollection) || (type.IsGenericType &&
+                    (type.GetGenericTypeDefinition() == typeof(ICollection<>) || type.GetGenericTypeDefinition() == typeof(List<>))))
                 {
                     reader.ReadRootValueAsArray = true;
                 }
