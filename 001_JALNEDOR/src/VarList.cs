@@ -139,8 +139,8 @@ public class VarList
         }
     }
     /// <summary>
-    /// Unboxing needs the exact boxed type, so only Int entries convert. A Long, ULong, Float or
-    /// Double entry throws InvalidCastException here. Other tags return 0.
+    /// Numeric entries go through Convert, and a Float entry through dfloat's own cast, which
+    /// truncates. Other tags return 0.
     /// </summary>
     public int AsInt(int index)
     {
@@ -152,10 +152,13 @@ public class VarList
                 case CyroZa.VarType.Int:
                 case CyroZa.VarType.Long:
                 case CyroZa.VarType.ULong:
-                case CyroZa.VarType.Float:
                 case CyroZa.VarType.Double:
                     {
-                        return (int)v.value;
+                        return Convert.ToInt32(v.value);
+                    }
+                case CyroZa.VarType.Float:
+                    {
+                        return (int)(IntMath.dfloat)v.value;
                     }
                 default:
                     {
@@ -177,7 +180,7 @@ public class VarList
     }
 
     /// <summary>
-    /// Only Long entries unbox here; the other numeric tags throw because the boxed types differ.
+    /// Numeric entries go through Convert; a Float entry goes through dfloat's own cast.
     /// </summary>
     public long AsLong(int index)
     {
@@ -189,10 +192,13 @@ public class VarList
                 case CyroZa.VarType.Int:
                 case CyroZa.VarType.Long:
                 case CyroZa.VarType.ULong:
-                case CyroZa.VarType.Float:
                 case CyroZa.VarType.Double:
                     {
-                        return (long)v.value;
+                        return Convert.ToInt64(v.value);
+                    }
+                case CyroZa.VarType.Float:
+                    {
+                        return (long)(IntMath.dfloat)v.value;
                     }
                 default:
                     {
@@ -254,7 +260,8 @@ public class VarList
     }
 
     /// <summary>
-    /// The (dfloat) cast on an object unboxes, so only Float entries succeed.
+    /// Integer entries go through Convert; a Double entry goes through float, so it keeps only
+    /// float precision.
     /// </summary>
     public IntMath.dfloat AsFloat(int index)
     {
@@ -266,8 +273,14 @@ public class VarList
                 case CyroZa.VarType.Int:
                 case CyroZa.VarType.Long:
                 case CyroZa.VarType.ULong:
-                case CyroZa.VarType.Float:
+                    {
+                        return (IntMath.dfloat)Convert.ToInt64(v.value);
+                    }
                 case CyroZa.VarType.Double:
+                    {
+                        return (IntMath.dfloat)(float)(double)v.value;
+                    }
+                case CyroZa.VarType.Float:
                     {
                         return (IntMath.dfloat)v.value;
                     }
@@ -290,7 +303,7 @@ public class VarList
     }
 
     /// <summary>
-    /// Only Double entries unbox; the others throw.
+    /// Numeric entries go through Convert; a Float entry goes through dfloat's own cast.
     /// </summary>
     public double AsDouble(int index)
     {
@@ -302,10 +315,13 @@ public class VarList
                 case CyroZa.VarType.Int:
                 case CyroZa.VarType.Long:
                 case CyroZa.VarType.ULong:
-                case CyroZa.VarType.Float:
                 case CyroZa.VarType.Double:
                     {
-                        return (double)v.value;
+                        return Convert.ToDouble(v.value);
+                    }
+                case CyroZa.VarType.Float:
+                    {
+                        return (double)(IntMath.dfloat)v.value;
                     }
                 default:
                     {
@@ -326,7 +342,7 @@ public class VarList
     }
 
     /// <summary>
-    /// Numeric tags go through an int unbox, so only Int works. Other numeric tags throw.
+    /// Numeric tags go through AsDouble and test for nonzero.
     /// </summary>
     public bool AsBool(int index)
     {
@@ -341,7 +357,7 @@ public class VarList
                 case CyroZa.VarType.Float:
                 case CyroZa.VarType.Double:
                     {
-                        return (int)v.value != 0;
+                        return AsDouble(index) != 0;
                     }
                 case CyroZa.VarType.Bool:
                     {
