@@ -57,11 +57,11 @@ namespace JALNEDOR
         }
 
         /// <summary>
-        /// Dereferences mSession, so calling this after Reset or with a null session throws.
+        /// The ssid and remote address are left empty after Reset or with a null session.
         /// </summary>
         public override string ToString()
         {
-            return string.Format("at '{0}', role {1}, ssid {2}, remote add '{3}'.", mAT, mRoleId, mSession.GetId(), mSession.RemoteAddress);
+            return string.Format("at '{0}', role {1}, ssid {2}, remote add '{3}'.", mAT, mRoleId, mSession?.GetId(), mSession?.RemoteAddress);
         }
     }
 
@@ -107,9 +107,8 @@ namespace JALNEDOR
         }
 
         /// <summary>
-        /// Only on_disconnect is wired here. on_connected and on_connect_fail are accepted but not
-        /// subscribed, and the Custom* fields are still null at this point, so those three checks
-        /// add nothing.
+        /// on_disconnect is wired directly. on_connected and on_connect_fail are stored in the
+        /// Custom* fields and subscribed through the checks below.
         /// </summary>
         public GatewayFront(NetworkProtocol protocol, byte[] gate_enk,
             Network.SessionConnectedHandler on_connected = null, Network.SessionConnectFailedHandler on_connect_fail = null, Network.SessionDisconnectedHandler on_disconnect = null,
@@ -117,6 +116,8 @@ namespace JALNEDOR
         {
             this.mNetwork = new Network("GateForC", protocol, gate_enk);
             mNetwork.DebugMe = debug_me;
+            CustomOnConnected = on_connected;
+            CustomOnConnectFailed = on_connect_fail;
 
             if (on_disconnect != null)
                 mNetwork.OnDisconnected += on_disconnect;
