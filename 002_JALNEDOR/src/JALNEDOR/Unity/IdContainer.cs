@@ -11,6 +11,7 @@ namespace JALNEDOR.Unity
 	{
 		private List<T> Container = new List<T>();
 		private List<int> FreeIds = new List<int>();
+		private List<int> Serials = new List<int>();
 
 		public long Add(T v)
 		{
@@ -19,6 +20,7 @@ namespace JALNEDOR.Unity
 			if (this.FreeIds.Count == 0)
 			{
 				this.Container.Add(v);
+				this.Serials.Add(0);
 			}
 			else
 			{
@@ -34,8 +36,8 @@ namespace JALNEDOR.Unity
 				this.serial = 0;
 			}
 
-			// Get and Remove only read the index half of the id, so an old id can return whatever
-			// now sits in a reused slot.
+			// Get and Remove check the serial half of the id against the slot's current serial.
+			this.Serials[index] = this.serial;
 			return ((long)index << 32) | (uint)serial;
 		}
 
@@ -53,7 +55,7 @@ namespace JALNEDOR.Unity
 		}
 
 		/// <summary>
-		/// An id of 0 means none. Index 0 with any nonzero serial still maps to slot 0.
+		/// An id of 0 means none. An id whose serial does not match the slot's serial maps to none.
 		/// </summary>
 		public T Get(long id)
 		{
@@ -65,6 +67,10 @@ namespace JALNEDOR.Unity
 			int index = (int)(id >> 32);
 		
 			if (index >= this.Container.Count)
+			{
+				return default(T);
+			}
+			if (this.Serials[index] != (int)(uint)id)
 			{
 				return default(T);
 			}
@@ -93,6 +99,11 @@ namespace JALNEDOR.Unity
 				return default(T);
 			}
 
+			if (this.Serials[index] != (int)(uint)id)
+			{
+				return default(T);
+			}
+
 			T t = this.Container[index];
 			if (t != null)
 			{
@@ -106,6 +117,7 @@ namespace JALNEDOR.Unity
 		{
 			this.Container.Clear();
 			this.FreeIds.Clear();
+			this.Serials.Clear();
 		}
 	}
 }
