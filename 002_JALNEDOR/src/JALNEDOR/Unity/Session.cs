@@ -90,6 +90,13 @@ namespace JALNEDOR.Unity
 
             this.isValid = false;
 
+            var pending = new List<Action<byte[], int, int>>(this.requestCallback.Values);
+            this.requestCallback.Clear();
+            foreach (var pendingAction in pending)
+            {
+                pendingAction(null, 0, 0);
+            }
+
             this.mChannel.Dispose();
 
             this.mNetwork.RemoveSession(id);
@@ -180,7 +187,7 @@ namespace JALNEDOR.Unity
             mReceiveBytesSum += length;
 
             uint is_call = (rpcId & 0x040000000);
-            rpcId = (rpcId & 0x03FFFFFFF);
+            rpcId = (rpcId & 0x03FFFFFFF & ~MaskEncrypt);
             if (length > 0x00020000)
             {
                 JALNEDOR.Base.Context.InfoFormat("Recv big msg : Op code {0}, rpc {1}, len {2}.  BIG  BIG  BIG  BIG  BIG  BIG  BIG  BIG", opcode, rpcId, length);
@@ -241,7 +248,7 @@ namespace JALNEDOR.Unity
                 }
             };
 
-            cancellationToken.Register(() => { this.requestCallback.Remove(rpc_id); });
+            cancellationToken.Register(() => { this.requestCallback.Remove(rpc_id); tcs.TrySetCanceled(); });
 
             return tcs.Task;
         }
@@ -252,7 +259,7 @@ namespace JALNEDOR.Unity
             {
                 throw new Exception("session已经被Dispose了");
             }
-            this.SendMessage(message, false);
+            this.SendMessage(message, true);
         }
 
         public void Reply<Resp>(uint rpcId,Resp message) where Resp : Response
