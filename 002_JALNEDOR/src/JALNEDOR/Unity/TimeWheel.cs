@@ -46,6 +46,15 @@ namespace JALNEDOR.Unity
             return count;
         }
 
+        private void ReleaseFiredTimer(timer_t timer)
+        {
+            if (timer != null && timer.TimeId < mTimers.Count && mTimers[timer.TimeId] == timer)
+            {
+                RemoveTimer(timer.TimeId);
+                timer.Content = null;
+            }
+        }
+
         private timer_t RemoveTimer(int timerId)
         {
             var timer = this.mTimers[timerId];
@@ -82,7 +91,12 @@ namespace JALNEDOR.Unity
             // 转换成以s为单位
             float delayS = dtMs * 0.001f;
 
-            timer_t timer = new timer_t(task, delayS, 0, 1);
+            timer_t timer = null;
+            timer = new timer_t((id, cost, ctx) =>
+            {
+                try { if (task != null) task(id, cost, ctx); }
+                finally { ReleaseFiredTimer(timer); }
+            }, delayS, 0, 1);
 
             timer.Content=context;
 
@@ -106,7 +120,12 @@ namespace JALNEDOR.Unity
             // 毫秒转换成以s为单位
             float delayS = (timeMs - GetCurrentTimeMS()) * 0.001f;
 
-            timer_t timer = new timer_t(task, delayS, 0, 1);
+            timer_t timer = null;
+            timer = new timer_t((id, cost, ctx) =>
+            {
+                try { if (task != null) task(id, cost, ctx); }
+                finally { ReleaseFiredTimer(timer); }
+            }, delayS, 0, 1);
 
             timer.Content = context;
 
@@ -461,7 +480,7 @@ namespace JALNEDOR.Unity
             public STimerNode AddTimer(float delayS, timer_t timer)
             {
                 STimerNode stn = null;
-                UInt32 ms = (UInt32)(delayS*1000);
+                UInt32 ms = (UInt32)Math.Max(0f, delayS*1000);
                 // 绝对超时时间
                 Int64 dt = GetCurrentTimeMS() + ms;
                 stn = STimerNodeMgr.CreateSTimerNode();
