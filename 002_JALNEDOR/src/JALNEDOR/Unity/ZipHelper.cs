@@ -35,6 +35,8 @@ namespace JALNEDOR.Unity
                 while (!compressor.IsFinished)
                 {
                     int curLen = compressor.Inflate(outputBuffer);
+                    if (curLen == 0 && !compressor.IsFinished && (compressor.IsNeedingInput || compressor.IsNeedingDictionary))
+                        throw new InvalidDataException("Incomplete compressed data");
                     sm.Write(outputBuffer, 0, curLen);
                 }
                 return sm.ToArray();
