@@ -349,8 +349,8 @@ namespace IntMath{
             if (x <= 1) { next = x; }
             else for (;;)
                 {
-                    v = low * low;
-                    if (v < x)
+                    v = x / low;
+                    if (low < v || (low == v && x % low != 0))
                     {
                         last = low;
                         low = low + ((high - last) >> 1);//(右移1位 加高低值相加的商)
@@ -360,7 +360,7 @@ namespace IntMath{
                             break;
                         }
                     }
-                    else if (v > x)
+                    else if (low > v)
                     {
                         high = low;
                         low = low - ((high - last) >> 1);//(右移1位 减高低相减所得的商)
