@@ -25,19 +25,19 @@ namespace ElnoNia
         }
 
         /// <summary>
-        /// Dead units and units without a scene skip the start; Tick then retries only if a scene
-        /// was cached earlier.
+        /// Dead units and units without a scene skip the start; Tick then looks the scene up again
+        /// and retries.
         /// </summary>
         public override void Enter()
         {
             if (mCmpUnitBase.IsUnitDead())
                 return;
-            SetCmpSceneBase();
-            if (tCmpTileMap == null)
-                return;
             // Cleared on every entry so each entry issues exactly one StartMoveImp with the
             // current move parameters.
             mMoveStarted = false;
+            SetCmpSceneBase();
+            if (tCmpTileMap == null)
+                return;
             TryStartMove();
         }
 
@@ -48,6 +48,7 @@ namespace ElnoNia
 
         public override void Tick(long elapse_ms)
         {
+            if (tCmpTileMap == null) SetCmpSceneBase();
             if (tCmpTileMap == null) return;
             TryStartMove();
         }
