@@ -33,7 +33,7 @@ namespace ElnoNia
             }
 
             int k = y * size.x + x;
-            if (k >= 0 && k < board.Count)
+            if (x >= 0 && x < size.x && k >= 0 && k < board.Count)
                 return board[k];
             else
                 return default_value;
@@ -104,7 +104,7 @@ namespace ElnoNia
                         // Rounding removes the small error in the fixed-point trig, so for example
                         // 0.9999 becomes 1.
                         int new_index = new_y * size.x + new_x;
-                        if (new_index >= 0 && new_index < board.Count)
+                        if (new_x >= 0 && new_x < size.x && new_index >= 0 && new_index < board.Count)
                             board[new_index] = mTempMask[ori_index];
                         else
                             LogHelper.ErrorFormat("Exp893002 Invalid index !  new pos {0}, {1}. Index {2}.", new_x, new_y, new_index);
