@@ -8,15 +8,15 @@ namespace ElnoNia
     public class BoardStateReaction : FSMState
     {
         /// <summary>
-        /// WaitForDone and Done share the value 2, so the two cannot be told apart in comparisons
-        /// or switches.
+        /// Each work phase has its own value, so the phases can be told apart in comparisons
+        /// and switches.
         /// </summary>
         public enum EWork : int
         {
 			FindDeadGraph	= 0,
 			ExecuteBoom		= 1, 
 			WaitForDone 	= 2,
-			Done            = 2,
+			Done            = 3,
         }
 
         public const string StateId = "Reaction";
