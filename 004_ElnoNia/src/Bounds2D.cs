@@ -140,6 +140,12 @@ namespace ElnoNia
             {
                 return true;
             }
+            // 两区域在两轴上均有重叠
+            else if (Left <= other.Right && other.Left <= Right &&
+                Bottom <= other.Top && other.Bottom <= Top)
+            {
+                return true;
+            }
 
             return false;
         }
