@@ -1695,8 +1695,8 @@ namespace ElnoNia
         }
 
         /// <summary>
-        /// Starts the boom line at the bottom of the map, heading for the top. Gold from the result
-        /// is added directly to the balance, but coupon is only recorded for the view.
+        /// Starts the boom line at the bottom of the map, heading for the top. Gold and coupon from
+        /// the result are added directly to the balance and recorded for the view.
         /// </summary>
         public void ApplyBoomResult(RecordEventBoomResult in_re)
         {
@@ -1712,6 +1712,7 @@ namespace ElnoNia
             mPropertyGetFromBoom[(int)EPropertyIndex.Bomb] = 0;
 
             mGold += in_re.GetGold;
+            mCoupon += in_re.GetCoupon;
 
 
             Obj.View.OnLogicEvent((int)EGameEvent.GetBoomResult, (long)in_re.UseBombCount);
@@ -1849,8 +1850,8 @@ namespace ElnoNia
         }
 
         /// <summary>
-        /// Applies every buffered event not yet used, whatever its tick, so events can be applied
-        /// before their stated tick arrives.
+        /// Applies buffered events not yet used, in order, up to and including the current tick.
+        /// Later events stay buffered until their tick arrives.
         /// </summary>
         private void ApplyTickBucketInputSrv()
         {
@@ -1858,6 +1859,7 @@ namespace ElnoNia
             for (int i = mLastUsedInputIndex + 1; i < input_list.Count; i++)
             {
                 var re = input_list[i];
+                if (re.Tick > mCurTick) break;
                 if (re.GetEventType() != ERecordEventType.None)
                 {
                     if (printEvent) LogHelper.InfoFormat("Pre apply re : role {0}, board {1}, re-tick {2}, re-n {3}, time {4}, re '{5}'.", roleId, boardIndex, re.Tick, re.mNum, JALNEDOR.TimeUtil.GetCurrentTimeMS(), re);
