@@ -862,7 +862,7 @@ namespace ElnoNia
 
         public override void PreDestroy(string reason = "")
         {
-            mCmpSceneBase.RemoveAllObj();
+            if (null != mCmpSceneBase) mCmpSceneBase.RemoveAllObj();
             mUnitPoolPoolGroup.Dispose();            
             mBulletPoolGroup.Dispose();
 

@@ -218,7 +218,7 @@ namespace ElnoNia
                     }
                     
                     // Only the local board gets an object that is initialised and stored. Other
-                    // players' objects are created and filled with data but not added to mGBList;
+                    // players' objects are destroyed again and not added to mGBList;
                     // their slot holds null, so indexes in mGBList still match player_data_list.
                     if (local_bd_index == i)
                     {
@@ -237,6 +237,7 @@ namespace ElnoNia
                     }
                     else
                     {
+                        fac.DestroyObject(bd_obj);
                         mGBList.Add(null);
                     }
                 }
