@@ -338,12 +338,12 @@ namespace ElnoNia
                 }
             }
 
-            // Children get the same offset and option, so with OPTION_DURING_ADD_OBJ each child
-            // also enters its cells without leaving.
+            // Children keep their local position and only refresh their world position, with the
+            // same option, so with OPTION_DURING_ADD_OBJ each child also enters its cells without leaving.
             var children = m_ChildDic.Values.ToList();
             for (int i = 0; i < children.Count; ++i)
             {
-                children[i].SetPosOffset(pos_offset, option);
+                children[i].SetPosOffset(DVector3.zero, option);
             }
         }
         DVector3 tempPosDev3 = DVector3.zero;
