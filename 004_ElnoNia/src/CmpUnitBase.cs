@@ -502,7 +502,7 @@ namespace ElnoNia
 
             // In the week activity, player units and coupon-dropping units never have their hp
             // changed.
-            if (change != dfloat.zero && (int)tsf.SceneBase.board.gameRule == (int)EGameRule.WeekActivity)
+            if (change != dfloat.zero && null != tsf && null != tsf.SceneBase && null != tsf.SceneBase.board && (int)tsf.SceneBase.board.gameRule == (int)EGameRule.WeekActivity)
             {
                 if (campInfo.mCampType == EUnitCampType.Player1)
                     return (int)ECreateUnitRet.PlayerInWeekActivity;
