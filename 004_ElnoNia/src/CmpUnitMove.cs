@@ -202,12 +202,12 @@ namespace ElnoNia {
                     return;
             }
 
-            dfloat spd = CurMoveSpeed;
+            dfloat spd = m_MoveSpeed;
 
             // Acceleration is per second and ElapseMS is milliseconds, e.g. m_Acc 2 over 50 ms
             // adds 0.1, capped at the requested speed.
             if (m_AccState == EAccState.SpeedUp) {
-                if (CurMoveSpeed < m_ReqMoveSpeed) {
+                if (spd < m_ReqMoveSpeed) {
                     dfloat tick_acc = m_Acc * ElapseMS * dfloat.f0_001;
                     dfloat t = spd + tick_acc;
                     if (t > m_ReqMoveSpeed) {
@@ -329,7 +329,7 @@ namespace ElnoNia {
             var cur_pos = mCmpTransform.Pos;
             DVector3 move_dir = mCurMoveDir;
             move_dir.z = 0;
-            dfloat spd = CurMoveSpeed;
+            dfloat spd = m_MoveSpeed;
             dfloat tick_acc = -(m_Acc * ElapseMS * dfloat.f0_001);
             dfloat t = spd + tick_acc;
             if (t < dfloat.zero) {
@@ -477,7 +477,7 @@ namespace ElnoNia {
             } else {
                 // With acceleration the unit starts just above its current speed, so it is never
                 // at exactly zero and StopMove does not treat it as idle.
-                SetMoveSpeed(CurMoveSpeed + dfloat.f0_001);
+                SetMoveSpeed(m_MoveSpeed + dfloat.f0_001);
                 SetAccState(EAccState.SpeedUp);
             }
 
