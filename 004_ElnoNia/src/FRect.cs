@@ -219,7 +219,8 @@ namespace ElnoNia
 
         /// <summary>
         /// Any corner of either rect inside the other covers most overlaps; the two containment
-        /// branches then check whether one rect encloses the other.
+        /// branches then check whether one rect encloses the other, and the last test on both axes
+        /// catches rects that cross with no corner inside.
         /// </summary>
         public bool HitTest(FRect other)
         {
@@ -241,7 +242,8 @@ namespace ElnoNia
                 return true;
             }
 
-            return false;
+            return other.mXSmall <= mXBig && other.mXBig >= mXSmall &&
+                other.mYSmall <= mYBig && other.mYBig >= mYSmall;
         }
     }
 
