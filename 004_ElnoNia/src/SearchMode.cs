@@ -6,6 +6,6 @@ namespace ElnoNia
         /// <summary>
         /// Tied to the hex search value so both enums carry the same number.
         /// </summary>
-        ArmyMoveToPoint = HexTileSearchMode.ArmyMoveToPoint,
+        ArmyMoveToPoint = (int)HexTileSearchMode.ArmyMoveToPoint,
     }
 }
