@@ -353,8 +353,8 @@ namespace ElnoNia
                 return m_TileMap.World2Grid(center_pos);
             }
 
-            dfloat offsetX = (carpet_size.x - 1) * (dfloat)m_TileMap.sizeByGrid.x * dfloat.f0_5;
-            dfloat offsetY = (carpet_size.y - 1) * (dfloat)m_TileMap.sizeByGrid.y * dfloat.f0_5;
+            dfloat offsetX = (carpet_size.x - 1) * m_TileMap.GridSize.x * dfloat.f0_5;
+            dfloat offsetY = (carpet_size.y - 1) * m_TileMap.GridSize.y * dfloat.f0_5;
             center_pos.x -= offsetX;
             center_pos.y -= offsetY;
             return m_TileMap.World2Grid(center_pos);
@@ -372,8 +372,8 @@ namespace ElnoNia
             }
 
             DVector3 new_pos = m_TileMap.Grid2World(topleft_grid, dfloat.ZERO);
-            new_pos.x += (carpet_size.x - 1) * (dfloat)m_TileMap.sizeByGrid.x * dfloat.f0_5;
-            new_pos.y += (carpet_size.y - 1) * (dfloat)m_TileMap.sizeByGrid.y * dfloat.f0_5;
+            new_pos.x += (carpet_size.x - 1) * m_TileMap.GridSize.x * dfloat.f0_5;
+            new_pos.y += (carpet_size.y - 1) * m_TileMap.GridSize.y * dfloat.f0_5;
             return new_pos;
         }
 

@@ -557,7 +557,7 @@ namespace ElnoNia
             uint width = System.Convert.ToUInt32(eleLayer.Attributes["width"].Value);
             uint height = System.Convert.ToUInt32(eleLayer.Attributes["height"].Value);
 
-            byte[] bytesInfoList = System.Convert.FromBase64String(eleLayer.FirstChild.InnerText);
+            byte[] bytesInfoList = System.Convert.FromBase64String(eleData.InnerText);
             LogHelper.InfoFormat("Load tmx layer : size {0} x {1}, byte x {2}.", width, height, bytesInfoList.Length);
 
             // Each tile takes 4 bytes. Example: a 20x10 layer must decode to exactly 800 bytes.
@@ -1065,8 +1065,8 @@ namespace ElnoNia
             }
             else
             {
-                dfloat xHalfLen = ((dfloat)(carpet_size.x - 1)) * (dfloat)sizeByGrid.x * dfloat.f0_5;
-                dfloat yHalfLen = ((dfloat)(carpet_size.y - 1)) * (dfloat)sizeByGrid.y * dfloat.f0_5;
+                dfloat xHalfLen = ((dfloat)(carpet_size.x - 1)) * this.GridSize.x * dfloat.f0_5;
+                dfloat yHalfLen = ((dfloat)(carpet_size.y - 1)) * this.GridSize.y * dfloat.f0_5;
                 center_pos.x -= (xHalfLen);
                 center_pos.y -= (yHalfLen);
                 return World2Grid(center_pos);
@@ -1086,8 +1086,8 @@ namespace ElnoNia
             else
             {
                 DVector3 center_pos = Grid2World(topleft_grid);
-                center_pos.x += ((dfloat)(carpet_size.x - 1)) * (dfloat)sizeByGrid.x * dfloat.f0_5;
-                center_pos.y += ((dfloat)(carpet_size.y - 1)) * (dfloat)sizeByGrid.y * dfloat.f0_5;
+                center_pos.x += ((dfloat)(carpet_size.x - 1)) * this.GridSize.x * dfloat.f0_5;
+                center_pos.y += ((dfloat)(carpet_size.y - 1)) * this.GridSize.y * dfloat.f0_5;
                 return center_pos;
             }
         }
