@@ -24,7 +24,7 @@ namespace ElnoNia
         public TileSet GetTileSet(string tsx_file_name)
         {
             // A tile set is cached only when LoadTSX returns 0; on a nonzero result nothing is
-            // added, so the lookup below throws KeyNotFoundException.
+            // added, so null is returned below.
             if (!m_DicTileSet.ContainsKey(tsx_file_name))
             {
                 var tileset = new TileSet();
@@ -41,7 +41,7 @@ namespace ElnoNia
 
             // Repeated calls for a name that failed to load retry the load each time, because
             // nothing was cached for it.
-            return m_DicTileSet[tsx_file_name];
+            return m_DicTileSet.ContainsKey(tsx_file_name) ? m_DicTileSet[tsx_file_name] : null;
         }
 
         public TileMap GetMap(uint scene_cfgid, dfloat tile_side_len, string tmx_name, bool LoadObject)
