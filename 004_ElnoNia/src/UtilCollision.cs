@@ -67,8 +67,8 @@ namespace ElnoNia
             DVector3 inter_p2 = p2 + q * u;
 
             // Skew 3D segments can pass both range tests, so the two closest points must also
-            // coincide.
-            return (inter_p2 - inter_p1).magnitude.RawValue < 0.0001f;
+            // coincide, within the fixed-point rounding of t and u.
+            return (inter_p2 - inter_p1).magnitude < dfloat.f0_1;
         }
 
         /// <summary>
