@@ -877,7 +877,7 @@ namespace ElnoNia
         {
             VectorI2 bl = block_board.GetPos();
 
-            int kePosY = bl.y;
+            int kePosY = bl.y - dy;
             for (int j = 0; j < main_board.size.y; ++j)
             {
                 kePosY += dy;

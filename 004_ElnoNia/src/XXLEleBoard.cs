@@ -773,7 +773,7 @@ namespace ElnoNia
         public static VectorI2 GetLandPosOfModel(XXLEleBoard main_board, XXLEleBoard block_board, VectorI2 default_pos, int dy = -1)
         {
             VectorI2 pos = block_board.GetPos();
-            int prev_y = pos.y;
+            int prev_y = pos.y - dy;
             for (int i = 0; i < main_board.size.y; i++)
             {
                 prev_y += dy;
