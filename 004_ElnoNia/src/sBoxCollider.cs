@@ -110,13 +110,19 @@ namespace ElnoNia
         }
 
         /// <summary>
-        /// Only the BL and TR corners are rotated, so for rotated boxes this box spans their
-        /// diagonal and can miss the other corners.
+        /// All four corners are rotated, and this box spans the smallest and largest of them.
         /// </summary>
         public override Bounds2D GetAABB()
         {
             var world_bl = ToWorld(BL);
-            var world_tr = ToWorld(TR);
+            var world_tr = world_bl;
+            foreach (var corner in new[] { ToWorld(TR), ToWorld(TL), ToWorld(BR) })
+            {
+                if (corner.x < world_bl.x) world_bl.x = corner.x;
+                if (corner.y < world_bl.y) world_bl.y = corner.y;
+                if (corner.x > world_tr.x) world_tr.x = corner.x;
+                if (corner.y > world_tr.y) world_tr.y = corner.y;
+            }
             var world_center = (world_bl + world_tr) * dfloat.f0_5;
             var res = new Bounds2D(world_center, new DVector2(DMath.Abs(world_tr.x - world_bl.x), DMath.Abs(world_tr.y - world_bl.y)));
 
