@@ -49,15 +49,15 @@ namespace ElnoNia
         {
             pt_list.Clear();
 
-            // 37 points, 10 degrees apart; point 36 repeats point 0, closing the outline. The
-            // points are around the local origin, not mCenter.
+            // 37 points, 10 degrees apart; point 36 repeats point 0, closing the outline around
+            // mCenter.
             for (int i = 0; i <= 36; i++)
             {
                 dfloat angle = (dfloat)i * (dfloat)10;
                 var dir = DMath.AngleToDirLeftHandV3(angle, dfloat.zero);
                 dir.Normalize();
                 dir *= mRadius;
-                pt_list.Add(dir);
+                pt_list.Add(mCenter + dir);
             }
         }
 
@@ -77,7 +77,7 @@ namespace ElnoNia
 
                 var pt = DMath.AngleToDirLeftHandV3(angle, dfloat.zero);
                 pt.Normalize();
-                var pt2 = pt * mRadius;
+                var pt2 = mCenter + pt * mRadius;
 
                 vt_list.Add(pt2);
 
