@@ -253,9 +253,10 @@ namespace PWClientLogic
                     step = EStep.ReqReturnGameScene;
                 }
 
-                // This runs on both paths, including the lobby path, after the branch has already
+                // This runs only on the return-game-scene path, after the branch has already
                 // set its step.
-                logic.client.SetClientStatus(EClientStatus.ReqReturnGameScene);
+                if (step == EStep.ReqReturnGameScene)
+                    logic.client.SetClientStatus(EClientStatus.ReqReturnGameScene);
 
                 // The fixed wide date range requests all order forms.
                 LogicSingleton<ClientLogicCore>.Inst.ReqGetOrderForm("2000-1-1 0:0:0", "2999-1-1 0:0:0");
