@@ -327,9 +327,16 @@ namespace PWClientLogic
 				}
 				string assem_name = seg_name_list[0];
 
-				Type[] assem_types = t.GetTypes();
+				Type[] assem_types;
+				try {
+					assem_types = t.GetTypes();
+				} catch (System.Reflection.ReflectionTypeLoadException e) {
+					LogHelper.ErrorFormat("Exp810052 exp " + e.ToString());
+					assem_types = e.Types;
+				}
 				foreach (Type t2 in assem_types)
 				{
+					if (null == t2) continue;
 					try
 					{
 						// ----------------------------------------
