@@ -107,7 +107,7 @@ namespace ElnoNia
                 {
                     // Or mode: the first child found Ended ends the node at once, and children
                     // after it are not ticked this frame.
-                    if (mResultList[i] == AIBTResult.Running)
+                    if (mResultList[i] == AIBTResult.Running && i < mEvaluateList.Count && mEvaluateList[i])
                     {
                         mResultList[i] = Children[i].Tick(elapse_ms);
                     }
