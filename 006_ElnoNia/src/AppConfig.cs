@@ -236,10 +236,10 @@ namespace ElnoNia
 						}
 						else
 						{
-							// This branch reuses port, which is still 0 unless
-							// TryParseIpPortString set it before returning false.
+							// This branch takes the port from the text after the colon.
 							int foundIndex = ori_str.IndexOf(':');
 							string hostNameOrAddress = ori_str.Substring(0, foundIndex);
+							port = int.Parse(ori_str.Substring(foundIndex + 1));
 
 							IPHostEntry host = Dns.GetHostEntry(hostNameOrAddress);
 							for (int j = 0; j < host.AddressList.Length; j++)
