@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using JALNEDOR;
 using IntMath;
 using CyroZa;
@@ -728,8 +729,8 @@ namespace ElnoNia
         #region Debug开放方法
 
         /// <summary>
-        /// Missing, empty or unparsable text returns default_value. float.Parse follows the current
-        /// culture, so the decimal separator expected depends on the machine's settings.
+        /// Missing, empty or unparsable text returns default_value. float.Parse uses the invariant
+        /// culture, so the decimal separator expected is a dot on every machine.
         /// </summary>
         public static float ReadDebugConfig_ReadFloat(XmlDocument doc, string node_path, string att_name = AttName_Value,float default_value = 0)
         {
@@ -740,7 +741,7 @@ namespace ElnoNia
             }
             try
             { 
-                float value = float.Parse(str_value);
+                float value = float.Parse(str_value, CultureInfo.InvariantCulture);
                 return value;
             }
             catch (Exception)
