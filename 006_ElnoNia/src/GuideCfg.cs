@@ -63,9 +63,12 @@ namespace ElnoNia
                 List<GuideItem> lItem = new List<GuideItem>();
                 for (int j = 0; j < childEle_List.Count; j++)
                 {
-                    // Non-element children such as comments give null here and throw on the next
-                    // use.
+                    // Non-element children such as comments give null here and are skipped.
                     XmlElement childEle = childEle_List[j] as XmlElement;
+                    if (childEle == null)
+                    {
+                        continue;
+                    }
                     GuideItem item = new GuideItem();
 
                     item.strPlayerPref = strPlayerPref;
