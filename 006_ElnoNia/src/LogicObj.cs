@@ -21,6 +21,23 @@ namespace ElnoNia
         
         private static DummyObjView     m_DummyView = new DummyObjView();
 
+        private static readonly Queue<ulong> s_PendingRemoveIds = new Queue<ulong>();
+
+        private static void FlushPendingRemoves()
+        {
+            if (m_ObjMgrInterface == null)
+                return;
+            lock (s_PendingRemoveIds)
+            {
+                while (s_PendingRemoveIds.Count > 0)
+                {
+                    ulong id = s_PendingRemoveIds.Dequeue();
+                    if (m_ObjMgrInterface.GetObj(id) == null)
+                        m_ObjMgrInterface.RemoveObj(id);
+                }
+            }
+        }
+
         private ulong   m_Id;
         private int m_Category;
         private string m_CreatorName = string.Empty;
@@ -83,6 +100,7 @@ namespace ElnoNia
             {
                 Singleton<LogHelper>.Inst.Log.ErrorFormat("Exp94309872 Logic obj id is 0 ! Cfg id '{0}', level {1}.", cfg_id, level);
             }
+            FlushPendingRemoves();
             return new LogicObj(ObjMgr, ObjFactory, creator_name, Id, category, cfg_id, level);
         }
 
@@ -109,13 +127,18 @@ namespace ElnoNia
             m_Level = level;
         }
         /// <summary>
-        /// The finalizer removes the id from the static manager. If that id has since been reused,
-        /// the newer object would be dropped from the manager.
+        /// The finalizer queues the id for removal from the static manager on the next allocation
+        /// or lookup. An id held again by a live object is kept in the manager.
         /// </summary>
         ~LogicObj()
         {
             if (m_ObjMgrInterface != null)
-                m_ObjMgrInterface.RemoveObj(m_Id);
+            {
+                lock (s_PendingRemoveIds)
+                {
+                    s_PendingRemoveIds.Enqueue(m_Id);
+                }
+            }
         }
 
         // 测试接口
@@ -183,6 +206,7 @@ namespace ElnoNia
         {
             if (m_ObjMgrInterface == null)
                 return null;
+            FlushPendingRemoves();
             return m_ObjMgrInterface.GetObj(objid);
         }
 
