@@ -29,6 +29,7 @@ namespace ElnoNia
         {
             RoleId      = buffer.ReadUInt64();
             // The count is a 4-byte int, and each entry follows as a length-prefixed binary block.
+            DataList.Clear();
             int count   = buffer.ReadInt();
             for(int i = 0; i < count; ++i)
             {
