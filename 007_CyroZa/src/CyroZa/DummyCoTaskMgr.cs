@@ -52,14 +52,24 @@ namespace CyroZa
         {
             if (finish)
             {
+                bool pause = Pause;
+                Pause = false;
                 while (true)
                 {
+                    for (int i = 0; i < m_TaskList.Count; i++)
+                    {
+                        if (m_TaskList[i] != null)
+                        {
+                            m_TaskList[i].Unpause();
+                        }
+                    }
                     Update();
                     if (GetTaskCount() == 0)
                     {
                         break;
                     }
                 }
+                Pause = pause;
             }
             for (int i = 0; i < m_TaskList.Count; i++)
             {
