@@ -189,7 +189,11 @@ namespace CyroZa
             {
                 obj = m_Create(this, m_PrefabPath);
                 if (obj != null && !m_CreatedSet.Contains(obj)) m_CreatedSet.Add(obj);
-                if (obj == null) LogHelper.ErrorFormat("Exp890042 Create object failed ! Prefab path '{0}'.", m_PrefabPath);
+                if (obj == null)
+                {
+                    LogHelper.ErrorFormat("Exp890042 Create object failed ! Prefab path '{0}'.", m_PrefabPath);
+                    return null;
+                }
             }
             m_PreReuse(this, m_PrefabPath, obj);
             obj.InitPreUse(m_PrefabPath, this);
