@@ -48,7 +48,7 @@ namespace CyroZa
             // to a 32 bit value.
 
             // ulong is unsigned 64 bit value
-            return Math.Abs((int)((mSeed >> 16) % (ulong)(max + 1)));
+            return Math.Abs((int)((mSeed >> 16) % ((ulong)max + 1)));
         }
 
         /// <summary>
