@@ -160,12 +160,16 @@ namespace CyroZa
         public int StartThread()
         {
             mDBThread = new Thread(this.MyThreadMain);
+            mIsThreadRunning = true;
             mDBThread.Start();
             return 0;
         }
 
         public int StopThread()
         {
+            mIsThreadRunning = false;
+            if (mDBThread != null && mDBThread != Thread.CurrentThread)
+                mDBThread.Join();
             return 0;
         }
 
@@ -175,7 +179,6 @@ namespace CyroZa
         /// </summary>
         public void MyThreadMain()
         {
-            mIsThreadRunning = true;
             long frame_counter = 0;
             while (mIsThreadRunning)
             {
@@ -250,7 +253,14 @@ namespace CyroZa
             for (int i = 0; i < task_list.Count; i++)
             {
                 IThreadTask task = task_list[i];
-                task.Execute(mChannelIndex);
+                try
+                {
+                    task.Execute(mChannelIndex);
+                }
+                catch (Exception e)
+                {
+                    LogHelper.Error("ThreadTask Execute " + e.ToString());
+                }
                 task.SetStatus(EThreadTaskStatus.Done);
                 // The callback is not run here. Finished tasks go to the manager, and Update
                 // delivers them on its own thread.
@@ -377,7 +387,14 @@ namespace CyroZa
             for (int i = 0; i < task_list.Count; i++)
             {
                 IThreadTask task = task_list[i];
-                task.Execute(channel);
+                try
+                {
+                    task.Execute(channel);
+                }
+                catch (Exception e)
+                {
+                    LogHelper.Error("ThreadTask Execute " + e.ToString());
+                }
                 task.SetStatus(EThreadTaskStatus.Done);
                 PushDoneTask(task);
                 executeCount++;
@@ -403,6 +420,10 @@ namespace CyroZa
         public void FinishAllTasksAndStop()
         {
             List<IThreadTask> task_list = new List<IThreadTask>();
+            for (int i = 0; i < mChannelList.Count; i++)
+            {
+                mChannelList[i].StopThread();
+            }
             for (int i = 0; i < mChannelList.Count; i++)
             {
                 task_list.AddRange(mChannelList[i].PopAllTasks());
