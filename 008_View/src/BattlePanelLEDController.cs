@@ -54,6 +54,7 @@ public class BattlePanelLEDController : LED_Singleton<BattlePanelLEDController>
             gameObject.SetActive(true);
             // Init replaces the queue, so messages pending before deactivation are dropped.
             Init();
+            isScrolling = false;
         }
 
         m_MsgQueue.Enqueue(msg);
@@ -62,6 +63,7 @@ public class BattlePanelLEDController : LED_Singleton<BattlePanelLEDController>
         if (isScrolling)
             return;
 
+        isScrolling = true;
         StartCoroutine(Scrolling());
     }
 
