@@ -10,7 +10,7 @@ public class ExchangePanelLEDController : LED_Singleton<ExchangePanelLEDControll
 
     private Queue<string> m_MsgQueue;
     /// <summary>
-    /// Set only once the first message starts. It guards against starting a second coroutine.
+    /// Set as soon as the Scrolling coroutine starts. It guards against starting a second coroutine.
     /// </summary>
     private bool isScrolling = false;
     public float duration = 10f;
@@ -24,6 +24,11 @@ public class ExchangePanelLEDController : LED_Singleton<ExchangePanelLEDControll
     public void Init()
     {
         m_MsgQueue = new Queue<string>();
+    }
+
+    void OnDisable()
+    {
+        isScrolling = false;
     }
 
     /// <summary>
@@ -63,6 +68,7 @@ public class ExchangePanelLEDController : LED_Singleton<ExchangePanelLEDControll
 
     public IEnumerator Scrolling()
     {
+        isScrolling = true;
         float beginX = 1000f;
         while (m_MsgQueue.Count > 0)
         {
