@@ -314,12 +314,12 @@ public class GameDefine
         }
 
         // The loop breaks after its first pass, so only one index is drawn, from 0 to maxCount -
-        // 2. Random.Next's upper bound is exclusive.
+        // 1. Random.Next's upper bound is exclusive.
         for (int i = maxCount - 1; i >= 0; i--)
         {
             //通过随机数获取数组中的随机数的位置
-            System.Random random = new System.Random();
-            locationCount = random.Next(0, i);
+            System.Random random = new System.Random(Guid.NewGuid().GetHashCode());
+            locationCount = random.Next(0, i + 1);
             array.RemoveAt(locationCount);
             break;
         }
