@@ -39,7 +39,7 @@ public class GoldStarParabola : MonoBehaviour, IDisposable, CyroZa.IObjInPoolEx
 
             if (null == m_Instance)
             {
-                m_Instance = new GoldStarParabola();
+                m_Instance = (GoldStarParabola)FindObjectOfType(typeof(GoldStarParabola));
             }
 
             return m_Instance;
@@ -181,6 +181,7 @@ public class GoldStarParabola : MonoBehaviour, IDisposable, CyroZa.IObjInPoolEx
     {
         mUpdateRunning = false;
         Timer2 = 0;
+        transform.DOKill();
     }
 
     void Update()
