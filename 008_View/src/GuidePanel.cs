@@ -225,6 +225,12 @@ public class GuidePanel : UIBase
                     }
                 }
                 
+                if (null == btn)
+                {
+                    SingletonView<UIMgr>.Instance.CloseUI<GuidePanel>();
+                    return;
+                }
+
                 if (null != btn)    // 触发该按钮事件
                 {
                     delegateBtn = btn;
