@@ -89,21 +89,21 @@ public class IntegralExchangePanel : View.UIBase
         if (!IntLoadBool)
             return;
         List<IntegralShopData> DataAll = ExchangeShopManager.Instance.GetIntegralShopDataAll();
-        // Child 0 of the grid is skipped, so child i is matched to shop entry i-1. This holds only
-        // if every entry up to the last child has Type 9, because LoadIntShopItem creates children
-        // only for Type 9 entries.
+        // Child 0 of the grid is skipped; each child is matched to the shop entry whose ID it
+        // stores, because LoadIntShopItem creates children only for Type 9 entries.
         for (int i = 1; i < IntGrid_Commodity.gameObject.transform.childCount; i++)
         {
             //通过遍历Grid下面的子物体数，找到对应的item
             GameObject itemPanel = IntGrid_Commodity.gameObject.transform.GetChild(i).gameObject;
             int DataID = itemPanel.GetComponent<Data>().IData;
             Image imgIcon = itemPanel.transform.Find("Commodity_Icon").GetComponent<Image>();
-            // The icon is only set when the entry's ID equals the ID stored on the child. A
-            // mismatch leaves the old sprite in place but still runs the lock check below.
-            if (DataAll[i - 1].ID == DataID)
+            foreach (IntegralShopData entry in DataAll)
             {
-                if (ImageDownMgr.Instance.GetSprite(DataAll[i - 1].IconUrl) != null)
-                    imgIcon.sprite = ImageDownMgr.Instance.GetSprite(DataAll[i - 1].IconUrl);
+                if (entry.ID != DataID)
+                    continue;
+                if (ImageDownMgr.Instance.GetSprite(entry.IconUrl) != null)
+                    imgIcon.sprite = ImageDownMgr.Instance.GetSprite(entry.IconUrl);
+                break;
             }
             Button btn = itemPanel.transform.GetComponent<Button>();
             //  lock获取
@@ -209,11 +209,15 @@ public class IntegralExchangePanel : View.UIBase
         {
             //通过遍历Grid下面的子物体数，找到对应的item
             GameObject VContainer = IntGrid_Commodity.gameObject.transform.GetChild(i).gameObject;
-            if (Data[i - 1].Type == 9)
+            int DataID = VContainer.GetComponent<Data>().IData;
+            foreach (IntegralShopData entry in Data)
             {
+                if (entry.Type != 9 || entry.ID != DataID)
+                    continue;
                 Image imgIcon = VContainer.transform.Find("Commodity_Icon").GetComponent<Image>();
-                if (ImageDownMgr.Instance.GetSprite(Data[i - 1].IconUrl) != null)
-                    imgIcon.sprite = ImageDownMgr.Instance.GetSprite(Data[i - 1].IconUrl);
+                if (ImageDownMgr.Instance.GetSprite(entry.IconUrl) != null)
+                    imgIcon.sprite = ImageDownMgr.Instance.GetSprite(entry.IconUrl);
+                break;
             }
         }
         // Click handlers are bound here rather than in LoadIntShopItem, so this must run after the
