@@ -684,7 +684,7 @@ public class MainpanelManifestationAnim : MonoBehaviour
 {
     public static MainpanelManifestationAnim m_Instance = null;
     /// <summary>
-    /// Creates the instance with new when none has been assigned yet.
+    /// Looks up the loaded instance in the scene when none has been assigned yet.
     /// </summary>
     public static MainpanelManifestationAnim Instance
     {
@@ -692,7 +692,7 @@ public class MainpanelManifestationAnim : MonoBehaviour
         {
             if (MainpanelManifestationAnim.m_Instance == null)
                     {
-                        MainpanelManifestationAnim.m_Instance = new MainpanelManifestationAnim() ;
+                        MainpanelManifestationAnim.m_Instance = UnityEngine.Object.FindObjectOfType<MainpanelManifestationAnim>();
                     }
             return MainpanelManifestationAnim.m_Instance;
         }

@@ -60,6 +60,7 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         internal static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
