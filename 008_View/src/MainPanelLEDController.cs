@@ -29,6 +29,7 @@ public class MainPanelLEDController : LED_Singleton<MainPanelLEDController>
         {
             gameObject.SetActive(true);
             Init();
+            isScrolling = false;
         }
 
         // Messages are queued even when m_TxtMsg is missing, but then nothing scrolls them.
@@ -40,6 +41,7 @@ public class MainPanelLEDController : LED_Singleton<MainPanelLEDController>
         // Without a text component the coroutine is never started, and isScrolling stays false.
         if(null != m_TxtMsg)
         {
+            isScrolling = true;
             StartCoroutine(Scrolling());
         }
     }
