@@ -203,7 +203,7 @@ public class MatchManager
                     playerInfo.SetActive(true);
                 }
                 else
-                if (j > count)
+                if (j >= count)
                 {
                     group_1.SetActive(false);
                     group_2.SetActive(false);
