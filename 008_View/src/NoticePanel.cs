@@ -105,6 +105,7 @@ public class NoticePanel : UIBase
     {
         //删除之前加载的
         GameDefine.ClearChildrens(NoticeGridRoot.transform);
+        noticeDic.Clear();
 
         for (int i = 0; i < mAnnounceDataList.Count; ++i)
         {
@@ -126,7 +127,7 @@ public class NoticePanel : UIBase
             dataStruct.bOpen = true;
        
             // Title objects are freshly created each load, so a matching key is never found;
-            // entries from earlier loads stay in the dictionary pointing at destroyed buttons.
+            // entries from earlier loads are cleared at the start of each load.
             if (!noticeDic.ContainsKey(btn))
             {
                 noticeDic.Add(btn, dataStruct);
