@@ -51,10 +51,10 @@ public class PlayerSettingPanel : UIBase
             return;
         }
         mBtnClose = uiCommonBind.Get<Button>("btnClose");
-        Button_Sound_On = uiCommonBind.Get<Button>("btnMusicOn");
-        Button_Sound_Off = uiCommonBind.Get<Button>("btnMusicOff");
-        Button_Music_On = uiCommonBind.Get<Button>("btnSoundOn");
-        Button_Music_Off = uiCommonBind.Get<Button>("btnSoundOff");
+        Button_Sound_On = uiCommonBind.Get<Button>("btnSoundOn");
+        Button_Sound_Off = uiCommonBind.Get<Button>("btnSoundOff");
+        Button_Music_On = uiCommonBind.Get<Button>("btnMusicOn");
+        Button_Music_Off = uiCommonBind.Get<Button>("btnMusicOff");
         Button_Shock_On = uiCommonBind.Get<Button>("btnShockOn");
         Button_Shock_Off = uiCommonBind.Get<Button>("btnShockOff");
         Button_Edit = uiCommonBind.Get<Button>("btnEdit");
