@@ -144,7 +144,7 @@ public class TemplateArray<T> : TemplateData
         if(data.Length > 0)
         {
             offset = ((ITemplate<int>)(object)data[0]).GetKey();
-            for (int i = 1; i < data.Length; i++)
+            for (int i = 0; i < data.Length; i++)
             {
                 T item = data[i];
                 int key = ((ITemplate<int>)(object)item).GetKey();
