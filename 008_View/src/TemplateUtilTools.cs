@@ -34,14 +34,19 @@ public class TemplateUtilTools
     {
         // The vector stays zero whenever false is returned.
         vector = Vector3.zero;
+        if (str == null)
+            return false;
         string[] strs = str.Split(',');
         if (strs == null || strs.Length != 3)
         {
             return false;
         }
-        vector.x = float.Parse(strs[0]);
-        vector.y = float.Parse(strs[1]);
-        vector.z = float.Parse(strs[2]);
+        float x, y, z;
+        if (!float.TryParse(strs[0], out x) || !float.TryParse(strs[1], out y) || !float.TryParse(strs[2], out z))
+            return false;
+        vector.x = x;
+        vector.y = y;
+        vector.z = z;
         return true;
     }
 
