@@ -120,6 +120,10 @@ public class TipsManagerPanel : View.UIBase
         {
             tempTipsBasePanel = tempBasePanel as TipsManagerPanel;
         }
+        if (null != argParam && argParam.Length > 0)
+        {
+            strOutput = string.Format(strOutput, argParam);
+        }
         //提示信息进入队列排队然后依次显示
         tipsQueue.Enqueue(strOutput);
     }
@@ -182,6 +186,10 @@ public class TipsManagerPanel : View.UIBase
         else
         {
             tempTipsBasePanel = tempBasePanel as TipsManagerPanel;
+        }
+        if (null != argParam && argParam.Length > 0)
+        {
+            strOutput = string.Format(strOutput, argParam);
         }
 
         // Unlike normal tips, the warning shows at once and overwrites any text already on screen;
