@@ -11,7 +11,7 @@ public class UI_UniversalAnim : MonoBehaviour {
 	public Vector3 rVec02;
 
 	public bool mScale = false;
-	private int mSle01;
+	private float mSle01;
 	public int mSle02;
 
 
@@ -30,7 +30,8 @@ public class UI_UniversalAnim : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		rVec01 = gameObject.transform.localPosition;
+		rVec01 = gameObject.transform.localEulerAngles;
+		mSle01 = gameObject.transform.localScale.x;
 		SetAnimOne ();
 	}
 	
@@ -53,11 +54,11 @@ public class UI_UniversalAnim : MonoBehaviour {
 			t1.OnComplete(SetStateObj);
 		}
 		else if (mRotate) {
-			transform.DOLocalRotate (rVec01,mTime);
+			transform.DOLocalRotate (rVec01,mTime).OnComplete(SetStateObj);
 		} 
 		else if (mScale) 
 		{
-			transform.DOScale (mSle01,mTime);
+			transform.DOScale (mSle01,mTime).OnComplete(SetStateObj);
 		}
 
 	}
