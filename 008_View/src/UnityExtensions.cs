@@ -26,7 +26,7 @@ public static class UnityExtensions
     /// <param name="bValue"></param>
     public static void SetActiveSafe(this GameObject go, bool bValue)
     {
-        // This checks activeInHierarchy, not activeSelf, so an object hidden by an inactive parent
+        // Showing checks activeInHierarchy, not activeSelf, so an object hidden by an inactive parent
         // still gets SetActive(true).
         if (bValue)
         {
@@ -37,7 +37,7 @@ public static class UnityExtensions
         }
         else
         {
-            if (go.activeInHierarchy)
+            if (go.activeSelf)
             {
                 go.SetActive(false);
             }
