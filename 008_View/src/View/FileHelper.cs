@@ -66,12 +66,10 @@ namespace View
 
         public string GetAbsolutePath(string path, PathType type = PathType.Streaming)
         {
-            string temp = GetRelativePath(path);
+            string temp = GetRelativePath(path).TrimStart('/', '\\');
             switch (type)
             {
                 case PathType.Persistent:
-                    // If temp still begins with a slash, Path.Combine treats it as rooted and
-                    // ignores the first argument.
                     return Format(Path.Combine(Application.persistentDataPath, temp));
                 case PathType.Streaming:
                     return Format(Path.Combine(Application.streamingAssetsPath, temp));
