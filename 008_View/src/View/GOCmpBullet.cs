@@ -78,10 +78,11 @@ namespace View
                 Vector3 last_pos_plan = new_pos_pre + delta_move;
                 bool after_inside = mValidRect.Contains(last_pos_plan);
                 // A bullet already outside the rectangle is pointed back at the origin. This
-                // direction is not normalised, and this frame's movement still uses the old delta.
+                // direction is normalised, and this frame's movement still uses the old delta.
                 if (!pre_inside)
                 {
                     mMoveDir = Vector3.zero - last_pos_plan;
+                    mMoveDir.Normalize();
                     SetDirectionImp(mMoveDir);
                 }
                 else if (!after_inside)
