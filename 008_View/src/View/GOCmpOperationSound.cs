@@ -29,7 +29,7 @@ namespace View
         {
             if (mPrintLog)
             {
-                LogHelper.InfoFormat("Op Sound - enable : '{0}', start sound '{1}'.  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P", gameObject.name, mStartSound.name);
+                LogHelper.InfoFormat("Op Sound - enable : '{0}', start sound '{1}'.  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P", gameObject.name, null != mStartSound ? mStartSound.name : "null");
 
             }
 
@@ -44,7 +44,7 @@ namespace View
         void Start () {
 		    if (mPrintLog)
 		    {
-		        LogHelper.InfoFormat("Op Sound - Start : '{0}', start sound '{1}'.  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P", gameObject.name, mStartSound.name);
+		        LogHelper.InfoFormat("Op Sound - Start : '{0}', start sound '{1}'.  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P", gameObject.name, null != mStartSound ? mStartSound.name : "null");
 		    }
 
             // 不是通过 Button 组件进行的绑定
@@ -60,7 +60,7 @@ namespace View
         {
             if (mPrintLog)
             {
-                LogHelper.InfoFormat("Op Sound - disable : '{0}', start sound '{1}'.  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P", gameObject.name, mStartSound.name);
+                LogHelper.InfoFormat("Op Sound - disable : '{0}', start sound '{1}'.  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P  P", gameObject.name, null != mStartSound ? mStartSound.name : "null");
             }
         }
 
