@@ -147,6 +147,7 @@ namespace View
         #region Frame Event 
         void Awake()
         {
+            mDisplay = transform.Find("Display");
         }
 
         /// <summary>
