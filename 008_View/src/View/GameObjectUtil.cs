@@ -97,16 +97,16 @@ namespace View
 
 
         /// <summary>
-        /// Roots are created lazily and cached by name for the whole run; a destroyed root stays in
-        /// the cache.
+        /// Roots are created lazily and cached by name for the whole run; a destroyed root is
+        /// recreated on the next request.
         /// </summary>
         public static GameObject GetRoot(string root_name)
         {
             GameObject root = null;
-            if (!mRoots.TryGetValue(root_name, out root))
+            if (!mRoots.TryGetValue(root_name, out root) || root == null)
             {
                 root = new UnityEngine.GameObject(root_name);
-                mRoots.Add(root_name, root);
+                mRoots[root_name] = root;
             }
             return root;
         }
@@ -120,8 +120,8 @@ namespace View
         }
 
         /// <summary>
-        /// Depth is shared through ref and never decremented, so only the first branch descends
-        /// fully; later siblings see an already raised depth.
+        /// Depth is shared through ref and decremented on return, so every branch descends to the
+        /// same depth.
         /// </summary>
         static void GetChildCountRecursion(Transform tsf, int max_depth, ref int depth, ref int count)
         {
@@ -134,6 +134,7 @@ namespace View
                     GetChildCountRecursion(tsf.GetChild(i), max_depth, ref depth, ref count);
                 }
             }
+            depth--;
         }
 
         public static void Switch(string root_name)
@@ -143,8 +144,8 @@ namespace View
         }
 
         /// <summary>
-        /// Both branches keep the world position: assigning parent already keeps it, and the else
-        /// branch restores it explicitly.
+        /// The first branch keeps the world position, as assigning parent already keeps it; the else
+        /// branch restores the local position instead.
         /// </summary>
         public static void SetParent(Transform parent, Transform child, bool worldPositionStays)
         {
@@ -154,9 +155,9 @@ namespace View
             }
             else
             {
-                Vector3 pos = child.position;
+                Vector3 pos = child.localPosition;
                 child.parent = parent;
-                child.position = pos;
+                child.localPosition = pos;
             }
         }
 
