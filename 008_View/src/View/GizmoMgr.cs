@@ -139,6 +139,8 @@ namespace View
                         // Each marker would sit 0.33 world units from the tile centre towards one
                         // of the four edges. go is null here because EdgeLink has no prefab.
                         var go = CreateGizmo(EGizmoType.EdgeLink, MathUtil2D.ToDVector3(vCenter + wang_normal3 * 0.33f), IntMath.DVector3.up);
+                        if (null == go)
+                            continue;
                         var sr = go.GetComponentInChildren<SpriteRenderer>();
                         if (null != sr)
                         {
