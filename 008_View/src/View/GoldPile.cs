@@ -460,6 +460,7 @@ namespace View{
         public const string StateId = "PileUp";
         private RectTransform mColRT;
         private float mPileUpCDSec;
+        private int mTotalGoldImage;
         public GoldPileState_PileUp(GoldPileFSM control
             , GoldPile2 gp) : base(StateId, control, gp)
         {
@@ -469,6 +470,7 @@ namespace View{
         {
             mColRT = mGP.CreateColumnToFront();
             mPileUpCDSec = mGP.PileUpIntervalSec;
+            mTotalGoldImage = mGP.mResidualGoldImageToShow;
 
             // 设置金币个数
             GoldColumnInfo info = mGP.GetGoldColumnInfo(mColRT.gameObject.name);
@@ -513,7 +515,7 @@ namespace View{
                 mPileUpCDSec += mGP.PileUpIntervalSec;
 
                 // 已经放置的金币个数
-                int i = mGP.MaxGoldCoutInColumn - mGP.mResidualGoldImageToShow;
+                int i = mTotalGoldImage - mGP.mResidualGoldImageToShow;
                 mGP.ShowOneGoldInColumn(0,i);
 
                 // 待放置的个数
