@@ -203,6 +203,10 @@ namespace View
         public void StartTheApp()
         {
             LogHelper.InfoFormat("Launcher  : AB update done ! Start Really  #  #  #  #  #  #  #  #  #  #  #  #  #");
+            if (mLoopWorkCo != null)
+            {
+                return;
+            }
             Core.Init("", "");
             // The state only leaves its default value here, so Update does nothing but Core.Run
             // until the update procedure finishes.
