@@ -123,13 +123,13 @@ namespace View {
         /// </summary>
         public void ReqSpeedUp(float SecToMaxSpeed, float MaxSpeed)
         {
-            // Spinning starts only from Init; calls in any other state are ignored.
-            if (this.mScrollStatus != ScrollStatus.Init)
+            // Spinning starts only from Init or Stopped; calls in any other state are ignored.
+            if (this.mScrollStatus != ScrollStatus.Init && this.mScrollStatus != ScrollStatus.Stopped)
             {
                 return;
             }
             this.mJourney = 0;
-            this.mTempJourney = 0;
+            this.mTempJourney = -2 * mIconPixInterval - this.mHeadAnchoredPosition.y;
             this.mStartSpeed = 0f;
             this.mMaxSpeed = MaxSpeed;
             this.mSecToMaxSpeed = SecToMaxSpeed;
@@ -166,9 +166,9 @@ namespace View {
                 return;
             }
 
-            // The counters restart here, so mJourney is measured from the start of the slow-down.
+            // mJourney restarts here, so it is measured from the start of the slow-down.
             this.mJourney = 0;
-            this.mTempJourney = 0;
+            this.mTempJourney = -2 * mIconPixInterval - this.mHeadAnchoredPosition.y;
             this.mStartSpeed = this.mCurSpeed;
 
             this.mSecSinceStart = 0;
