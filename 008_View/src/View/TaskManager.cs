@@ -84,11 +84,11 @@ namespace View
             {
                 while (mInCircle)
                 {
-                    // A global pause waits only one frame per pass; execution then continues in
-                    // the same pass.
+                    // A global pause waits one frame per pass and skips the rest of that pass.
                     if (Singleton<TaskManager>.Instance.Pause)
                     {
                         yield return null;
+                        continue;
                     }
 
                     // 暂停时 
