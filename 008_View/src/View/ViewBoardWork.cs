@@ -24,7 +24,7 @@ namespace View
         {
             this.mTick = tick;
             this.mCDMSMax = cdms_max;
-            this.mCDSec = cdms_max;
+            this.mCDSec = cdms_max / 1000f;
             this.mDone = false;
         }
 
