@@ -433,8 +433,8 @@ namespace View
 
         /// <summary>
         /// Each pass downloads every portrait one after another, but only while the info list and
-        /// MainPanel both exist. The loop ends only once more than 36 icons are stored, with a 0.1
-        /// s pause between passes.
+        /// MainPanel both exist. The loop ends once more than 36 icons or every listed icon are
+        /// stored, or when there is no list, with a 0.1 s pause between passes.
         /// </summary>
         public IEnumerator LoadStarPlayersIcon()
         {
@@ -445,7 +445,7 @@ namespace View
             {
                 // Icons are keyed by list index, so a portrait that failed to download on one pass
                 // is tried again on the next pass.
-                if (StarPlayersManager.Instance.StarPlayersIcon.Count > 36)
+                if (StarPlayersManager.Instance.StarPlayersIcon.Count > 36 || mStarPlayersIconData == null || StarPlayersManager.Instance.StarPlayersIcon.Count >= mStarPlayersIconData.Count)
                 {
                     // SignInPanelBool is set only here. Enter reads it on later visits to refresh
                     // the star icons before loaddeput.
@@ -500,6 +500,11 @@ namespace View
                             if (!StarPlayersManager.Instance.StarPlayersIcon.ContainsValue(icon1) && !StarPlayersManager.Instance.StarPlayersIcon.ContainsKey(i))
                             {
                                 StarPlayersManager.Instance.StarPlayersIcon.Add(i, icon1);
+                            }
+                            else
+                            {
+                                UnityEngine.Object.Destroy(icon1);
+                                UnityEngine.Object.Destroy(texture);
                             }
 
                             www.Dispose();
