@@ -61,7 +61,7 @@ namespace View
                 var cfg = mUnitBase.unitCfgData;
                 
                 mDisplayList.Clear();
-                mTempPrefabList.Count();
+                mTempPrefabList.Clear();
                 // Without a prefab list from logic, the config prefab is the only display. Player
                 // units are expected to always supply their own list, so reaching here for one is
                 // logged.
@@ -88,10 +88,9 @@ namespace View
                     if (null == pc)
                     { LogHelper.ErrorFormat("Exp8900212 Get collider failed ! Unit prefab '{0}'.", path); }
 
-                    // These calls act on gocUnit, which is the display at mDisplayIndex, and not
-                    // necessarily the display just created; it must already be in mDisplayList.
-                    SetDirection(mUnitTsf.Dir.ToVector3());
-                    SetPosition(mUnitTsf.Pos.ToVector3());
+                    // These calls act on the display just created.
+                    c.SetDirectionImp(mUnitTsf.Dir.ToVector3());
+                    c.SetPositionImp(mUnitTsf.Pos.ToVector3());
                     c.InitGOCmpUnit(mUnitBase, cfg, mUnitTsf.InSceneId, path, mUnitTsf.Dir.ToVector3(), mUnitTsf.Pos.ToVector3());
 
                     // Only the current facade's display stays active.
