@@ -98,15 +98,15 @@ namespace View
                 }
             }
 
-            // Reads index i+1 as well, so an odd count of deepest nodes makes the last pair run
-            // past the list.
+            // Reads index i+1 as well when present, so an odd count of deepest nodes leaves the
+            // last group with a single node.
             for (int i = 0; i < mTempRowIndexList.Count; i+=2)
             {
                 string _node_id_array = string.Empty;
 
                 List<int> _tempList = new List<int>();
 
-                for (int j = 0; j < 2; j++)
+                for (int j = 0; j < 2 && i + j < mTempRowIndexList.Count; j++)
                 {
                     int _ri = mTempRowIndexList[i + j];
                     ulong _node_id = dv.TableFieldGetULong("match_node", _ri, "MatchNodeId");
