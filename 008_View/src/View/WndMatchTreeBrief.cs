@@ -34,8 +34,8 @@ namespace View
 
         void OnClick_Me(GameObject go)
         {
-            // Opens the group list only if UIMgr already has it; if Get returns null and the tree
-            // id is found, GetComponent throws.
+            // Opens the group list only if UIMgr already has it; if Get returns null, nothing
+            // is filled in.
             UIBase _UiMatchNodeGroupList = SingletonView<UIMgr>.Instance.Get<WndMatchNodeGroupList>();
             if (null != _UiMatchNodeGroupList)
             {
@@ -44,7 +44,7 @@ namespace View
 
             var _dicDB = LogicSingleton<PWClientLogic.ClientLogicCore>.Inst.mMatchDataDic;
 
-            if (_dicDB.ContainsKey(mTreeId))
+            if (null != _UiMatchNodeGroupList && _dicDB.ContainsKey(mTreeId))
             {
                 var _dv = _dicDB[mTreeId];
 
