@@ -344,6 +344,11 @@ public class VipPanel : UIBase
     private void CreatePagePoints()
     {
         pagePointDic.Clear();
+        foreach (Transform child in pagePointRoot.transform)
+        {
+            if (child.gameObject != pagePointItem)
+                GameObject.Destroy(child.gameObject);
+        }
 
         List<int> vipKeyList = vipDataDic.Keys.ToList();
 
