@@ -44,6 +44,7 @@ public class VitalLEDHintContorller : LED_Singleton<VitalLEDHintContorller>
         {
             gameObject.SetActive(true);
             Init();
+            isScrolling = false;
         }
 
         if (NotifyType == 0)
