@@ -32,6 +32,15 @@ namespace AirBattle.Tests
         }
 
         [Fact]
+        public void SquareRootsOfLargeValuesAreExact()
+        {
+            // past about 120 the root's bisection squared its guess past the long range
+            Assert.Equal((dfloat)100, DMath.Sqrt((dfloat)10000));
+            Assert.Equal((dfloat)100, DVector3.Distance(DVector3.zero, new DVector3((dfloat)60, (dfloat)80, dfloat.zero)));
+            Assert.Equal(1000000L, dfloat.SqrtLong(1000000000000L));
+        }
+
+        [Fact]
         public void TrigonometryAndAngles()
         {
             Assert.InRange(DMath.Sin(DMath.pi_half).RawValue, 9999, 10000);
