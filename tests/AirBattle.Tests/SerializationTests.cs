@@ -67,6 +67,18 @@ namespace AirBattle.Tests
             Assert.Equal(42UL, back.TableFieldGetULong("role", 0, "Id"));
         }
 
+        [Fact]
+        public void NullStringVariableRoundTripsAsEmpty()
+        {
+            var dv = MakeVessel();
+            dv.VarSetStr("Sign", null);
+            var back = new DataVessel();
+            Assert.Equal(0, back.LoadFromBinary(dv.SaveToBinary()));
+            Assert.Equal("", back.VarGetStr("Sign"));
+            Assert.Equal(7, back.VarGetInt("Level"));
+            Assert.Equal("pilot", back.TableFieldGetStr("role", 0, "Nick"));
+        }
+
         // A table the vessel lacks (the lobby's shop, sign-in and wheel tables and the room rule
         // that only a server sends) is logged and read as empty, as a missing value is.
         [Fact]
