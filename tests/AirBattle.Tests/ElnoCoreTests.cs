@@ -108,6 +108,16 @@ namespace AirBattle.Tests
         }
 
         [Fact]
+        public void RandomNextStaysInRangeOnEverySeed()
+        {
+            // this seed's third draw has 0x80000000 in its low 32 bits, where Math.Abs threw
+            var r = new RandomNumber(1458543935);
+            for (int i = 0; i < 3; i++)
+                Assert.InRange(r.Next(), 0, int.MaxValue);
+            Assert.InRange(r.Next(5, 9), 5, 9);
+        }
+
+        [Fact]
         public void LogicCoreInitRegistersTheCreatorsItFinds()
         {
             var factory = new ElnoTestFactory();
