@@ -116,6 +116,17 @@ namespace AirBattle.Tests
             Assert.False(TileNavigator.DirectWalkTest(map, DVector2.zero + new DVector2((dfloat)"-2", (dfloat)"-2"), new DVector2((dfloat)"-4", (dfloat)"-2"), ref block, dfloat.zero, false));
         }
 
+        [Fact]
+        public void AMapLayerWithPropertiesBeforeItsDataLoads()
+        {
+            var env = new ElnoTestEnv();
+            AddMap(env, "Props", 5, 5, (x, row) => x == 2 && row == 2 ? (int)ETile.Block : (int)ETile.Tile);
+            env.Texts["Props"] = env.Texts["Props"].Replace("<data ", "<properties><property name='kind' value='ground'/></properties><data ");
+            var map = new TileMapMgr(env, "Map/", CmpSceneBase.ModifyFlagOnChangeTileImp).GetMap(1, dfloat.one, "Props", false);
+            Assert.True(map.HasFlag(2, 2, TileFlagMask.forbid_walk));
+            Assert.False(map.HasFlag(1, 2, TileFlagMask.forbid_walk));
+        }
+
 
 
         class DummySenders : IBlockGameBoardEventSenderCreator
