@@ -141,6 +141,62 @@ namespace AirBattle.Tests
             return input;
         }
 
+        // A started air battle room on a 10 x 16 map, one Record board for each player (gold 1000,
+        // two warheads); board 0 is the local one.
+        static CmpGameRoom StartAirBattleRoom(int player_count)
+        {
+            var env = new ElnoTestEnv();
+            var factory = new ElnoTestFactory();
+            ElnoTestEnv.InitCore(env, factory);
+            AddMap(env, "AirMap", 10, 16, (x, row) => (int)ETile.Tile);
+            LogicSingleton<GlobalCfg>.Inst.LoadFromFile("<Config><MapName Value='AirMap'/><BulletStoreCount Value='2'/><BulletStoreCountMax Value='4'/><MaxUnitCountInScene Value='20'/></Config>");
+            LevelCfg.ReadCfgFile("<Config><Level LevelId='1' PlayerPrefabList='p' BulletPrefabList='b'/></Config>", "/Config/Level");
+            UnitCfg.ReadCfgFile("<Config><Unit UnitID='FighterOfPlayer' UnitType='Army' CampType='Player' MoveMode='2' HitRadius='0.5' MoveSpeed='3' StoreCount='1' CarpetSize='1,1' CollisionSize='1,1'/></Config>", "/Config/Unit");
+
+            var players = new ListEx<DataVessel>();
+            var modes = new ListEx<EGameBoardMode>();
+            for (int i = 0; i < player_count; i++)
+            {
+                var player = new DataVessel();
+                player.TableAdd("role", "Id:ull,Gold:ll,Coupon:ll,AccPoint:ll,Bomb:ll");
+                player.TableRowInsert("role", 0, (ulong)(42 + i), 1000L, 0L, 0L, 2L);
+                players.Add(player);
+                modes.Add(EGameBoardMode.Record);
+            }
+            var room_param = new DataVessel();
+            room_param.VarSetInt("LevelId", 1);
+            room_param.VarSetInt("GameRule", (int)EGameRule.Normal);
+            room_param.VarSetLong("RoomGoalScore", 1000000);
+            var rule = new DataVessel();
+            rule.TableAdd("RoomRule", "RoomLevel:i,MultipleList:s,FitMinFireSec:i");
+            rule.TableRowInsert("RoomRule", 0, 1, "10,50", 90);
+            var unit_cfg = new DataVessel();
+            unit_cfg.TableAdd("RoomUnitCfg", "RoomLevel:i,UnitID:s,Level:i,ArmorMin:i,ArmorMax:i,HitDownRate:d");
+
+            var room = factory.CreateObject("GameRoom", "", 0).GetCmp<CmpGameRoom>(false);
+            room.InitGameScene(new TileMapMgr(env, "Map/", CmpSceneBase.ModifyFlagOnChangeTileImp), EGameType.Normal, EGameRoomMode.PVPOnline, 0,
+                modes, new DummySenders(), room_param, players, rule, unit_cfg, new DataVessel());
+            room.BeginGame(-1);
+            room.GetLocalGameBoard().ResumeGame();
+            return room;
+        }
+
+        [Fact]
+        public void AServerEventWaitsForItsTick()
+        {
+            var room = StartAirBattleRoom(1);
+            var board = room.GetLocalGameBoard();
+            room.ReceiveTickBucketInputFromArbiter(Bucket(19, new RecordEventBoomResult(1, 12, 0, 5, 1, 300, 0)));
+            for (int i = 0; i < 200 && board.curTick < 11; i++) room.UpdateGameScene(50);
+            Assert.Equal(11, board.curTick);
+            Assert.Equal(1000, board.gold);
+            Assert.Equal(2, board.bomb);
+
+            for (int i = 0; i < 200 && board.curTick < 19; i++) room.UpdateGameScene(50);
+            Assert.Equal(1300, board.gold);
+            Assert.Equal(1, board.bomb);
+        }
+
         [Fact]
         public void AirBattleBoardAdvancesOnlyToTheTailTickOfItsInput()
         {
