@@ -198,6 +198,17 @@ namespace AirBattle.Tests
         }
 
         [Fact]
+        public void ABoomResultAddsItsCouponsToTheBoard()
+        {
+            var room = StartAirBattleRoom(1);
+            var board = room.GetLocalGameBoard();
+            room.ReceiveTickBucketInputFromArbiter(Bucket(19, new RecordEventBoomResult(1, 12, 0, 5, 1, 300, 7)));
+            for (int i = 0; i < 100; i++) room.UpdateGameScene(100);
+            Assert.Equal(1300, board.gold);
+            Assert.Equal(7, board.coupon);
+        }
+
+        [Fact]
         public void AirBattleBoardAdvancesOnlyToTheTailTickOfItsInput()
         {
             var env = new ElnoTestEnv();
