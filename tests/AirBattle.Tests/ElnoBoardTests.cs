@@ -209,6 +209,17 @@ namespace AirBattle.Tests
         }
 
         [Fact]
+        public void TheOtherPlayersBoardObjectIsNotKept()
+        {
+            StartAirBattleRoom(1);
+            int one_board = LogicSingleton<LogicCore>.Inst.ObjMgr.GetObjCount();
+            var room = StartAirBattleRoom(2);
+            Assert.NotNull(room.GetLocalGameBoard());
+            Assert.Null(room.GetGameBoard(1));
+            Assert.Equal(one_board, LogicSingleton<LogicCore>.Inst.ObjMgr.GetObjCount());
+        }
+
+        [Fact]
         public void AirBattleBoardAdvancesOnlyToTheTailTickOfItsInput()
         {
             var env = new ElnoTestEnv();
