@@ -59,6 +59,18 @@ namespace AirBattle.Tests
         }
 
         [Fact]
+        public void ACommentAmongAGuidesStepsStillLetsTheStartReachTheLoginPage()
+        {
+            using (var rig = new ClientRig())
+            {
+                rig.Texts["GuideConfig"] = "<Root><Item Index='1' GuidePlayerPref='Guide_1'><!-- first steps -->"
+                    + "<Step Id='1' GuideType='2' ContextDesc='Guide_01'/></Item></Root>";
+                ReadyForLogin(rig);
+                Assert.Single(GuideCfg.guideDic[1]);
+            }
+        }
+
+        [Fact]
         public void ALoginWithNoAnswerWithinItsTimeoutFails()
         {
             using (var rig = new ClientRig())
