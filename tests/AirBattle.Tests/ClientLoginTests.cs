@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ElnoNia;
 using PWClientLogic;
 using Xunit;
@@ -68,6 +69,15 @@ namespace AirBattle.Tests
                 ReadyForLogin(rig);
                 Assert.Single(GuideCfg.guideDic[1]);
             }
+        }
+
+        [Fact]
+        public void ALoginAddressByHostNameKeepsItsPort()
+        {
+            var list = new List<string>();
+            AppConfig.ReadLoginAddressList("localhost:7001", list);
+            Assert.NotEmpty(list);
+            Assert.All(list, a => Assert.EndsWith(":7001", a));
         }
 
         [Fact]
