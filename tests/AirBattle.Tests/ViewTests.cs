@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using CyroZa;
 using ElnoNia;
 using JALNEDOR;
@@ -75,5 +76,17 @@ namespace AirBattle.Tests
                 logic.Exit("test");
             }
         }
+
+        // The settings' sound switch stores the sound as off and leaves the music on.
+        [Fact]
+        public void TheSettingsSoundSwitchTurnsOffTheSoundNotTheMusic()
+        {
+            var ((_, _, data), _) = PlayRig.WithServer(new string[0], "", new string[0],
+                res => PlayRig.Play(res, string.Format(PlayRig.LogIn, "quiet2") + "click playerIcon\nwait 0.5\nclick btnSoundOn\nwait 1.5\nquit\n"));
+            string prefs = File.ReadAllText(Path.Combine(data, "Persistent", "PlayerPrefs.txt"));
+            Assert.Contains("i\tSoundClose\t1", prefs);
+            Assert.DoesNotContain("i\tMusicClose\t1", prefs);
+        }
+
     }
 }
