@@ -88,5 +88,19 @@ namespace AirBattle.Tests
             Assert.DoesNotContain("i\tMusicClose\t1", prefs);
         }
 
+        [Fact]
+        public void SetActiveSafeHidesAnObjectUnderAnInactiveParent()
+        {
+            var parent = new GameObject("SafeParent");
+            var child = new GameObject("SafeChild");
+            child.transform.SetParent(parent.transform);
+            parent.SetActive(false);
+
+            child.SetActiveSafe(false);
+            parent.SetActive(true);
+            Assert.False(child.activeInHierarchy);
+            UnityEngine.Object.DestroyImmediate(parent);
+        }
+
     }
 }
