@@ -102,5 +102,14 @@ namespace AirBattle.Tests
             UnityEngine.Object.DestroyImmediate(parent);
         }
 
+        [Fact]
+        public void TryParseVector3AnswersFalseForANonNumber()
+        {
+            Vector3 vector;
+            Assert.False(TemplateUtilTools.TryParseVector3("1,x,3", out vector));
+            Assert.Equal(Vector3.zero, vector);
+            Assert.True(TemplateUtilTools.TryParseVector3("1,2,3", out vector));
+            Assert.Equal(new Vector3(1, 2, 3), vector);
+        }
     }
 }
