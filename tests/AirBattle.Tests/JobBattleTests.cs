@@ -6,8 +6,8 @@ using Xunit;
 
 namespace AirBattle.Tests
 {
-    // The battle jobs through the player and server programs: J4 battle, J5 settlement, J23 battle
-    // help, the battle's debug keys (J24), J25 the return to a running battle, and J2-J5 offline
+    // The battle jobs through the player and server programs: the battle, its settlement, the battle
+    // help, the battle's debug keys, the return to a running battle, and login to settlement offline
     // (DebugConfig NoNetwork).
     public class JobBattleTests
     {
@@ -19,7 +19,7 @@ namespace AirBattle.Tests
             return Regex.Match(screen, Regex.Escape(path) + " \"([^\"]*)\"").Groups[1].Value;
         }
 
-        // J4 + J5: the plane is dragged and fires, the bet multiple steps down, a warhead booms, and
+        // The plane is dragged and fires, the bet multiple steps down, a warhead booms, and
         // gold and coupons change on the BattlePanel; the fire button stops the fire; the settings'
         // game over brings the settlement with the points the server gave, and its back button the
         // lobby with the gold and coupons the server kept.
@@ -46,7 +46,7 @@ namespace AirBattle.Tests
             Assert.DoesNotContain("BattlePanel", screens[4]);
         }
 
-        // J5, gold running out: a player whose gold no longer pays a shot is told the battle ends,
+        // Gold running out: a player whose gold no longer pays a shot is told the battle ends,
         // and its box brings the settlement; the server ends the battle.
         [Fact]
         public void WhenTheGoldRunsOutTheBattleEndsWithTheSettlement()
@@ -59,7 +59,7 @@ namespace AirBattle.Tests
             Assert.Contains("BattlePanel(Clone)/btnBack4 [button]", screens[2]);
         }
 
-        // J23: the battle's help button shows the help panel, whose close button closes it.
+        // The battle's help button shows the help panel, whose close button closes it.
         [Fact]
         public void TheBattleHelpOpensAndCloses()
         {
@@ -71,7 +71,7 @@ namespace AirBattle.Tests
             Assert.Contains("BattlePanel(Clone)/btnHelp [button]", screens[2]);
         }
 
-        // J24, the battle's debug keys: B asks for a boom with 1-3 warheads, which the server pays in
+        // The battle's debug keys: B asks for a boom with 1-3 warheads, which the server pays in
         // gold; R resets the role's custom data by a GM command; S logs out to the login screen.
         [Fact]
         public void TheBattlesDebugKeysBoomResetAndLogOut()
@@ -85,7 +85,7 @@ namespace AirBattle.Tests
             Assert.Contains("UILogin(Clone)/BtnLogin [button]", screens[2]);
         }
 
-        // J25: a player who logs out of a running battle (debug key S) and logs in again as the same
+        // A player who logs out of a running battle (debug key S) and logs in again as the same
         // account is back in the battle with the gold the server holds for it, and plays on.
         [Fact]
         public void LoggingInAgainReturnsToTheRunningBattleWithTheServersGold()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AirBattle.Tests
 {
-    // J21, the reward race: MatchPanel's create, join by number, start, the race and its settlement,
+    // The reward race: MatchPanel's create, join by number, start, the race and its settlement,
     // and quit, against the game server's stand-in (its first room is number 100001).
     public class JobRaceTests
     {
@@ -39,7 +39,7 @@ namespace AirBattle.Tests
             return (two.Item1, two.Item2, two.Item3, server);
         }
 
-        // J21: the owner creates a room and sees its number, length and target with the start
+        // The owner creates a room and sees its number, length and target with the start
         // button; a second player types that number, enters the same room and waits; the owner
         // starts the race and the room's state (InBattle, both players) reaches the other member;
         // both play it until the arbiter ends it, and both see the settlement with the ranks and

@@ -3,10 +3,10 @@ using Xunit;
 
 namespace AirBattle.Tests
 {
-    // J6 daily sign-in, J7 rescue gold, J8 prize wheel: the programs as a user runs them.
+    // Daily sign-in, rescue gold, prize wheel: the programs as a user runs them.
     public class JobRewardTests
     {
-        // J6: the lobby's sign-in popup, first day: the server grants the day's gold, the reward shows
+        // The lobby's sign-in popup, first day: the server grants the day's gold, the reward shows
         // and MainPanel has the new gold; a second sign-in that day (debug key N) is refused.
         [Fact]
         public void SignInGrantsTheFirstDayOnceADay()
@@ -19,7 +19,7 @@ namespace AirBattle.Tests
             Assert.Equal(2, Regex.Matches(screen, "MainPanel\\(Clone\\)/txtGoldValue \"21000\"").Count);
         }
 
-        // J7: with little gold the lobby pops RescuePanel; its btnOk brings the VIP level's rescue gold,
+        // With little gold the lobby pops RescuePanel; its btnOk brings the VIP level's rescue gold,
         // and with that gold MainPanel's btnRescue says there is too much for another.
         [Fact]
         public void RescueGoldComesWhenTheGoldIsLow()
@@ -31,7 +31,7 @@ namespace AirBattle.Tests
             Assert.Contains("context \"You have too much gold for rescue gold.\"", screen);
         }
 
-        // J8: MainPanel btn_zhuanpan, then btn1: the wheel spins to the slot the server drew and the
+        // MainPanel btn_zhuanpan, then btn1: the wheel spins to the slot the server drew and the
         // reward popup names that slot's prize; one spin of the day is gone.
         [Fact]
         public void ThePrizeWheelSpinsToTheServersSlot()

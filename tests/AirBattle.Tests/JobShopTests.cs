@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AirBattle.Tests
 {
-    // The shops (J9-J13) through the player and game server programs, as a user starts them: the
+    // The shops through the player and game server programs, as a user starts them: the
     // exchange shop, its record and the mail, the points shop, the recharge and activity shops and
     // the VIP panel. A new role has 20000 gold, 500 coupons and a welcome mail.
     public class JobShopTests
@@ -15,7 +15,7 @@ namespace AirBattle.Tests
             return Regex.Split(output, "> screen\n");
         }
 
-        // J9: btnExchange -> an item -> its confirm -> the box's OK: the server takes 100 coupons for
+        // btnExchange -> an item -> its confirm -> the box's OK: the server takes 100 coupons for
         // 10000 gold, the result box says so, and the shop and then the lobby show the new balance.
         [Fact]
         public void ExchangingGoldForCouponsShowsTheResultAndTheNewBalance()
@@ -30,7 +30,7 @@ namespace AirBattle.Tests
             Assert.Contains("MainPanel(Clone)/txtCouponValue \"400\"", screens[3]);
         }
 
-        // J9's rules for goods sent by post, J10's record: VIP-locked goods and goods the coupons do
+        // The exchange shop's rules for goods sent by post, and its record: VIP-locked goods and goods the coupons do
         // not cover are refused with a box (its button offers the recharge), an empty phone number
         // too, with nothing sent; with the phone typed twice the order goes out and the exchange
         // record lists it as pending.
@@ -52,7 +52,7 @@ namespace AirBattle.Tests
             Assert.Contains("ExchangeRecordPanel(Clone)/recordRoot/BaseItem/itemState \"Pending\"", screens[5]);
         }
 
-        // J10: btn_mail -> the welcome mail -> receive: the server gives its goods once, the mail
+        // btn_mail -> the welcome mail -> receive: the server gives its goods once, the mail
         // shows it claimed and the lobby the gold.
         [Fact]
         public void TakingTheMailGivesItsGoodsOnce()
@@ -68,7 +68,7 @@ namespace AirBattle.Tests
             Assert.Contains("MainPanel(Clone)/txtGoldValue \"25000\"", screens[3]);
         }
 
-        // J11: btnIntegral -> the goods -> OK (the role has 100 points): 50 points and 1000 gold for
+        // btnIntegral -> the goods -> OK (the role has 100 points): 50 points and 1000 gold for
         // 5000 gold; VIP 0 has one points exchange a day, so the second try is refused with the count
         // and sends nothing.
         [Fact]
@@ -85,7 +85,7 @@ namespace AirBattle.Tests
             Assert.Contains("boxTipContent \"Exchanges today: 1/1\"", screens[3]);
         }
 
-        // J12: btnGold -> a recharge, btnActivity -> a pack: the server makes each pay order, the
+        // btnGold -> a recharge, btnActivity -> a pack: the server makes each pay order, the
         // billing stand-in answers unpaid, the box says the recharge failed and no gold comes.
         [Fact]
         public void RechargeAndActivityOrdersStayUnpaid()
@@ -102,7 +102,7 @@ namespace AirBattle.Tests
             Assert.Contains("boxTipContent \"Recharge failed.\"", screens[3]);
         }
 
-        // J13: btn_vip shows the VipCfg rows (the next level's privileges and rewards, the recharge
+        // btn_vip shows the VipCfg rows (the next level's privileges and rewards, the recharge
         // still needed); btnReCharge opens the recharge shop.
         [Fact]
         public void TheVipPanelShowsTheNextLevelAndOpensTheRechargeShop()

@@ -27,7 +27,7 @@ namespace AirBattle.Tests
         // The screen's lines after the last "> screen".
         static string Last(string output) => output.Substring(output.LastIndexOf("> screen"));
 
-        // J14 (and the debug keys Z, S, K+3): btn_Star opens the ranking on its coupon tab with the
+        // The ranking (and the debug keys Z, S, K+3): btn_Star opens the ranking on its coupon tab with the
         // accounts the server knows, most first; K+3 asks for the warheads ranking into the open panel.
         [Fact]
         public void TheRankingListsTheServersAccountsMostFirst()
@@ -43,7 +43,7 @@ namespace AirBattle.Tests
             InOrder(screens[2], row + "Text_Name \"rich\"", row + "Text_Number \"50000\"", row + "Text_Name \"poor\"", row + "Text_Number \"5\"");
         }
 
-        // J15: the server's star players (40, their portraits shipped beside it) come down whole and
+        // The server's star players (40, their portraits shipped beside it) come down whole and
         // btnStar2 opens the star panel; btnReplace reshuffles it.
         [Fact]
         public void TheStarPanelOpensOverTheServersStarPlayers()
@@ -55,7 +55,7 @@ namespace AirBattle.Tests
             Assert.DoesNotContain("下载失败", log);
         }
 
-        // J16: the signature typed in WriteSignaturePanel is saved by the server and shown; a portrait
+        // The signature typed in WriteSignaturePanel is saved by the server and shown; a portrait
         // picked in CustomPlayerIconPanel becomes the role's.
         [Fact]
         public void TheProfileSignatureAndPortraitAreSavedByTheServer()
@@ -68,7 +68,7 @@ namespace AirBattle.Tests
             Assert.Matches("profile: 'internal:poet' took the portrait 'file:///.*/Portraits/1.png'", server);
         }
 
-        // J16, the nick (its button shows on the visitor channel): an empty one is refused with a box,
+        // The nick (its button shows on the visitor channel): an empty one is refused with a box,
         // a new one is taken and the lobby shows it.
         [Fact]
         public void AnEmptyNickIsRefusedAndANewOneShownInTheLobby()
@@ -84,7 +84,7 @@ namespace AirBattle.Tests
             Assert.Matches("profile: 'visitor:\\w+' took the nick 'Red Baron'", server);
         }
 
-        // J17: the sound, music and vibration switches are kept in PlayerPrefs: the panel opened again
+        // The sound, music and vibration switches are kept in PlayerPrefs: the panel opened again
         // shows them off.
         [Fact]
         public void SettingsSwitchesStayOffWhenThePanelOpensAgain()
@@ -96,7 +96,7 @@ namespace AirBattle.Tests
             Assert.DoesNotContain("btnSoundOn", Last(screen));
         }
 
-        // J18 and J22: the first lobby entry runs guide 1 (two dialogue steps, then a finger over
+        // The first lobby entry runs guide 1 (two dialogue steps, then a finger over
         // MainPanel's Play button that opens ReadyPanel); btnLogout goes back to the login screen, and
         // the next entry, with guide 1 recorded in PlayerPrefs, brings guide 3.
         [Fact]
@@ -114,7 +114,7 @@ namespace AirBattle.Tests
             Assert.Equal(2, Regex.Matches(server, "'internal:rookie' is ready, in the lobby").Count);
         }
 
-        // J19: a shutdown the operator starts on the server's input reaches a player entering the
+        // A shutdown the operator starts on the server's input reaches a player entering the
         // lobby: the hint shows and Play is refused; the notices stay at hand (btnNotice).
         [Fact]
         public void TheShutdownHintShowsAndBlocksPlay()
@@ -127,7 +127,7 @@ namespace AirBattle.Tests
             Assert.Contains("shutdown: told 'internal:late'", server);
         }
 
-        // J20: btnService shows the service QQ of the server's ClientGlobal.
+        // btnService shows the service QQ of the server's ClientGlobal.
         [Fact]
         public void CustomerServiceShowsTheServersQQ()
         {
@@ -135,7 +135,7 @@ namespace AirBattle.Tests
             Assert.Contains("ServiceQQPanel(Clone)/txtContent \"如有疑问请联系客服\nQQ：800100100\"", Last(screen));
         }
 
-        // J24, the lobby's debug keys: D sends the debug settings, I a test LED line to everyone online,
+        // The lobby's debug keys: D sends the debug settings, I a test LED line to everyone online,
         // T the recharge sum and Z the properties (the lobby shows the new gold, coupons and VIP level).
         [Fact]
         public void TheLobbyDebugKeysReachTheServer()

@@ -13,7 +13,7 @@ namespace AirBattle.Tests
     [Collection("ElnoLogic")]
     public class ServerTests
     {
-        // J2: the login page's TryLogin goes through the login server and the gate to the Lobby,
+        // The login page's TryLogin goes through the login server and the gate to the Lobby,
         // with the role the server keeps for the account as the current player.
         [Fact]
         public void LoginReachesTheLobbyWithTheServersRole()
@@ -32,7 +32,7 @@ namespace AirBattle.Tests
             }
         }
 
-        // J3: the server program and the player program, as a user starts them: after the login the
+        // The server program and the player program, as a user starts them: after the login the
         // lobby's MainPanel shows the gold, coupon and nick the server sent, beside the notices and
         // the sign-in popup that its config pushes fill.
         [Fact]
@@ -73,7 +73,7 @@ namespace AirBattle.Tests
             return (ms, winner, seen);
         }
 
-        // J21's end rule as the server runs the race through the arbiter: with no one at the target
+        // The reward race's end rule as the server runs the race through the arbiter: with no one at the target
         // the time ends it and the top scorer wins; a member at the target ends it at once and wins;
         // the members' state goes out at the end with the result in, and they keep their points.
         [Fact]

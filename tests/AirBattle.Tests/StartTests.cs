@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AirBattle.Tests
 {
-    // The start (J1) through the player program itself: each test runs stubs/UnityPlayer as its own
+    // The start through the player program itself: each test runs stubs/UnityPlayer as its own
     // process, since the game keeps its state in statics (one start per process), with a script on
     // standard input, a Resources folder and a fresh data folder.
     public class StartTests
