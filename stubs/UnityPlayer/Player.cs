@@ -3,7 +3,7 @@
 // and takes commands from standard input between frames:
 //   screen | click <path or name>[#n] | drag <path or name>[#n] <dx> <dy> (pixels, from the screen's centre)
 //   | type <path or name>[#n] <text> | key <KeyCode>... | wait <seconds> | quit
-// Settings: --resources DIR (or UNITY_RESOURCES_DIR; default 008_View/Resources) and --data DIR (or
+// Settings: --resources DIR (or UNITY_RESOURCES_DIR; default View/Resources) and --data DIR (or
 // UNITY_DATA_DIR; default UnityData), both from the working folder. Game logs go to standard error.
 using System;
 using System.Collections.Concurrent;
@@ -36,7 +36,7 @@ namespace UnityPlayer
                 else if (args[i] == "--data") data = args[i + 1];
                 else { output.WriteLine("usage: UnityPlayer [--resources DIR] [--data DIR]"); return 2; }
             }
-            EngineLoop.ResourcesDirectory = string.IsNullOrEmpty(resources) ? Path.Combine("008_View", "Resources") : resources;
+            EngineLoop.ResourcesDirectory = string.IsNullOrEmpty(resources) ? Path.Combine("View", "Resources") : resources;
             if (data != null) EngineLoop.DataDirectory = data;
             Console.SetOut(Console.Error);
 

@@ -13,7 +13,7 @@ namespace AirBattle.Tests
     public static class PlayRig
     {
         public static readonly string Root = FindRoot();
-        public static readonly string Shipped = Path.Combine(Root, "008_View", "Resources");
+        public static readonly string Shipped = Path.Combine(Root, "View", "Resources");
         // Logs in a new account through the login page and lets the lobby come up.
         public const string LogIn = "wait 3\ntype IntpuAccount {0}\nclick BtnLogin\nwait 4\n";
 
