@@ -88,7 +88,6 @@ public class IntegralExchangePanel : View.UIBase
         // that are not there yet.
         if (!IntLoadBool)
             return;
-        List<IntegralShopData> DataAll = ExchangeShopManager.Instance.GetIntegralShopDataAll();
         // Child 0 of the grid is skipped; each child is matched to the shop entry whose ID it
         // stores, because LoadIntShopItem creates children only for Type 9 entries.
         for (int i = 1; i < IntGrid_Commodity.gameObject.transform.childCount; i++)
@@ -97,14 +96,9 @@ public class IntegralExchangePanel : View.UIBase
             GameObject itemPanel = IntGrid_Commodity.gameObject.transform.GetChild(i).gameObject;
             int DataID = itemPanel.GetComponent<Data>().IData;
             Image imgIcon = itemPanel.transform.Find("Commodity_Icon").GetComponent<Image>();
-            foreach (IntegralShopData entry in DataAll)
-            {
-                if (entry.ID != DataID)
-                    continue;
-                if (ImageDownMgr.Instance.GetSprite(entry.IconUrl) != null)
-                    imgIcon.sprite = ImageDownMgr.Instance.GetSprite(entry.IconUrl);
-                break;
-            }
+            IntegralShopData entry = ExchangeShopManager.Instance.GetIntegralShopInfo(DataID);
+            if (ImageDownMgr.Instance.GetSprite(entry.IconUrl) != null)
+                imgIcon.sprite = ImageDownMgr.Instance.GetSprite(entry.IconUrl);
             Button btn = itemPanel.transform.GetComponent<Button>();
             //  lock获取
             GameObject Go_lock = itemPanel.transform.Find("Background_lock").gameObject;
@@ -204,21 +198,15 @@ public class IntegralExchangePanel : View.UIBase
     /// </summary>
     private void LoaedIntegralShopIcon()
     {
-        List<IntegralShopData> Data = ExchangeShopManager.Instance.GetIntegralShopDataAll();
         for (int i = 1; i < IntGrid_Commodity.gameObject.transform.childCount; i++)
         {
             //通过遍历Grid下面的子物体数，找到对应的item
             GameObject VContainer = IntGrid_Commodity.gameObject.transform.GetChild(i).gameObject;
             int DataID = VContainer.GetComponent<Data>().IData;
-            foreach (IntegralShopData entry in Data)
-            {
-                if (entry.Type != 9 || entry.ID != DataID)
-                    continue;
-                Image imgIcon = VContainer.transform.Find("Commodity_Icon").GetComponent<Image>();
-                if (ImageDownMgr.Instance.GetSprite(entry.IconUrl) != null)
-                    imgIcon.sprite = ImageDownMgr.Instance.GetSprite(entry.IconUrl);
-                break;
-            }
+            IntegralShopData entry = ExchangeShopManager.Instance.GetIntegralShopInfo(DataID);
+            Image imgIcon = VContainer.transform.Find("Commodity_Icon").GetComponent<Image>();
+            if (ImageDownMgr.Instance.GetSprite(entry.IconUrl) != null)
+                imgIcon.sprite = ImageDownMgr.Instance.GetSprite(entry.IconUrl);
         }
         // Click handlers are bound here rather than in LoadIntShopItem, so this must run after the
         // grid is built.
