@@ -59,8 +59,10 @@ namespace JALNEDOR
             else
             {                
                 OpCodeMessageInfo.Add( opcode, messageType );
+                // A type already known under another opcode keeps that one for GetOpcode; this
+                // opcode still takes its handler.
                 if (mType2MessageInfo.ContainsKey(messageType)) {                    
-                    return false;
+                    return true;
                 }
                 else
                 {
@@ -198,11 +200,12 @@ namespace JALNEDOR
                 try
                 {
                     Object ret_val_obj = handle.Handle(session, rpcId, msgBytes, offset, length);
-                    // A null return from an rpc handler sends no reply.
+                    // A null return from an rpc handler sends no reply; a reply goes out marked
+                    // as one, so the caller's Call takes it.
                     if (handle.ReturnType != typeof(void))
                     {
                         if (ret_val_obj != null)
-                            session.SendRpcMessage(rpcId, ret_val_obj);
+                            session.SendRpcMessage(rpcId, ret_val_obj, false);
                     }
                 }
                 catch (Exception e)
