@@ -105,6 +105,56 @@ namespace AirBattle.Tests
             }
         }
 
+        [Fact]
+        public void ACallGetsItsReplyAndTheMessageSentRightAfterIt()
+        {
+            using (var loop = new Loop())
+            {
+                var server = loop.Add("GateForC", NetworkProtocol.KCP);
+                var client = loop.Add("GateForC", NetworkProtocol.KCP);
+                // One handler answers by returning its reply; the other replies itself and sends a
+                // message at once, so both reach the client together.
+                server.MessageHandle.Add<ReqLogin2Msg, AckLogin2Message>(ReqLogin2Msg.OpCode, (ss, rpcId, req) =>
+                    new AckLogin2Message { Err = 0, Message = "ok " + req.Account, GateAddressList = "", TextKey = "", Str1 = "", Str2 = "" });
+                server.MessageHandle.Add<ReqEnterGameMessage, AckEnterGameMessage>(ReqEnterGameMessage.OpCode, (ss, rpcId, req) =>
+                {
+                    ss.SendRpcMessage(rpcId, new AckEnterGameMessage { Message = "entered" }, false);
+                    ss.SendMessage(new AckLogin2Message { Err = 0, Message = "then", GateAddressList = "", TextKey = "", Str1 = "", Str2 = "" });
+                    return null;
+                });
+                AckLogin2Message followed = null;
+                client.MessageHandle.Add<AckLogin2Message>(AckLogin2Message.OpCode, (ss, ack) => followed = ack);
+                ISession connected = null;
+                client.OnConnected += (net, ss) => connected = ss;
+                client.GetSession(server.Listen("127.0.0.1:0"));
+                loop.Until(() => connected != null);
+                var session = client.GetOutSession(0);
+
+                var login = session.Call<ReqLogin2Msg, AckLogin2Message>(new ReqLogin2Msg { Account = "pilot", Pw = "pw", channelName = "", Str1 = "", Str2 = "" });
+                loop.Until(() => login.IsCompleted);
+                Assert.Equal("ok pilot", login.Result.Message);
+                Assert.Null(followed);
+
+                var enter = session.Call<ReqEnterGameMessage, AckEnterGameMessage>(new ReqEnterGameMessage { AT = "token" });
+                loop.Until(() => enter.IsCompleted && followed != null);
+                Assert.Equal("entered", enter.Result.Message);
+                Assert.Equal("then", followed.Message);
+            }
+        }
+
+        [Fact]
+        public void OneMessageTypeMayStandUnderTwoOpcodes()
+        {
+            var net = new Network("Handlers", NetworkProtocol.TCP, Network.GateEnKey);
+            ReqLogin2Msg first = null, second = null;
+            net.MessageHandle.Add<ReqLogin2Msg>(ReqLogin2Msg.OpCode, (ss, req) => first = req);
+            net.MessageHandle.Add<ReqLogin2Msg>(60001, (ss, req) => second = req);
+            net.MessageHandle.Handle(null, 0, 60001, JsonExtends.ToBytes(new ReqLogin2Msg { Account = "pilot", Pw = "", channelName = "", Str1 = "", Str2 = "" }));
+            Assert.Null(first);
+            Assert.Equal("pilot", second.Account);
+            net.Dispose();
+        }
+
         [Theory]
         [InlineData(NetworkProtocol.TCP)]
         [InlineData(NetworkProtocol.KCP)]

@@ -153,6 +153,7 @@ namespace JALNEDOR.Unity
                 mRecvTCS = new TaskCompletionSource<byte[]>();
                 t = mRecvTCS.Task;
             }
+            UpdateChannel();
             return t;
         }
 
@@ -260,6 +261,8 @@ namespace JALNEDOR.Unity
         }
 
         TaskCompletionSource<IChannel> mAcceptTCS = null;
+        // Connections accepted while no AcceptChannel call waits; the next calls take them in order.
+        Queue<UDPChannel> mAcceptedList = new Queue<UDPChannel>();
         object mAcceptOpLock = new object();
         TaskCompletionSource<IChannel> mConnectTCS = null;
         object mConnectLock = new object();
@@ -391,6 +394,8 @@ namespace JALNEDOR.Unity
                 {
                     throw new System.Exception("Accept TCS is not null !");
                 }
+                if (mAcceptedList.Count > 0)
+                    return Task.FromResult<IChannel>(mAcceptedList.Dequeue());
                 mAcceptTCS = new TaskCompletionSource<IChannel>();
                 return mAcceptTCS.Task;
             }
@@ -528,14 +533,16 @@ namespace JALNEDOR.Unity
 
                                 lock (mAcceptOpLock)
                                 {
+                                    var new_chnl = new UDPChannel(this, mEnKey, msg.SenderConnection, ChannelType.Accept);
+                                    AddChannel(new_chnl);
                                     if (mAcceptTCS != null)
                                     {
-                                        var new_chnl = new UDPChannel(this, mEnKey, msg.SenderConnection, ChannelType.Accept);
-                                        AddChannel(new_chnl);
                                         var tcs = mAcceptTCS;
                                         mAcceptTCS = null;
                                         tcs.SetResult(new_chnl);
                                     }
+                                    else
+                                        mAcceptedList.Enqueue(new_chnl);
                                 }
 
                             }
