@@ -156,15 +156,14 @@ namespace ElnoNia
 
         /// <summary>
         /// Out-of-range coordinates read as empty (0) instead of failing. The range check runs
-        /// before the local offset is subtracted, so a nonzero offset can still move the read
-        /// outside the grid, and the second check catches that.
+        /// after the local offset is subtracted.
         /// </summary>
         public virtual uint GetUnit(int x, int y)
         {
-            if (x < 0 || x >= mSize.x || y < 0 || y >= mSize.y) return 0;
-
             x -= mLocalOffset.x;
             y -= mLocalOffset.y;
+
+            if (x < 0 || x >= mSize.x || y < 0 || y >= mSize.y) return 0;
 
             int gk = MakeGridKey(mSize, x, y);
             if (gk >= 0 && gk < mSize.x * mSize.y) return mGraph[gk];
@@ -175,17 +174,13 @@ namespace ElnoNia
         {
             return SetUnit(g.x, g.y, v, board_index, debug_print);
         }
-        /// <summary>
-        /// There is no per-axis bounds check here, only a check on the flat index. An x past the
-        /// row end therefore wraps into the next row instead of failing.
-        /// </summary>
         public virtual bool SetUnit(int x, int y, uint v, int board_index = -1, bool debug_print = false)
         {
             x -= mLocalOffset.x;
             y -= mLocalOffset.y;
 
             int index = (mSize.x) * y + x;
-            if (index >= 0 && index < mGraph.Count)
+            if (x >= 0 && x < mSize.x && index >= 0 && index < mGraph.Count)
             {
                 mGraph[index] = v;
                 return true;

@@ -53,7 +53,7 @@ namespace ElnoNia
 
         public static DVector2 NormalizeDVector2(DVector2 d)
         {
-            DVector2 v = new DVector2(d.x * dfloat.f100 / dfloat.f100, d.y * dfloat.f100 / dfloat.f100);
+            DVector2 v = DVector2.Normalize(d);
             return v;
         }
 

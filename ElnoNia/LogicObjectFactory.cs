@@ -160,9 +160,6 @@ namespace ElnoNia
             m_ObjMgr.RemoveObj(obj.Id, delay);
         }
 
-        /// <summary>
-        /// This overload does not forward delay, so the removal is always immediate.
-        /// </summary>
         public void DestroyObject(ulong ObjId, bool delay=false)
         {
             LogicObj new_object = m_ObjMgr.GetObj(ObjId);
@@ -171,7 +168,7 @@ namespace ElnoNia
                 return;
             }
 
-            DestroyObject(new_object);
+            DestroyObject(new_object, delay);
         }
     }
 }

@@ -256,15 +256,15 @@ namespace ElnoNia
 
 
         /// <summary>
-        /// Out-of-range coordinates read as empty; the bounds check is done before the local offset
+        /// Out-of-range coordinates read as empty; the bounds check is done after the local offset
         /// is applied.
         /// </summary>
         public uint GetUnit(int x, int y)
         {
-            if (x < 0 || x >= mSize.x || y < 0 || y >= mSize.y)
-                return 0;
             x -= mLocalOffset.x;
             y -= mLocalOffset.y;
+            if (x < 0 || x >= mSize.x || y < 0 || y >= mSize.y)
+                return 0;
             int gi = MakeGridKey(mSize, x, y);
             if (gi >= 0 && gi < (mSize.x * mSize.y))
                 return mGraph[gi];
@@ -293,16 +293,12 @@ namespace ElnoNia
             return SetUnit(g.x, g.y, v, board_index, debug_print);
         }
 
-        /// <summary>
-        /// Unlike GetUnit, there is no per-axis check; only the flat index is tested, so an x past
-        /// the row end writes into the next row.
-        /// </summary>
         public bool SetUnit(int x, int y, uint v, int board_index = -1, bool debug_print = false)
         {
             x -= mLocalOffset.x;
             y -= mLocalOffset.y;
             int gi = mSize.x * y + x;
-            if (gi >= 0 && gi < mGraph.Count)
+            if (x >= 0 && x < mSize.x && gi >= 0 && gi < mGraph.Count)
             {
                 mGraph[gi] = v;
                 return true;

@@ -79,6 +79,17 @@ namespace AirBattle.Tests
             Assert.Equal(new VectorI2(2, 1), BlockBoard.GetLandPosOfModel(board, piece, BlockBoard.INVALID_MODEL_POS));
             piece.SetPos(new VectorI2(4, 8));
             Assert.Equal(new VectorI2(4, 0), BlockBoard.GetLandPosOfModel(board, piece, BlockBoard.INVALID_MODEL_POS));
+
+            // With a local offset a cell is read and written where the offset puts it, and a
+            // place beside the grid holds nothing rather than the next row's cell.
+            var shifted = new BlockBoard();
+            shifted.Init_GameBoard(new VectorI2(3, 2));
+            shifted.SetLocalOffset(new VectorI2(1, 0));
+            Assert.True(shifted.SetUnit(3, 0, 5));
+            Assert.Equal(5u, shifted.GetUnit(3, 0));
+            Assert.Equal(0u, shifted.GetUnit(0, 1));
+            Assert.False(shifted.SetUnit(0, 1, 7));
+            Assert.Equal(5u, shifted.GetUnit(3, 0));
         }
 
         // A square map of w x h cells, each cell's gid from rows (top row first); one tileset.

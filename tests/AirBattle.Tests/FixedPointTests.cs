@@ -29,6 +29,7 @@ namespace AirBattle.Tests
             Assert.Equal((dfloat)5, DVector3.Distance(DVector3.zero, new DVector3((dfloat)3, (dfloat)4, dfloat.zero)));
             Assert.Equal((dfloat)5, DVector2.Distance(DVector2.zero, new DVector2((dfloat)3, (dfloat)4)));
             Assert.Equal(DVector3.zero, DVector3.Parse("1,2"));
+            Assert.Equal(new DVector2((dfloat)"0.6", (dfloat)"0.8"), ElnoNia.BlockMathUtil.NormalizeDVector2(new DVector2((dfloat)3, (dfloat)4)));
         }
 
         [Fact]
