@@ -319,6 +319,12 @@ public class GuidePanel : UIBase
             UtilTools.SetActiveSafe(btnClickRoot, false);
             UtilTools.SetActiveSafe(objEffectFinger, false);
 
+            // 战斗场景下 打开开火
+            if (null != currGuideItem && currGuideItem.nCloseCtrlState > 0)
+            {
+                SetBattleFireState(currGuideItem.nCloseCtrlState);
+            }
+
             // Clicks on the copy do nothing when no real button was found, so the step cannot
             // advance.
             if (fNeedDelayTime > 0)

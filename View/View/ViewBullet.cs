@@ -27,7 +27,7 @@ namespace View
         }
 
         /// <summary>
-        /// Any failure here is swallowed, leaving mGocBullet possibly null; later calls then throw.
+        /// Any failure here is logged, leaving mGocBullet possibly null; later calls then throw.
         /// </summary>
         public void InitView(LogicObj lo)
         {
@@ -48,9 +48,8 @@ namespace View
                 SetDirection(MathUtil2D.ToVector3(mBulletTsf.Dir));
                 SetPosition(MathUtil2D.ToVector3(mBulletTsf.Pos)); 
             }
-            catch (System.Exception)
-            { 
-            }
+            catch (System.Exception exp)
+            { LogHelper.Error("Exp4930042 " + exp); }
            
         }
 

@@ -334,9 +334,9 @@ namespace View
                 var p = SingletonView<UIMgr>.Instance.Get<BattlePanel>();
                 if (null != p)
                 {
-                    // The value sent is previous HP divided by current HP, for example 80 then 40
-                    // gives 2. It is only sent for player-camp units while the battle panel is
-                    // open.
+                    // The value sent is current HP divided by max HP (the event's first two
+                    // arguments), for example 40 of 80 gives 0.5. It is only sent for player-camp
+                    // units while the battle panel is open.
                     IntMath.dfloat hp = prev_hp / cur_hp;
                     BattlePanel.UpdatePlayerHpDele.ExecuteCalls(hp);
                 }
